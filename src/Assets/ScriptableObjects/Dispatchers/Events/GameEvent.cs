@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[Name("GameEventBase")]
+public abstract class GameEvent : ScriptableObject
+{
+	public abstract void Execute();
+}

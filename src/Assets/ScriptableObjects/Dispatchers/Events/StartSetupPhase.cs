@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[Name("Battle/Start Setup Phase")]
+public class StartSetupPhase : GameEvent
+{
+
+	public override void Execute()
+	{
+		Grid.Show();
+		BattleIntro.Instance.PlaySetupAnim();
+	}
+}

@@ -1,0 +1,9 @@
+public enum DialogueMessages
+{
+	ContinueDialogue,
+	ShowTextPhase,
+	ExecutePhase,
+	DisableContinue,
+	EnableContinue,
+	EndDialogue
+}

@@ -1,0 +1,20 @@
+public enum GamepadButton
+{
+	None,
+	LeftArrow,
+	RightArrow,
+	UpArrow,
+	DownArrow,
+	NorthButton,
+	EastButton,
+	WestButton,
+	SouthButton,
+	LeftShoulder,
+	RightShoulder,
+	LeftTrigger,
+	RightTrigger,
+	LeftStickButton,
+	RightStickButton,
+	StartButton,
+	SelectButton
+}

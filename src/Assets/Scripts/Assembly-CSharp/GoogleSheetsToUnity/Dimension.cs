@@ -1,0 +1,8 @@
+namespace GoogleSheetsToUnity
+{
+	public enum Dimension
+	{
+		Rows,
+		Columns
+	}
+}

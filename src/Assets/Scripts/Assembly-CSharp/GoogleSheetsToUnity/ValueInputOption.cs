@@ -1,0 +1,8 @@
+namespace GoogleSheetsToUnity
+{
+	public enum ValueInputOption
+	{
+		RAW,
+		USER_ENTERED
+	}
+}

@@ -1,0 +1,9 @@
+namespace GoogleSheetsToUnity
+{
+	public enum ValueRenderOption
+	{
+		UnformattedValue,
+		FormattedValue,
+		Formula
+	}
+}

@@ -1,0 +1,9 @@
+public enum Language
+{
+	EN,
+	PT,
+	CHIN,
+	RUS,
+	JP,
+	GER
+}

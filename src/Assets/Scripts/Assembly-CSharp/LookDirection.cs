@@ -1,0 +1,7 @@
+public enum LookDirection
+{
+	Up,
+	Right,
+	Down,
+	Left
+}

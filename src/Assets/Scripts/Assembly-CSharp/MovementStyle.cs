@@ -1,0 +1,6 @@
+public enum MovementStyle
+{
+	Normal,
+	Casual,
+	Run
+}

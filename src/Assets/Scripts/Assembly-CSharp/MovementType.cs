@@ -1,0 +1,9 @@
+public enum MovementType
+{
+	None,
+	Push,
+	Pull,
+	Swap,
+	Teleport,
+	Vortex
+}

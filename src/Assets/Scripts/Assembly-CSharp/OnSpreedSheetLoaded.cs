@@ -1,0 +1,1 @@
+public delegate void OnSpreedSheetLoaded(GoogleSheetsToUnity.GstuSpreadSheet sheet);

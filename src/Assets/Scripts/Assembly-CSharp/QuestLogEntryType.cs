@@ -1,0 +1,5 @@
+public enum QuestLogEntryType
+{
+	Quest,
+	Task
+}

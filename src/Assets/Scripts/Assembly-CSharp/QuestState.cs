@@ -1,0 +1,6 @@
+public enum QuestState
+{
+	NotStarted,
+	Started,
+	Completed
+}

@@ -1,0 +1,8 @@
+public enum ResourceType
+{
+	Mana,
+	Health,
+	Focus,
+	ActionPoints,
+	AllMana
+}

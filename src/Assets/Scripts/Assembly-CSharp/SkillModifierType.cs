@@ -1,0 +1,8 @@
+public enum SkillModifierType
+{
+	LifeDrain,
+	ManaDrain,
+	IgnoreArmor,
+	FocusGain,
+	Cleanse
+}

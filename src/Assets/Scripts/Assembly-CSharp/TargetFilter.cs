@@ -1,0 +1,8 @@
+public enum TargetFilter
+{
+	All,
+	Allies,
+	Enemies,
+	Empty,
+	Others
+}

@@ -1,0 +1,6 @@
+public enum Team
+{
+	Player,
+	Enemy,
+	Neutral
+}

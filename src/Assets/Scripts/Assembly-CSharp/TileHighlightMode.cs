@@ -1,0 +1,9 @@
+public enum TileHighlightMode
+{
+	Normal,
+	Movement,
+	Attack,
+	TileEffect,
+	AreaOfEffect,
+	Sprint
+}

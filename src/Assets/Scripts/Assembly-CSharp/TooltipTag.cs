@@ -1,0 +1,13 @@
+public enum TooltipTag
+{
+	None,
+	Value,
+	MaxRange,
+	MaxAreaOfEffect,
+	StatusEffect,
+	TargetFilter,
+	ForcedMovement,
+	Custom,
+	TeamSkill,
+	SkillModifier
+}

@@ -1,0 +1,6 @@
+public enum TutorialPopUpStyle
+{
+	DownArrow,
+	Default,
+	UpArrow
+}

@@ -1,0 +1,6 @@
+public enum UnitHighlightMode
+{
+	Active,
+	MouseOver,
+	Selection
+}

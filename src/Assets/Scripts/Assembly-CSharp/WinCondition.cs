@@ -1,0 +1,8 @@
+public enum WinCondition
+{
+	None,
+	KillAllEnemies,
+	KillUnit,
+	KillAllEnemiesOfType,
+	UnitMustSurvive
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AutoDestroy : MonoBehaviour
+{
+    public float lifeTime = 1f;
+
+    void Start()
+    {
+        Destroy(gameObject, lifeTime);
+    }
+}

@@ -1,0 +1,6 @@
+using TMPro;
+using UnityEngine;
+
+public class DamagePopUp : MonoBehaviour {
+    public TextMeshProUGUI text;
+}

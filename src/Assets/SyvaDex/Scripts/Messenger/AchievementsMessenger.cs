@@ -1,0 +1,3 @@
+public class AchievementsMessenger : AbstractMessenger<AchievementMessages>
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class MarkableScriptableObject : ScriptableObject
+{
+    public abstract bool Markable();
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ItemDrop
+{
+    public Item item;
+    public int dropChance;
+}
