@@ -159,6 +159,10 @@ namespace UnityEngine
                 return map.TryGetValue(o, out object mapped) ? mapped : o;
             }
             Type t = value.GetType();
+            if (value is Events.UnityEventBase)
+            {
+                return Activator.CreateInstance(t); // listeners added in code are not serialized: a clone has none
+            }
             if (t.IsPrimitive || t.IsEnum || value is string || value is decimal || level > MaxDepth)
             {
                 return value;

@@ -1,0 +1,118 @@
+// Stand-in helpers for the Unity UI package's internals (component lookup, canvas lookup, graphic raycasting; not rebuilt).
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+
+namespace UnityEngine.UI
+{
+    internal static class UIUtil
+    {
+        internal static readonly List<GameObject> s_Hovered = new List<GameObject>();
+        static void ResetStandIn() { s_Hovered.Clear(); }
+
+        internal static IEnumerable<Component> Components(GameObject go)
+        {
+            if (go == null)
+            {
+                yield break;
+            }
+            foreach (var c in go.components.ToArray())
+            {
+                if (c != null && !c.destroyed)
+                {
+                    yield return c;
+                }
+            }
+        }
+
+        internal static IEnumerable<T> All<T>()
+        {
+            foreach (var c in Engine.LiveComponents())
+            {
+                if (c is T t)
+                {
+                    yield return t;
+                }
+            }
+        }
+
+        internal static Canvas RootCanvas(Transform from)
+        {
+            Canvas root = null;
+            for (var t = from; t != null; t = t.parent)
+            {
+                var c = t.gameObject.GetComponent<Canvas>();
+                if (c != null && c.enabled)
+                {
+                    root = c;
+                }
+            }
+            return root;
+        }
+
+        internal static bool BlocksRaycastsAllowed(Transform from)
+        {
+            for (var t = from; t != null; t = t.parent)
+            {
+                foreach (var c in Components(t.gameObject))
+                {
+                    if (c is CanvasGroup g && g.enabled && !g.blocksRaycasts)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        private static List<int> SiblingPath(Transform t)
+        {
+            var path = new List<int>();
+            for (; t != null; t = t.parent)
+            {
+                path.Insert(0, t.GetSiblingIndex());
+            }
+            return path;
+        }
+
+        private static int ComparePaths(List<int> a, List<int> b)
+        {
+            for (int i = 0; i < a.Count && i < b.Count; i++)
+            {
+                if (a[i] != b[i])
+                {
+                    return a[i].CompareTo(b[i]);
+                }
+            }
+            return a.Count.CompareTo(b.Count);
+        }
+
+        internal static void GraphicRaycast(Vector2 position, List<RaycastResult> results)
+        {
+            var hits = new List<(Graphic g, int order, List<int> path)>();
+            foreach (var g in Graphic.s_Graphics.ToArray())
+            {
+                var rt = g ? g.rectTransform : null;
+                if (rt == null || !g.isActiveAndEnabled || !g.raycastTarget)
+                {
+                    continue;
+                }
+                var canvas = RootCanvas(rt);
+                if (canvas == null || !canvas.isActiveAndEnabled || !BlocksRaycastsAllowed(rt))
+                {
+                    continue;
+                }
+                rt.GetScreenRect(out var min, out var max);
+                if (position.x >= min.x && position.x <= max.x && position.y >= min.y && position.y <= max.y)
+                {
+                    hits.Add((g, canvas.sortingOrder, SiblingPath(rt)));
+                }
+            }
+            hits.Sort((a, b) => ComparePaths(a.path, b.path));
+            for (int i = 0; i < hits.Count; i++)
+            {
+                results.Add(new RaycastResult { gameObject = hits[i].g.gameObject, sortingOrder = hits[i].order, depth = i });
+            }
+        }
+    }
+}
