@@ -20,7 +20,7 @@ public class GardenPuzzle : MonoBehaviour
     {
         onCompleteEvent = this.GetComponent<SceneEvent>();
 
-        letterBlocks = new LetterBlock[size.x, size.y];
+        this.letterBlocks = new LetterBlock[size.x, size.y];
 
         int letterIndex = 0;
 

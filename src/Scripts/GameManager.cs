@@ -94,20 +94,20 @@ public class GameManager : Singleton<GameManager>
         SceneEnterAnimation.OnAnimationStarted = null;
         MapController.OnRevealNodesStart = null;
         AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
-        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.ChangeGameSpeed, OnGameSpeedChanged);
-        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.AddGameState, AddState);
-        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.GameStateChanged, GameStateChanged);
-        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.RemoveGameState, RemoveState);
+        AbstractMessenger<SystemMessages>.AddHandler<float>(SystemMessages.ChangeGameSpeed, OnGameSpeedChanged);
+        AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.AddGameState, AddState);
+        AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, GameStateChanged);
+        AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.RemoveGameState, RemoveState);
         Object.DontDestroyOnLoad(base.gameObject);
     }
 
     private void OnDestroy()
     {
-        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.ChangeGameSpeed, OnGameSpeedChanged);
+        AbstractMessenger<SystemMessages>.RemoveHandler<float>(SystemMessages.ChangeGameSpeed, OnGameSpeedChanged);
         AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
-        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.AddGameState, AddState);
-        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.GameStateChanged, GameStateChanged);
-        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.RemoveGameState, RemoveState);
+        AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.AddGameState, AddState);
+        AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, GameStateChanged);
+        AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.RemoveGameState, RemoveState);
     }
 
     private void Update()

@@ -77,21 +77,21 @@ public class CameraController : MonoBehaviour
 
         lastPointerPosition = pointerPosition = new Vector3(Screen.width / 2, Screen.height / 2);
 
-        AbstractMessenger.AddHandler(BattleMessages.SetupStarted, OnBattleOrSetupStarted);
-        AbstractMessenger.AddHandler(BattleMessages.BattleStarted, OnBattleOrSetupStarted);
-        AbstractMessenger.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
-        AbstractMessenger.AddHandler<InputDeviceType>(SystemMessages.InputDeviceTypeChanged, OnInputDeviceTypeChanged);
-        AbstractMessenger.AddHandler<CameraSocket>(SystemMessages.EnableCameraSocket, SetCameraSocket);
-        AbstractMessenger.AddHandler(SystemMessages.SceneChanged, FindCameraSettings);
-        AbstractMessenger.AddHandler(SystemMessages.CinematicEnded, OnCinematicEnded);
-        AbstractMessenger.AddHandler(SystemMessages.ResolutionChanged, OnResolutionChanged);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.SetupStarted, OnBattleOrSetupStarted);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleStarted, OnBattleOrSetupStarted);
+        AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
+        AbstractMessenger<SystemMessages>.AddHandler<InputDeviceType>(SystemMessages.InputDeviceTypeChanged, OnInputDeviceTypeChanged);
+        AbstractMessenger<SystemMessages>.AddHandler<CameraSocket>(SystemMessages.EnableCameraSocket, SetCameraSocket);
+        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.SceneChanged, FindCameraSettings);
+        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.CinematicEnded, OnCinematicEnded);
+        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.ResolutionChanged, OnResolutionChanged);
         
-        AbstractMessenger.AddHandler<Unit>(BattleMessages.ActiveUnitChanged, FollowUnit);
-        AbstractMessenger.AddHandler(BattleMessages.SetupAnimStarted, DisableControl);
-        AbstractMessenger.AddHandler(BattleMessages.SetupAnimEnded, EnableControl);
-        AbstractMessenger.AddHandler(BattleMessages.BattleAnimStart, DisableControl);
-        AbstractMessenger.AddHandler(BattleMessages.PlayerControlEnabled, EnableControl);
-        AbstractMessenger.AddHandler(BattleMessages.PlayerControlDisabled, DisableControl);
+        AbstractMessenger<BattleMessages>.AddHandler<Unit>(BattleMessages.ActiveUnitChanged, FollowUnit);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.SetupAnimStarted, DisableControl);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.SetupAnimEnded, EnableControl);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleAnimStart, DisableControl);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.PlayerControlEnabled, EnableControl);
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.PlayerControlDisabled, DisableControl);
     }
 
     private void Start()
@@ -102,21 +102,21 @@ public class CameraController : MonoBehaviour
 
     private void OnDestroy()
     {
-        AbstractMessenger.RemoveHandler(BattleMessages.SetupStarted, OnBattleOrSetupStarted);
-        AbstractMessenger.RemoveHandler(BattleMessages.BattleStarted, OnBattleOrSetupStarted);
-        AbstractMessenger.RemoveHandler(SystemMessages.SceneChanged, FindCameraSettings);
-        AbstractMessenger.RemoveHandler<InputDeviceType>(SystemMessages.InputDeviceTypeChanged, OnInputDeviceTypeChanged);
-        AbstractMessenger.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
-        AbstractMessenger.RemoveHandler<CameraSocket>(SystemMessages.EnableCameraSocket, SetCameraSocket);
-        AbstractMessenger.RemoveHandler(SystemMessages.CinematicEnded, OnCinematicEnded);
-        AbstractMessenger.RemoveHandler(SystemMessages.ResolutionChanged, OnResolutionChanged);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.SetupStarted, OnBattleOrSetupStarted);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleStarted, OnBattleOrSetupStarted);
+        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.SceneChanged, FindCameraSettings);
+        AbstractMessenger<SystemMessages>.RemoveHandler<InputDeviceType>(SystemMessages.InputDeviceTypeChanged, OnInputDeviceTypeChanged);
+        AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
+        AbstractMessenger<SystemMessages>.RemoveHandler<CameraSocket>(SystemMessages.EnableCameraSocket, SetCameraSocket);
+        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.CinematicEnded, OnCinematicEnded);
+        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.ResolutionChanged, OnResolutionChanged);
         
-        AbstractMessenger.RemoveHandler<Unit>(BattleMessages.ActiveUnitChanged, FollowUnit);
-        AbstractMessenger.RemoveHandler(BattleMessages.SetupAnimStarted, DisableControl);
-        AbstractMessenger.RemoveHandler(BattleMessages.SetupAnimEnded, EnableControl);
-        AbstractMessenger.RemoveHandler(BattleMessages.BattleAnimStart, DisableControl);
-        AbstractMessenger.RemoveHandler(BattleMessages.PlayerControlEnabled, EnableControl);
-        AbstractMessenger.RemoveHandler(BattleMessages.PlayerControlDisabled, DisableControl);
+        AbstractMessenger<BattleMessages>.RemoveHandler<Unit>(BattleMessages.ActiveUnitChanged, FollowUnit);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.SetupAnimStarted, DisableControl);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.SetupAnimEnded, EnableControl);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleAnimStart, DisableControl);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerControlEnabled, EnableControl);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerControlDisabled, DisableControl);
     }
     
     private void LateUpdate()

@@ -7,13 +7,13 @@ public class CameraWideScreenClamp : MonoBehaviour
     
     private void Awake()
     {
-        AbstractMessenger.AddHandler(SystemMessages.ResolutionChanged, UpdateSize);
+        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.ResolutionChanged, UpdateSize);
         UpdateSize();
     }
 
     private void OnDestroy()
     {
-        AbstractMessenger.RemoveHandler(SystemMessages.ResolutionChanged, UpdateSize);
+        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.ResolutionChanged, UpdateSize);
     }
 
     private void UpdateSize()

@@ -125,7 +125,7 @@ public static class DCColors
         }
     }
 
-    public static string GetSkillValueColorTag (Skill skill)
+    public static string GetSkillValueColorTag (this Skill skill)
     {
         switch (skill.valueModifier.attribute)
         {

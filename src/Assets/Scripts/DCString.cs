@@ -8,19 +8,25 @@ public static class DCString
 
     // 'Colorizes' a string.
     // Basically replaces the % symbol in a string with passed in text. Used for adding data values in with the combat log.
-    public static string Colorize(int value, string colorTag)
+    public static string Colorize(this int value, string colorTag)
     {
         return colorTag.Replace("%", Mathf.RoundToInt(value).ToString());
     }
 
-    public static string Colorize (float value, string colorTag)
+    public static string Colorize (this float value, string colorTag)
     {
         return colorTag.Replace("%", Mathf.RoundToInt(value).ToString());
     }
 
-    public static string Colorize (string text, string colorTag)
+    public static string Colorize (this string text, string colorTag)
     { 
         return colorTag.Replace("%", text);
+    }
+
+    // Looks the key up in the LocalizationManager.
+    public static string Localized(this string key)
+    {
+        return LocalizationManager.GetString(key);
     }
 
     // Verbs

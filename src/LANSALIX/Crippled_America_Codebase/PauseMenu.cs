@@ -67,7 +67,7 @@ public class PauseMenu : SelectablesScreen<Selectable>
 		globalActions.OnPause += PausePerformed;
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.ShowPauseMenu, Show);
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillChangeScene, RemoveRetryBattleButton);
-		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.BattleTutorialStarted, BattleTutorialStarted);
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.BattleTutorialEnded, BattleTutorialEnded);
 		AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleStarted, AddRetryBattleButton);
@@ -85,7 +85,7 @@ public class PauseMenu : SelectablesScreen<Selectable>
 		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.BattleTutorialEnded, BattleTutorialEnded);
 		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.ShowPauseMenu, Show);
 		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillChangeScene, RemoveRetryBattleButton);
-		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleStarted, AddRetryBattleButton);
 		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleEnded, RemoveRetryBattleButton);
 		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerControlEnabled, EnableRetryButton);
@@ -238,13 +238,13 @@ public class PauseMenu : SelectablesScreen<Selectable>
 	{
 		if (saveButton.interactable)
 		{
-			SaveManager.Instance.Show(canEdit: true, isEditing: false);
+			SaveManager.Instance.Show(saving: true);
 		}
 	}
 
 	private void LoadButton()
 	{
-		SaveManager.Instance.Show(canEdit: false);
+		SaveManager.Instance.Show(saving: false);
 	}
 
 	private void OptionsButton()

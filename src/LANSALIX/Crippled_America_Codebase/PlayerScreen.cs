@@ -60,7 +60,7 @@ public class PlayerScreen : MonoBehaviour
 		customizeButton.onClick.AddListener(CustomizeButtonClick);
 		questsToggle.onValueChanged.AddListener(QuestLogToggleValueChanged);
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillLoadGame, Hide);
-		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 		AbstractMessenger<CustomizationMessages>.AddHandler(CustomizationMessages.CustomizeClosed, UpdateUnspentPoints);
 		locationBox.gameObject.SetActive(value: false);
 	}
@@ -88,7 +88,7 @@ public class PlayerScreen : MonoBehaviour
 	private void OnDestroy()
 	{
 		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillLoadGame, Hide);
-		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 		AbstractMessenger<CustomizationMessages>.RemoveHandler(CustomizationMessages.CustomizeClosed, UpdateUnspentPoints);
 	}
 

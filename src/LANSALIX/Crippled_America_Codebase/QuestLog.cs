@@ -41,15 +41,15 @@ public class QuestLog : MonoBehaviour
 	private void Start()
 	{
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
-		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.QuestLogToggle, OnQuestLogToggle);
-		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.AddHandler<bool>(SystemMessages.QuestLogToggle, OnQuestLogToggle);
+		AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 	}
 
 	private void OnDestroy()
 	{
 		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
-		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.QuestLogToggle, OnQuestLogToggle);
-		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.RemoveHandler<bool>(SystemMessages.QuestLogToggle, OnQuestLogToggle);
+		AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 	}
 
 	private void OnGameStateChanged(GameState gameState)

@@ -179,7 +179,7 @@ public class AITeamSkill : AIActionBase {
         //////// DEALING DAMAGE
         if (targetUnit) {
             DamageManager.TeamDamageUnit(units, targetUnit, GetDeltaValue(units));
-            if (targetUnit.team == Team.Blue && Objectives.TryGetObjective(ObjectiveType.DontTakeDamageByAnEnemyPackAttack, out var objectDamage))
+            if (targetUnit.team == Team.Player && Objectives.TryGetObjective(ObjectiveType.DontTakeDamageByAnEnemyPackAttack, out var objectDamage))
             {
                 Objectives.TryToCompleteObjective(objectDamage, false);
             }

@@ -74,7 +74,7 @@ public class CinematicManager : MonoBehaviour
         {
             var cameraController = CameraController.Instance;
 
-            cameraController.SetSize(Mathf.Max(7.0f, cinematic.startCameraSize), instant: true);
+            cameraController.SetSize(Mathf.Max(7.0f, cinematic.startCameraSize), updateTargetSize: true);
 
             cameraController.Warp(cinematic.startCameraPosition);
         }
@@ -188,7 +188,7 @@ public class CinematicManager : MonoBehaviour
                         var unit = cinematicSpawn.spawnObject.GetComponent<Unit>();
                         Unit actor;
 
-                        if (unit.team == Team.Party)
+                        if (unit.team == Team.Player)
                         {
                             if (cinematicSpawn.mustBeInParty && !PartyManager.Instance.PartyContainsUnit(unit.identifier))
                             {

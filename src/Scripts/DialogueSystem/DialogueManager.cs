@@ -113,7 +113,7 @@ public class DialogueManager : MonoBehaviour
       TextPhase textPhase = (phase as TextPhase);
       if (textPhase)
       {
-        if (textPhase.chaosDisplay != DialogueDisplayOption.Always && phase != activePhase)
+        if (textPhase.chaosDisplay != TextPhase.ChaosDisplay.None && phase != activePhase)
         {
                     dialogueScreen.CanContinue = false;
                     dialogueScreen.RefreshInputIngoreTime();

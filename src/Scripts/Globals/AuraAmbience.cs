@@ -1,5 +1,3 @@
-using DarkTonic.MasterAudio;
-using RenvoRia;
 using UnityEngine;
 
 /// <summary>

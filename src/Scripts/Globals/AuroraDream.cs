@@ -87,7 +87,7 @@ public class AuroraDream : MonoBehaviour
 		{
 			var localPosition = cameraController.ConvertWorldToLocalPosition(lastDeadUnit.transform.position);
 			localPosition = cameraController.ClampToBounds(localPosition);
-			StartCoroutine(cameraController.LookRoutine(localPosition, duration: 1.5f));
+			StartCoroutine(cameraController.LookRoutine(localPosition, smoothingTime: 1.5f));
 		}
 		
 		yield return YieldReturns.twoSeconds;
@@ -125,7 +125,7 @@ public class AuroraDream : MonoBehaviour
 		cameraController.WorldLookAt(tile.LookPosition);
 		yield return YieldReturns.oneSecond;
 
-		yield return unitInstance.Motor.CinematicMoveThroughPath(walkCoordinates);
+		yield return unitInstance.Motor.CinematicMoveThroughPath(walkCoordinates, true, false, MovementStyle.Normal, MovementStyle.Normal);
 		
 		unitInstance.SetOnTile(tile);
 		battleManager.AddUnit(unitInstance);

@@ -531,7 +531,7 @@ public static class DamageManager
 
         if (skill.HasValueModifier)
         {
-            if (instigator.team == Team.Ally && Objectives.TryGetObjective(ObjectiveType.AttackAnEnemyFromXDistance, out objective))
+            if (instigator.team == Team.Player && Objectives.TryGetObjective(ObjectiveType.AttackAnEnemyFromXDistance, out objective))
             {
                 if (instigator.CurrentTile.DistanceTo(receiver.CurrentTile) >= objective.amount)
                 {
@@ -568,7 +568,7 @@ public static class DamageManager
             }
         }
 
-        if(skillResult.backstab && skillResult.fatalBlow && receiver.team == Team.Enemy && (instigator.team == Team.Ally))
+        if(skillResult.backstab && skillResult.fatalBlow && receiver.team == Team.Enemy && (instigator.team == Team.Player))
         {
             AbstractMessenger<AchievementMessages>.Broadcast(AchievementMessages.CompleteAchievement, AchievementsEnum.ACH_BACKSTABKILL);
         }
@@ -648,7 +648,7 @@ public static class DamageManager
             {
                 skillResult.fatalBlow = true;
 
-                if (instigator.team == Team.Ally && receiver.team == Team.Enemy && (receiver.Health == receiver.MaxHealth))
+                if (instigator.team == Team.Player && receiver.team == Team.Enemy && (receiver.Health == receiver.MaxHealth))
                 {
                     AbstractMessenger<AchievementMessages>.Broadcast(AchievementMessages.CompleteAchievement, AchievementsEnum.ACH_ONEHITKILL);
                 }
@@ -861,7 +861,7 @@ public static class DamageManager
 
     private static void TryToCompletePushAgainstUnitObjectives(Unit instigator, Unit receiver, Unit impactedUnit)
     {
-        if (instigator.team != Team.Ally)
+        if (instigator.team != Team.Player)
             return;
 
         if (impactedUnit.team == Team.Neutral)
@@ -887,7 +887,7 @@ public static class DamageManager
 
     public static void TryToCompletePushOnTileObjective(Unit receiver, int tileEffectHash)
     {
-        if (receiver.team == Team.Ally)
+        if (receiver.team == Team.Player)
             return;
 
         if (Objectives.TryGetObjective(ObjectiveType.PushAnEnemyAgainstATileEffect, out Objective pushAgainstTile))

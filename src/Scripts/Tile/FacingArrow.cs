@@ -28,7 +28,7 @@ public class FacingArrow : MonoBehaviour
         else
         {
             spriteRenderer.sprite = ResourcesLibrary.Instance.unitTileMark;
-            spriteRenderer.color = unit.team == Team.Player1 ? Color.cyan : Color.red;
+            spriteRenderer.color = unit.team == Team.Player ? Color.cyan : Color.red;
         }
 
         unit.OnUnitEnabled += Show;

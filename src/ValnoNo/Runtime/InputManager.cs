@@ -100,7 +100,7 @@ public class InputManager : MonoBehaviour
 			return;
 		}
 		m_Instance = this;
-		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 		InControl.InputManager.OnDeviceAttached += delegate(InputDevice inputDevice)
 		{
 			GamepadWasConnected();
@@ -355,6 +355,6 @@ public class InputManager : MonoBehaviour
         PlatformHelper.FlagInputManagerDestruction();
         Instance.gamepadDetected = false;
         Instance = null;
-		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.GameStateChanged, OnGameStateChanged);
+		AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
 	}
 }

@@ -15,5 +15,6 @@ public enum GameState
 	Options,
 	Popup,
 	Unpausable,
-	CameraDisabled
+	CameraDisabled,
+	Exploration = None
 }

@@ -198,7 +198,7 @@ public class AIBrainBase : MonoBehaviour
     {
         if (actions.Count == 0)
         {
-            actions.Add(new AIWaitAction(0, canGuard));
+            actions.Add(new AIWaitAction(0, canGuard, null));
         }
 
         actions.Sort((a1, a2) => a2.value.CompareTo(a1.value));

@@ -30,4 +30,12 @@ public static class MathfExtensionMethods
     {
         return Mathf.Clamp((fromLow + (value - toLow) * (fromHigh - fromLow) / (toHigh - toLow)), toLow, toHigh);
     }
+
+    /// <summary>
+    /// The remainder of value divided by modulus, kept between 0 and modulus - 1 (also for negative values).
+    /// </summary>
+    public static int Mod(this int value, int modulus)
+    {
+        return ((value % modulus) + modulus) % modulus;
+    }
 }

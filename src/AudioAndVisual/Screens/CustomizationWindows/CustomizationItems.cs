@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using GalaxyCSharp.Datatypes;
 using InControl;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.Extensions.EasingCore;
 using UnityEngine.UI;
 
 public class CustomizationItems : SelectablesScreen<ItemButton>
@@ -237,7 +235,7 @@ public class CustomizationItems : SelectablesScreen<ItemButton>
             
             useItemUnitSlot.scaleBobber.ScaleUp();
 
-            AudioManager.PlayClip(itemUsedClip, channel: 1);
+            AudioManager.PlayClip(itemUsedClip, volume: 1);
 
             PrepareItemButtons();
 
@@ -250,7 +248,7 @@ public class CustomizationItems : SelectablesScreen<ItemButton>
             AbstractMessenger<CustomizationMessages>.Broadcast(CustomizationMessages.CustomizeItemUsed);
         } else
         {
-            AudioManager.PlayClip(itemErrorClip, channel: 1);
+            AudioManager.PlayClip(itemErrorClip, volume: 1);
         }
     }
 
@@ -258,7 +256,7 @@ public class CustomizationItems : SelectablesScreen<ItemButton>
     {
         selectedItem = item as Consumable;
 
-        AudioManager.PlayClip(panelSwapClip, channel: 1);
+        AudioManager.PlayClip(panelSwapClip, volume: 1);
         CustomizationScreen.Instance.ShowTip(LocalizationManager.GetString("UI/SELECTCHARACTERTOUSEITEM"));
         anim.SetBoolInstant(hash_UseItem, true);
 
@@ -270,7 +268,7 @@ public class CustomizationItems : SelectablesScreen<ItemButton>
     void DeselectItem()
     {
         selectedItem = null;
-        AudioManager.PlayClip(panelSwapClip, channel: 1);
+        AudioManager.PlayClip(panelSwapClip, volume: 1);
         anim.SetBoolInstant(hash_UseItem, false);
     }
 
@@ -298,7 +296,7 @@ public class CustomizationItems : SelectablesScreen<ItemButton>
     {
         inventory.RemoveItem(potionOfUndo, 1);
         PartyManager.Instance.ReSpecParty();
-        AudioManager.PlayClip(itemUsedClip, channel: 1);
+        AudioManager.PlayClip(itemUsedClip, volume: 1);
 
         PrepareItemButtons();
         Select();

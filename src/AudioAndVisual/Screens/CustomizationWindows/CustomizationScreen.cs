@@ -167,7 +167,7 @@ public class CustomizationScreen : ScreenBase
         lastSelected = firstSelected;
 
         AbstractMessenger<CustomizationMessages>.Broadcast(CustomizationMessages.CustomizeOpened);
-        AudioManager.PlayClip(onOpenAudio, channel: 1);
+        AudioManager.PlayClip(onOpenAudio, volume: 1);
 
         var units = PartyManager.Instance.activeUnits;
         unitChangeGroupsContainer.SetActive(units.Count > 1);
@@ -193,7 +193,7 @@ public class CustomizationScreen : ScreenBase
             Items.CustomizeClose();
         }
 
-        AudioManager.PlayClip(onCloseAudio, channel: 1);
+        AudioManager.PlayClip(onCloseAudio, volume: 1);
         StartCoroutine(anim.PlayAndExecute(hash_Hide, () =>
         {
             base.Close();
@@ -253,7 +253,7 @@ public class CustomizationScreen : ScreenBase
         }
 
         unitChange = units[index];
-        AudioManager.PlayClip(changeUnitAudio, channel: 1);
+        AudioManager.PlayClip(changeUnitAudio, volume: 1);
         anim.SetTrigger("ChangeCharacter");
     }
 
@@ -287,7 +287,7 @@ public class CustomizationScreen : ScreenBase
     public void TogglePanels()
     {
         m_IsItemMode = !m_IsItemMode;
-        AudioManager.PlayClip(panelChangeAudio, channel: 1);
+        AudioManager.PlayClip(panelChangeAudio, volume: 1);
 
         itemsButton.interactable = !IsItemMode;
         customizeButton.interactable = IsItemMode;

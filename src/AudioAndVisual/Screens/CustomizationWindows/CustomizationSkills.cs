@@ -125,7 +125,7 @@ public class CustomizationSkills : SelectablesScreen<SkillButton>
     {
         Skill skill = skillButton.Skill;
         Close();
-        AudioManager.PlayClip(equipSkillClip, channel: 1);
+        AudioManager.PlayClip(equipSkillClip, volume: 1);
         int equippedIndex = skillSlots.IndexOf(selectedSlot);
         unit.EquipSkill(skill, equippedIndex);
         UpdateSkillSlots();

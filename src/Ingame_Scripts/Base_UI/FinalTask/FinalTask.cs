@@ -69,7 +69,7 @@ public class FinalTask : MonoBehaviour
         foreach (Task task in array2)
         {
             task.active = false;
-            instance.SetEntryCompleted(task.hash, to: false);
+            instance.SetEntryCompleted(task.hash, successful: false);
         }
         Quest[] array3 = failQuests;
         foreach (Quest quest in array3)
@@ -83,15 +83,15 @@ public class FinalTask : MonoBehaviour
                 quest.available = false;
                 quest.successful = false;
                 quest.state = QuestState.Completed;
-                Task[] tasks = quest.tasks;
+                Task[] tasks = quest.tasks.ToArray();
                 foreach (Task task2 in tasks)
                 {
                     if (task2.active)
                     {
-                        instance.SetEntryCompleted(task2.hash, to: false);
+                        instance.SetEntryCompleted(task2.hash, successful: false);
                     }
                 }
-                instance.SetEntryCompleted(quest.hash, to: false);
+                instance.SetEntryCompleted(quest.hash, successful: false);
             }
             else if (quest.available)
             {
@@ -113,6 +113,6 @@ public class FinalTask : MonoBehaviour
         talkToFriendsTask.active = false;
         talkToFriendsTask.completed = true;
         talkToFriendsTask.successful = true;
-        QuestLog.Instance.SetEntryCompleted(talkToFriendsTask.hash, to: true);
+        QuestLog.Instance.SetEntryCompleted(talkToFriendsTask.hash, successful: true);
     }
 }

@@ -54,7 +54,7 @@ public class UseItemUnitSlot : Selectable, IPointerClickHandler, ISubmitHandler
         {
             if(i < unit.statusEffects.Count)
             {
-                statusEffectIcons[i].SetStatusEffect(unit.statusEffects[i]);
+                statusEffectIcons[i].SetStatusEffect(unit.statusEffects[i], null, null);
             }
             else
             {

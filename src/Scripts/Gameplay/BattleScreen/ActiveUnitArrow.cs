@@ -65,7 +65,7 @@ public class ActiveUnitArrow : MonoBehaviour
 			return;
 		
 		followedUnit = unit;
-		image.color = (int) unit.team == (int) Team.Party ? Color.cyan : Color.red;
+		image.color = (int) unit.team == (int) Team.Player ? Color.cyan : Color.red;
 		gameObject.SetActive(true);
 	}
 

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
-using RenvoRia;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -270,7 +268,7 @@ public class BattleScreen : MonoBehaviour
 		QueueMessageOnUnit(unit, DCString.ResistedString, MessageType.Text, false);
 	}
 
-	public void ShowDamage(Unit unit, int value, bool isCritical)
+	public void ShowDamage(Unit unit, int value, bool isCritical = false)
 	{
 		if (!visible)
 			return;

@@ -13,7 +13,7 @@ public class PlayAudioClip : MonoBehaviour
 
     public void PlaySound()
     {
-        AudioManager.PlayClip(audioClips.GetRandom<AudioClip>(), pitch: 1);
+        AudioManager.PlayClip(audioClips.GetRandom<AudioClip>(), volume: 1);
     }
 
     #region Editor

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using pan.Rendering;
 
 public class SceneController : MonoBehaviour
 {

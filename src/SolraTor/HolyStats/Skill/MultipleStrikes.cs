@@ -36,7 +36,7 @@ public class MultipleStrikes : ImpactSkill
 
 			SkillResult result = DamageManager.ExecuteSkillOnUnit(targetTile, caster, unit, this);
 
-			if (skillType == SkillType.Attack && result.value > 0 && unit.team == Team.Enemy)
+			if (skillType == SkillType.Damage && result.value > 0 && unit.team == Team.Enemy)
 			{
 				if (result.fatalBlow)
 				{

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Pixelplacement;
 using UnityEngine;
 
 public class CogniWisp : MonoBehaviour

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pixelplacement;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Scriptable Objects/Collections/Map Infos", fileName = "MapInfoCollection")]

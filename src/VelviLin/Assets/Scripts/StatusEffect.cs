@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pixelplacement;
 using UnityEngine;
 
 [System.Serializable]
@@ -30,7 +29,7 @@ public class StatusEffect
         this.type = statusModifier.effectType;
         this.duration = statusModifier.duration;
     }
-    public StatusEffect(StatusEffectType type, int duration, bool permanent = false)
+    public StatusEffect(StatusEffectType type, int duration = 0, bool permanent = false)
     {
         this.type = type;
         this.duration = duration;

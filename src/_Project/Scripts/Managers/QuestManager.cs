@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using pan;
-using pan.Rendering;
 using UnityEngine;
 
 public class QuestManager:MonoBehaviour

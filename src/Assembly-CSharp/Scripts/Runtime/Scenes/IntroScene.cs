@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Prirorex.FSM;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

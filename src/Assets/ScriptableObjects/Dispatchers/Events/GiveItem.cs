@@ -16,7 +16,7 @@ public class GiveItem : GameEvent
 		}
 		else
 		{
-			ItemRewardsPopup.Instance.ShowItemRewards(items);
+			ItemRewardsPopup.Instance.ShowItemRewards(items, null);
 		}
 	}
 

@@ -73,7 +73,7 @@ public abstract class Skill : ScriptableObject
 	// Forced Movement
 	[Header("Forced Movement")]
 	public ForcedMovement forcedMovement;
-	public bool HasForcedMovement { get => forcedMovement.type != ForcedMovementType.None; }
+	public bool HasForcedMovement { get => forcedMovement.type != MovementType.None; }
 
 	// Status Effects
 	[Header("Status Effects")]

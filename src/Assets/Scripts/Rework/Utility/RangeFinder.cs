@@ -139,7 +139,7 @@ public static class RangeFinder
 		allMoveTiles.AddRange(moveTiles); allMoveTiles.AddRange(sprintTiles);
 	}
 
-	public static List<Tile> GetSpreadTilesForSkill(Unit caster, Skill skill, Tile tile, bool useRange)
+	public static List<Tile> GetSpreadTilesForSkill(Unit caster, Skill skill, Tile tile, bool useRange = true)
 	{
 		int count = 0;
 
@@ -226,7 +226,7 @@ public static class RangeFinder
 		return tilesInRange;
 	}
 
-	public static List<Tile> GetTilesAroundTarget(Tile centerTile, int minRange, int maxRange, bool moveThroughUnits, bool addWithUnits)
+	public static List<Tile> GetTilesAroundTarget(Tile centerTile, int minRange, int maxRange, bool moveThroughUnits = true, bool addWithUnits = true)
 	{
 		int count = 0;
 

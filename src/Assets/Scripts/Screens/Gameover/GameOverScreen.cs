@@ -1,4 +1,3 @@
-using CodexGame.AudioSystem;
 using InControl;
 using UnityEngine;
 using UnityEngine.Events;

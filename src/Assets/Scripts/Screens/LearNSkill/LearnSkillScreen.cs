@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CodexGame.AudioSystem;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -110,7 +109,7 @@ public class LearnSkillScreen : ScreenBase
             Skill skill = unlockedSkills[i];
             skill.visible = true;
             SkillCard skillCard = skillCards[i];
-            skillCard.SetSkill(skill, unit, ShowConfirmPopUp);
+            skillCard.SetSkill(skill, unit, ShowConfirmPopUp, null, null);
             skillCard.gameObject.SetActive(true);
         }
 

@@ -1,4 +1,3 @@
-using CodexGame.AudioSystem;
 using InControl;
 using System.Collections;
 using System.Runtime;
@@ -288,7 +287,7 @@ public class MainMenu : SelectablesScreen<Selectable>
     {
         exitingGame = true;
 
-        yield return ScreenFader.Instance.FadeToAlpha();
+        yield return ScreenFader.Instance.FadeToAlpha(1f, 0.15f);
 
         Application.Quit();
     }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Functional.Battle;
 using UnityEngine;
 
 public class UnitSpawnerTile : EnvironmentAction

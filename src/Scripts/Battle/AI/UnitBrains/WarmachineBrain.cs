@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -198,7 +197,7 @@ public class WarmachineBrain : AIBrainBase
     {
         Unit randomUnit = battleManager.playerUnits.GetRandom();
         actions.Add(new WarmachineCannon(999f, randomUnit.CurrentTile, null, cannonSkill,
-            RangeFinder.GetTilesAroundTarget(randomUnit.CurrentTile)));
+            RangeFinder.GetTilesAroundTarget(randomUnit.CurrentTile, cannonSkill.minAreaOfEffect, cannonSkill.maxAreaOfEffect)));
     }
 
     private class WarmachineCannon : AISkillAction
@@ -282,7 +281,7 @@ public class WarmachineBrain : AIBrainBase
 
             if (Objectives.TryGetObjective(ObjectiveType.DefeatAllEnemiesBeforeTheTarget, out Objective defeatAllObjective))
             {
-                Objectives.TryToCompleteObjective(defeatAllObjective);
+                Objectives.TryToCompleteObjective(defeatAllObjective, false);
             }
 
             List<Unit> enemies = warmachineBrain.battleManager.enemyUnits;

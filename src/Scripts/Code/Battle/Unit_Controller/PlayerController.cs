@@ -1,9 +1,7 @@
-using DarkTonic.MasterAudio;
 using InControl;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TinyJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -495,7 +493,7 @@ public class PlayerController : MonoBehaviour {
                     if (tile.StopsMovement) {
                         highlighter.HighlightTile(tile, TileHighlightMode.TileEffect);
                     } else {
-                        highlighter.HighlightTile(tile, sprintTiles.Contains(tile) ? TileHighlightMode.TileEffectSprint : TileHighlightMode.TileEffectMove);
+                        highlighter.HighlightTile(tile, sprintTiles.Contains(tile) ? TileHighlightMode.Sprint : TileHighlightMode.Movement);
                     }
                 } else {
                     highlighter.HighlightTileDefault(tile);
@@ -779,7 +777,7 @@ public class PlayerController : MonoBehaviour {
                     if (selectedItem.requiresTarget && effectTiles.GetUnits().Count == 0) {
                         break;
                     }
-                    if (selectedItem.targetsAllies && tile.unit && tile.unit.team != Team.Players) {
+                    if (selectedItem.targetsAllies && tile.unit && tile.unit.team != Team.Player) {
                         break;
                     }
                     //  set target tile
@@ -887,7 +885,7 @@ public class PlayerController : MonoBehaviour {
         battleActions.DisableHotkeyActions();
         SetControlledUnit(SharedBattleData.PlayerUnits[0]);
         partyManager.units.ForEach(u => u.SetAlpha(0.5f));
-        controlledUnit.SetAlpha();
+        controlledUnit.SetAlpha(1f);
         moveTiles.SetColors(DCColors.tileBlue);
     }
     private void OnSetupAnimStart() {
@@ -988,7 +986,7 @@ public class PlayerController : MonoBehaviour {
         lookDirectionArrows.Hide();
         controlledUnit.LookInDirection(direction);
         if (selectedAction == ActionType.Guard) {
-            DamageManager.AddEffect(controlledUnit, controlledUnit.ActionPoints == 2 ? StatusEffectType.QuadGuard : StatusEffectType.Guard);
+            DamageManager.AddEffect(controlledUnit, controlledUnit.ActionPoints == 2 ? StatusEffectType.GreaterGuard : StatusEffectType.Guard);
         }
         controlledUnit.canSelectDirection = false;
         controlledUnit.ActionPoints = 0;

@@ -1,5 +1,3 @@
-using DChild;
-using DChild.UISystem.Battle;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

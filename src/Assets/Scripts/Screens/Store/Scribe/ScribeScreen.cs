@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CodexGame.AudioSystem;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -233,7 +232,7 @@ public class ScribeScreen : StoreScreenBase<StoreButton>
     private void ConfirmSale(Equipment scroll)
     {
         scroll.purchased = false;
-        inventory.RemoveItem(scroll);
+        inventory.RemoveItem(scroll, 1);
         inventory.Cogni += scroll.sellValue;
         MessagePopup.Instance.ShowMessage(DCString.TomeDisenchantedKey.Localized(), Continue, PopUpMessageType.ScrollDeciphered);
         AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.TomeSold);

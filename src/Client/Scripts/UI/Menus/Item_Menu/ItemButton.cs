@@ -1,4 +1,3 @@
-using GalleTo;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -81,7 +80,7 @@ public class ItemButton : Selectable, IPointerEnterHandler, ISelectHandler, IPoi
 		}
 	}
 
-	public void SetItem(Item item, System.Action<ItemButton> OnEnter, System.Action<ItemButton> OnClick, System.Action<ItemButton> OnExit)
+	public void SetItem(Item item, System.Action<ItemButton> OnEnter, System.Action<ItemButton> OnClick, System.Action<ItemButton> OnExit = null)
     {
         this.item = item;
         this.OnEnter = OnEnter;

@@ -1,7 +1,3 @@
-using GalleTo;
-using GalleTo.Quest;
-using DarkTonic.MasterAudio;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

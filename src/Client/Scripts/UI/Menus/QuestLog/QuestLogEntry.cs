@@ -1,4 +1,3 @@
-using GalleTo.Quest;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

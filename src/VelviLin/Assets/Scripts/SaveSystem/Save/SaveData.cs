@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pixelplacement;
 using UnityEngine;
 
 // DO NOT RENAME - JSON SAVE DATA

@@ -35,7 +35,7 @@ public class Rune : MonoBehaviour
 
     public bool GetAbsoluteWay(int w)
     {
-        var way = MathExtensionMethods.Mod(w + offset, waysCount);
+        var way = MathfExtensionMethods.Mod(w + offset, waysCount);
         return ways[way];
     }
 

@@ -25,7 +25,7 @@ public class HazardTile : TileEffect
     public override IEnumerator OnStepped(Unit steppingUnit)
     {
         Objective o;
-        if (steppingUnit.team == Team.Allies && Objectives.TryGetObjective(ObjectiveType.DontTakeDamageFromATileEffect, out o))
+        if (steppingUnit.team == Team.Player && Objectives.TryGetObjective(ObjectiveType.DontTakeDamageFromATileEffect, out o))
         {
             Objectives.TryToCompleteObjective(o, false);
         }

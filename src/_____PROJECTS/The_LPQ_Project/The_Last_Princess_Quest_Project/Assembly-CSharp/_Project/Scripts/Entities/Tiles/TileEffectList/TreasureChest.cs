@@ -15,7 +15,7 @@ public class TreasureChest : TileEffect
     {
         anim.enabled = true;
         sortingGroup.sortingOrder = 1;
-        if(unit.team == Team.Allies)
+        if(unit.team == Team.Player)
         {
             Item item = BattleTreasure.GetItem();
             BattleScreen.Instance.ShowItem(unit, item);

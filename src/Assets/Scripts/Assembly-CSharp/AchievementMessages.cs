@@ -1,0 +1,11 @@
+public enum AchievementMessages
+{
+	CompleteAchievement,
+	CheckForPerfectScore,
+	CancelPerfectScore,
+	LockOpened,
+	TeamEnemyDefeated,
+	CogniSpent,
+	EnemiesDefeated,
+	ObstaclesDestroyed
+}

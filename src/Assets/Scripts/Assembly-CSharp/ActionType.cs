@@ -1,0 +1,10 @@
+public enum ActionType
+{
+	None,
+	Move,
+	UseSkill,
+	UseItem,
+	Guard,
+	Facing,
+	Setup
+}

@@ -1,0 +1,7 @@
+public enum AreaSpreadMode
+{
+	Spread,
+	Linear,
+	Cone,
+	Target
+}

@@ -1,0 +1,12 @@
+public enum AttributeType
+{
+	Health,
+	Mana,
+	Might,
+	Finesse,
+	Armor,
+	StatusRes,
+	GlanceChance,
+	Movement,
+	Value
+}

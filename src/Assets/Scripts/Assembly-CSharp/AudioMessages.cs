@@ -1,0 +1,15 @@
+public enum AudioMessages
+{
+	PlayMusic,
+	SwitchMusic,
+	PlaySameMusicFromBeginning,
+	PauseMusic,
+	ResumeMusic,
+	StopMusic,
+	SetSoundEnabled,
+	SetMusicEnabled,
+	SetSFXEnabled,
+	SetGlobalVolume,
+	SetMusicVolume,
+	SetSFXVolume
+}

@@ -1,0 +1,9 @@
+public enum AudioTriggerType
+{
+	IdleBreak,
+	Hit,
+	Block,
+	Death,
+	Victory,
+	Item
+}

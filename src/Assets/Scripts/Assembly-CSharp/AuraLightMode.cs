@@ -1,0 +1,5 @@
+public enum AuraLightMode
+{
+	Static,
+	Gradient
+}

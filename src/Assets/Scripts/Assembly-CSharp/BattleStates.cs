@@ -1,0 +1,5 @@
+public enum BattleStates
+{
+	Setup,
+	Battle
+}

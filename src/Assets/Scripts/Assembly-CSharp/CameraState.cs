@@ -1,0 +1,6 @@
+public enum CameraState
+{
+	PlayerControlled,
+	Cinematic,
+	Animated
+}

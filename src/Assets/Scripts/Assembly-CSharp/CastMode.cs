@@ -1,0 +1,7 @@
+public enum CastMode
+{
+	Selection,
+	Automatic,
+	Directional,
+	Manual = Selection
+}

@@ -1,0 +1,5 @@
+public enum CastTime
+{
+	Instant,
+	Delayed
+}

@@ -1,0 +1,10 @@
+public enum CustomizationMessages
+{
+	CustomizeOpened,
+	CustomizeClosed,
+	CustomizeUnitChanged,
+	CustomizeEquipmentChanged,
+	CustomizeItemUsed,
+	CustomizeSkillChanged,
+	AttributeUnlocked
+}
