@@ -100,12 +100,12 @@ namespace pan
             switch (orderType)
             {
                 case OrderType.Save:
-                    currentPlatform.WriteSave(paramString, paramObject as string, FlagAsCompleted);
+                    currentPlatform.WriteSave(paramString, paramObject as string, completeCall);
                     break;
                 case OrderType.Delete:
                     if (currentPlatform != null)
                     {
-                        currentPlatform.deleteSave(paramString, FlagAsCompleted);
+                        currentPlatform.deleteSave(paramString, completeCall);
                     }
                     break;
                 case OrderType.Load:

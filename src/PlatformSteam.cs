@@ -18,13 +18,13 @@ namespace pan
         bool steamOverlayActivated = false;
         bool generalSteamCallbacksActivated = false;
         bool m_bRequestedStats = false;
-        protected Callback<GameOverlayActivated_t> m_GameOverlayActivated;
+        protected Steamworks.Callback<GameOverlayActivated_t> m_GameOverlayActivated;
 
         bool statChanged;
         bool changedAchievement = false;
-        protected Callback<UserAchievementStored_t> m_UserAchievementStored;
-        protected Callback<UserStatsReceived_t> m_UserStatsReceived;
-        protected Callback<UserStatsStored_t> m_UserStatsStored;
+        protected Steamworks.Callback<UserAchievementStored_t> m_UserAchievementStored;
+        protected Steamworks.Callback<UserStatsReceived_t> m_UserStatsReceived;
+        protected Steamworks.Callback<UserStatsStored_t> m_UserStatsStored;
 
 
         public override void Initialize()
@@ -69,15 +69,15 @@ namespace pan
             if (m_platformIsReady && !generalSteamCallbacksActivated)
             {
                 m_GameID = new CGameID(SteamUtils.GetAppID());
-                m_UserStatsReceived = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
-                m_UserStatsStored = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
-                m_UserAchievementStored = Callback<UserAchievementStored_t>.Create(OnAchievementStored);
+                m_UserStatsReceived = Steamworks.Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
+                m_UserStatsStored = Steamworks.Callback<UserStatsStored_t>.Create(OnUserStatsStored);
+                m_UserAchievementStored = Steamworks.Callback<UserAchievementStored_t>.Create(OnAchievementStored);
                 generalSteamCallbacksActivated = true;
             }
 
             if (m_platformIsReady && !steamOverlayActivated)
             {
-                m_GameOverlayActivated = Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
+                m_GameOverlayActivated = Steamworks.Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
                 steamOverlayActivated = true;
             }
 

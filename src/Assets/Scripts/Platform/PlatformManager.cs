@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using InControl;
-using GameCommunicationSystem;
-using HeavyMetalMachines.Input;
 using pan;
-using Persistence;
 using System;
 
 namespace pan
@@ -169,7 +166,7 @@ namespace pan
                     timeScaleBeforeLockdown = Time.timeScale;
                     Time.timeScale = 0;
                     AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.AddGameState, GameState.Pause);
-                    if (InputManager.Instance) InputManager.LockControls();
+                    if (InputManager.Instance) InputManager.LockControls(true);
 
                 }
                 else // OFF
