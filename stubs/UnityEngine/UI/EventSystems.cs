@@ -246,21 +246,31 @@ namespace UnityEngine.EventSystems
             }
             if (next != m_CurrentInputModule)
             {
-                if (m_CurrentInputModule != null)
-                {
-                    m_CurrentInputModule.DeactivateModule();
-                }
-                m_CurrentInputModule = next;
-                if (next != null)
-                {
-                    next.ActivateModule();
-                }
+                ChangeEventModule(next);
                 return;
             }
             if (m_CurrentInputModule != null)
             {
                 m_CurrentInputModule.Process();
             }
+        }
+
+        // Unity's private message target: the game sends it with SendMessage to switch input modules.
+        private void ChangeEventModule(BaseInputModule module)
+        {
+            if (m_CurrentInputModule == module)
+            {
+                return;
+            }
+            if (m_CurrentInputModule != null)
+            {
+                m_CurrentInputModule.DeactivateModule();
+            }
+            if (module != null)
+            {
+                module.ActivateModule();
+            }
+            m_CurrentInputModule = module;
         }
     }
 
