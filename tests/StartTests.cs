@@ -98,4 +98,49 @@ public class StartTests : IDisposable
         Assert.Contains("\"isHardMode\": false", save);
         Assert.Contains("\"savedActiveScene\": \"SCN_WorldMap\"", save);
     }
+
+    [Fact]
+    public void M2_GamepadEastLeavesTheDifficultyChoice()
+    {
+        Assert.Contains("button NormalModeButton", Screen("wait 13", "click StartGameButton"));
+        string back = Screen("press Action2");
+        Assert.DoesNotContain("NormalModeButton", back);
+        Assert.Contains("button StartGameButton", back);
+    }
+
+    [Fact]
+    public void M3_AnOccupiedSlotAsksBeforeItIsOverwritten()
+    {
+        runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "wait 8" });
+        string path = Path.Combine(data, "SaveData_1.data");
+        string saved = File.ReadAllText(path);
+
+        runner.Boot(data);
+        runner.Run(new[] { "wait 13", "click StartGameButton", "click HardModeButton" });
+        Assert.Contains("Overwrite the saved game in this slot?", Screen("click SaveSlot2"));
+        Assert.Contains("scene SCN_MainMenu", Screen("click CancelButton", "wait 3"));
+        Assert.Equal(saved, File.ReadAllText(path));
+
+        runner.Run(new[] { "click SaveSlot2", "click ConfirmButton", "wait 8" });
+        Assert.Contains("\"isHardMode\": true", File.ReadAllText(path));
+    }
+
+    [Fact]
+    public void W1_TheStateStackHoldsOneTransitionAndInputWaitsForItsEnd()
+    {
+        runner.Run(new[] { "wait 13" });
+        var changes = new List<GameState>();
+        AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, changes.Add);
+        AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.AddGameState, GameState.SceneTransition);
+        AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.AddGameState, GameState.SceneTransition);
+        Assert.Single(GameManager.States.FindAll(s => s == GameState.SceneTransition));
+        Assert.False(GameManager.EventSystem.enabled);
+
+        AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.SceneTransition);
+        AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.Screen);
+        AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.MainMenu);
+        Assert.Empty(GameManager.States);
+        Assert.Equal(GameState.None, changes[changes.Count - 1]);
+        Assert.True(GameManager.EventSystem.enabled);
+    }
 }
