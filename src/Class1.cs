@@ -101,6 +101,7 @@ public class SmokeBombSkill : Skill
 					affectedTile.SetEffect(tileEffect);
 					tileEffect.duration = tileEffectSpawn.duration;
 					tileEffect.team = caster.team;
+					BattleManager.Instance.tileEffects.Add(tileEffect);
 				}
 			}
 		}

@@ -1635,6 +1635,7 @@ public static class DamageManager
         effectInstance.team = team;
 
         tile.SetEffect(effectInstance);
+        BattleManager.Instance.tileEffects.Add(effectInstance);
 
         if (tile.HasUnit)
         {

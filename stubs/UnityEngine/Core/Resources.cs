@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Resources and TextAsset: loads the JSON data assets under the Resources folders
 // ({"$type": ..., "name": ..., fields...}; asset references by resources path or inline with their own "$type")
+// and prefab assets ({"$type": "GameObject", "name": ..., "layer": ..., "components": [{"$type": ..., fields or
+// properties...}], "children": [...]}, where "#" or "#Child/Path" refers to an object of the prefab itself)
 // (Unity engine; not rebuilt).
 using System;
 using System.Collections;
@@ -33,6 +35,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, List<Type>> typesByName;
         static int assemblyCount;
+        static GameObject prefabHolder;
+        [ThreadStatic] static List<(object target, FieldInfo field, string path)> prefabRefs;
 
         public static Object Load(string path)
         {
@@ -105,7 +109,7 @@ namespace UnityEngine
             string key = (asText ? "text:" : "") + path;
             if (cache.TryGetValue(key, out Object cached) && cached)
             {
-                return type.IsInstanceOfType(cached) ? cached : null;
+                return type.IsInstanceOfType(cached) ? cached : cached is GameObject prefab ? prefab.GetComponent(type) : null;
             }
             string file = FindFile(path);
             Object asset = null;
@@ -161,6 +165,10 @@ namespace UnityEngine
         static Object ReadAsset(JObject json, Type expected, string defaultName, string cacheKey)
         {
             string typeName = (string)json["$type"];
+            if (typeName == "GameObject" && (expected == typeof(Object) || expected == typeof(GameObject) || typeof(Component).IsAssignableFrom(expected)))
+            {
+                return ReadPrefab(json, expected, defaultName, cacheKey);
+            }
             Type type = typeName == null ? expected : FindType(typeName, expected);
             if (type == null && typeName != null && FindType(typeName, typeof(Object)) != null)
             {
@@ -188,6 +196,91 @@ namespace UnityEngine
             return asset;
         }
 
+        // A prefab asset lies under an inactive holder outside the scenes, as in the project's assets: Instantiate clones it active.
+        static Object ReadPrefab(JObject json, Type expected, string defaultName, string cacheKey)
+        {
+            if (!prefabHolder)
+            {
+                prefabHolder = new GameObject("Prefab assets");
+                prefabHolder.SetActive(false);
+                Object.DontDestroyOnLoad(prefabHolder);
+            }
+            var refs = new List<(object target, FieldInfo field, string path)>();
+            List<(object, FieldInfo, string)> outer = prefabRefs;
+            prefabRefs = refs;
+            GameObject root;
+            try
+            {
+                root = ReadPrefabObject(json, prefabHolder.transform, defaultName);
+            }
+            finally
+            {
+                prefabRefs = outer;
+            }
+            if (cacheKey != null)
+            {
+                cache[cacheKey] = root;
+            }
+            foreach (var (target, field, path) in refs)
+            {
+                Transform at = root.transform;
+                foreach (string part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    at = at?.children.FirstOrDefault(c => c.gameObject.name == part);
+                }
+                field.SetValue(target, at == null ? null : field.FieldType == typeof(GameObject) ? at.gameObject : (object)at.gameObject.GetComponent(field.FieldType));
+            }
+            foreach (Component c in root.GetComponentsInChildren<Component>(true))
+            {
+                Blanks.Fill(c);
+            }
+            return expected == typeof(Object) || expected == typeof(GameObject) ? root : root.GetComponent(expected);
+        }
+
+        static GameObject ReadPrefabObject(JObject json, Transform parent, string defaultName)
+        {
+            var go = new GameObject((string)json["name"] ?? defaultName);
+            go.transform.SetParent(parent, false);
+            if (json["layer"] != null)
+            {
+                go.layer = LayerMask.NameToLayer((string)json["layer"]);
+            }
+            foreach (JObject item in json["components"] ?? new JArray())
+            {
+                Type type = FindType((string)item["$type"], typeof(Component));
+                if (type == null)
+                {
+                    Debug.LogError("Resources: prefab '" + go.name + "' has no component type " + (string)item["$type"]);
+                    continue;
+                }
+                Component c = go.GetComponent(type) ?? Engine.Construct(type, go);
+                if (!go.components.Contains(c))
+                {
+                    go.components.Add(c);
+                    Engine.Track(c);
+                }
+                Populate(c, item);
+            }
+            foreach (Component c in go.components.ToArray())
+            {
+                foreach (RequireComponent req in c.GetType().GetCustomAttributes<RequireComponent>(true))
+                {
+                    foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    {
+                        if (r != null && go.GetComponent(r) == null)
+                        {
+                            go.AddComponent(r);
+                        }
+                    }
+                }
+            }
+            foreach (JObject child in json["children"] ?? new JArray())
+            {
+                ReadPrefabObject(child, go.transform, "GameObject");
+            }
+            return go;
+        }
+
         static void Populate(object target, JObject json)
         {
             Type type = target.GetType();
@@ -198,7 +291,17 @@ namespace UnityEngine
                     continue;
                 }
                 FieldInfo f = FindField(type, p.Name);
-                if (f != null)
+                PropertyInfo property = f == null && target is Component ? type.GetProperty(p.Name) : null;
+                if (f != null && prefabRefs != null && p.Value.Type == JTokenType.String && ((string)p.Value).StartsWith("#", StringComparison.Ordinal)
+                    && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType)))
+                {
+                    prefabRefs.Add((target, f, ((string)p.Value).Substring(1)));
+                }
+                else if (property != null && property.CanWrite)
+                {
+                    property.SetValue(target, Convert(p.Value, property.PropertyType, null));
+                }
+                else if (f != null)
                 {
                     f.SetValue(target, Convert(p.Value, f.FieldType, f.GetValue(target)));
                 }

@@ -535,7 +535,6 @@ public class BattleManager : MonoBehaviour
             if (effect.team != playingTeam) continue;
 
             effect.Degrade();
-            if (effect.duration <= 0) tileEffects.RemoveAt(i);
         }
 
         // units

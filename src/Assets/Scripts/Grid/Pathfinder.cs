@@ -62,7 +62,7 @@ public static class Pathfinder {
 
         int newCostToNeighbour = currentTile.gCost + currentTile.DistanceTo(neighbour);
         if (neighbour.effect != null && neighbour.effect.StopsMovement) {
-          newCostToNeighbour += int.MaxValue;
+          newCostToNeighbour += 100;
         }
 
         if(neighbour.unit != null && neighbour.unit.team == movingUnit.team) {

@@ -1479,6 +1479,7 @@ public class Unit : MonoBehaviour
 
 	public void FlashColor(Color color)
 	{
+		colorRoutine = StartCoroutine(FlashColorRoutine(color));
 	}
 
 	private IEnumerator FlashColorRoutine(Color color)

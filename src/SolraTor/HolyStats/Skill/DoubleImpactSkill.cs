@@ -44,6 +44,7 @@ public class DoubleImpactSkill : Skill
 					tile.SetEffect(newTileEffect);
 					newTileEffect.duration = tileEffectSpawn.duration;
 					newTileEffect.team = caster.team;
+					BattleManager.Instance.tileEffects.Add(newTileEffect);
 				}
 			}
 		}

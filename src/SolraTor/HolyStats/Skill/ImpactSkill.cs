@@ -33,6 +33,7 @@ public class ImpactSkill : Skill
                     tile.SetEffect(newTileEffect);
                     newTileEffect.duration = tileEffectSpawn.duration;
                     newTileEffect.team = caster.team;
+                    BattleManager.Instance.tileEffects.Add(newTileEffect);
                 }
             }
         }
