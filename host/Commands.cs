@@ -116,16 +116,37 @@ namespace Host
             {
                 output.WriteLine("click: no active button or selectable named '" + name + "'");
             }
-            else if (!Engine.Click(go))
+            else
             {
-                output.WriteLine("click: '" + name + "' did not respond (not interactable)");
+                GameObject taken = Engine.ClickAt(go);
+                if (taken == null)
+                {
+                    output.WriteLine("click: '" + name + "' did not respond (not interactable)");
+                }
+                else if (!Within(taken.transform, go.transform))
+                {
+                    output.WriteLine("click: '" + name + "' is covered by '" + taken.name + "', which took the click");
+                }
             }
         }
 
-        // An action of the game's InControl action sets (by action or field name), else a KeyCode, else a gamepad control.
+        static bool Within(Transform t, Transform root)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (t == root)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        // An action of the game's InControl action sets (by action or field name), else a KeyCode, else a gamepad control,
+        // else the first action whose name starts so.
         void Press(string name)
         {
-            Action press = FindAction(name);
+            Action press = FindAction(name, false);
             if (press != null)
             {
                 press();
@@ -138,13 +159,17 @@ namespace Host
             {
                 Engine.PressControl(control.ToString());
             }
+            else if ((press = FindAction(name, true)) != null)
+            {
+                press();
+            }
             else
             {
                 output.WriteLine("press: no action, key or control named '" + name + "'");
             }
         }
 
-        static Action FindAction(string name)
+        static Action FindAction(string name, bool byPrefix)
         {
             var actions = new List<(string field, string actionName, PlayerAction action)>();
             foreach (Component c in Engine.LiveComponents())
@@ -161,11 +186,8 @@ namespace Host
             }
             Func<string, bool> exact = s => string.Equals(s, name, StringComparison.OrdinalIgnoreCase);
             Func<string, bool> prefix = s => s.StartsWith(name, StringComparison.OrdinalIgnoreCase);
-            var found = actions.FirstOrDefault(a => exact(a.field) || exact(a.actionName));
-            if (found.action == null)
-            {
-                found = actions.FirstOrDefault(a => prefix(a.field) || prefix(a.actionName));
-            }
+            var found = byPrefix ? actions.FirstOrDefault(a => prefix(a.field) || prefix(a.actionName))
+                : actions.FirstOrDefault(a => exact(a.field) || exact(a.actionName));
             return found.action == null ? null : PressBinding(found.action);
         }
 

@@ -14,7 +14,7 @@ using static Host.SceneKit;
 
 namespace Host
 {
-    public static class GameScenes
+    public static partial class GameScenes
     {
         public const string FirstScene = "SCN_Logos";
         public const string MainMenuScene = "SCN_MainMenu";
@@ -68,7 +68,18 @@ namespace Host
             Engine.RegisterScene(CreditsScene, CreditsBuilder);
             Engine.RegisterScene(OpeningMovieScene, OpeningMovieBuilder);
             Engine.RegisterScene(IntroScene, IntroBuilder);
-            Engine.RegisterScene(WorldMapScene, () => { });
+            Engine.RegisterScene(WorldMapScene, WorldMapBuilder);
+            Engine.RegisterScene(VillageScene, VillageBuilder);
+        }
+
+        // A full-screen raycast target, as the editor's popups and screens have behind their panels.
+        static void Backdrop(GameObject go)
+        {
+            var rect = (RectTransform)go.transform;
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
+            go.AddComponent<Image>();
         }
 
         static Transform NewCanvas(string name, Transform parent = null)
@@ -134,13 +145,15 @@ namespace Host
             var units = new List<Unit>();
             for (int i = 0; i < PartyUnits.Length; i++)
             {
-                units.Add(Add<PlayerUnit>(Prefab(PartyUnits[i], prefabs), "identifier", PartyUnits[i], "sortOrder", i));
+                units.Add(Add<PlayerUnit>(Prefab(PartyUnits[i], prefabs), "identifier", PartyUnits[i], "sortOrder", i, "skills", new List<Skill> { null, null, null }));
             }
             Add<PartyManager>(Go("PartyManager", root.transform), "units", units);
             Add<ChaosManager>(Go("ChaosManager", root.transform));
             Add<Achievements>(Go("Achievements", root.transform));
 
+            // The persistent canvas draws above the scenes' own canvases.
             Transform canvas = NewCanvas("Canvas", root.transform);
+            canvas.GetComponent<Canvas>().sortingOrder = 1;
             PlayParts(root.transform, canvas, prefabs);
             OptionsMenu options = Add<OptionsMenu>(Ui("OptionsMenu", canvas));
             Parts(options, typeof(TextLocalizer), typeof(UISelectEventListener), typeof(TipElement));
@@ -148,9 +161,11 @@ namespace Host
             {
                 Get<Slider>(options, slider).maxValue = 100f;
             }
-            Add<PauseMenu>(Ui("PauseMenu", canvas));
+            HudScreens(canvas, prefabs);
+            Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);
+            Backdrop(popup);
             Button confirm = MakeButton("ConfirmButton", popup.transform), cancel = MakeButton("CancelButton", popup.transform);
             Add<MessagePopup>(popup, "messageLabel", MakeText("Message", popup.transform), "confirmButton", confirm, "cancelButton", cancel,
                 "confirmLabel", MakeText("ConfirmLabel", confirm.transform), "cancelLabel", MakeText("CancelLabel", cancel.transform));
@@ -171,16 +186,23 @@ namespace Host
             CanvasGroup hidden = hud.AddComponent<CanvasGroup>();
             hidden.alpha = 0f;
             hidden.interactable = hidden.blocksRaycasts = false;
-            Add<QuestLog>(Ui("QuestLog", hud.transform));
             GameObject camera = Go("CameraController", root);
-            Add<CameraController>(camera, "cameraActions", camera.AddComponent<CameraActionsListener>());
+            GameObject lens = Go("GameCamera", camera.transform);
+            Camera gameCamera = lens.AddComponent<Camera>();
+            gameCamera.orthographic = true;
+            lens.AddComponent<PhysicsRaycaster>().eventMask = Layers.TileMask;
+            lens.AddComponent<Physics2DRaycaster>().eventMask = Layers.DefaultMask;
+            Add<CameraController>(camera, "cameraActions", camera.AddComponent<CameraActionsListener>(), "camera", gameCamera,
+                "physicsRaycaster", lens.GetComponent<PhysicsRaycaster>(), "physics2DRaycaster", lens.GetComponent<Physics2DRaycaster>());
             GameObject player = Go("PlayerController", root);
             BattleActionsListener battleActions = player.AddComponent<BattleActionsListener>();
             Add<PlayerController>(player);
             GameObject battle = Ui("BattleScreen", hud.transform);
             Parts(Add<BattleTooltip>(Ui("BattleTooltip", battle.transform)), typeof(TextLocalizer), typeof(UISelectEventListener));
             Add<BattleSnapshots>(Ui("BattleSnapshots", battle.transform), "snapshotPrefab", Add<UnitSnapshot>(Prefab("UnitSnapshot", prefabs)));
-            Add<BattleScreen>(battle, "battleActions", battleActions);
+            BattleScreen battleScreen = Add<BattleScreen>(battle, "battleActions", battleActions);
+            Set(player.GetComponent<PlayerController>(), "lookDirectionArrows", Add<LookDirectionArrows>(Go("LookDirectionArrows", player.transform),
+                "battleActions", battleActions, "battleScreen", battleScreen));
             Add<FacingArrowsManager>(Go("FacingArrowsManager", root), "arrowPrefab", Add<FacingArrow>(Prefab("FacingArrow", prefabs)));
         }
 
@@ -196,7 +218,9 @@ namespace Host
                 slots.Add(Add<SaveSlot>(slot, "dateText", MakeText("Date", slot.transform), "playtimeText", MakeText("PlayTime", slot.transform),
                     "locationLocalizer", MakeLocalized("Location", slot.transform), "modeLocalizer", MakeLocalized("Mode", slot.transform)));
             }
-            return Add<SaveManager>(go, "titleLocalizer", title, "selectables", slots);
+            SaveManager saveManager = Add<SaveManager>(go, "titleLocalizer", title, "selectables", slots);
+            MakeButton("BackButton", go.transform).onClick.AddListener(() => saveManager.Close());
+            return saveManager;
         }
 
         static void CreditsBuilder()

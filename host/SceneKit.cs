@@ -140,6 +140,18 @@ namespace Host
             }
         }
 
+        // An inspector array of UI parts (labels, icons, localizers), one child each: name1, name2...
+        public static T[] Many<T>(string name, Transform parent, int count) where T : Component
+        {
+            var parts = new T[count];
+            for (int i = 0; i < count; i++)
+            {
+                parts[i] = typeof(T) == typeof(TextLocalizer) ? (T)(Component)MakeLocalized(name + (i + 1), parent)
+                    : typeof(T) == typeof(TextMeshProUGUI) ? (T)(Component)MakeText(name + (i + 1), parent) : Ui(name + (i + 1), parent).AddComponent<T>();
+            }
+            return parts;
+        }
+
         // A prefab asset: an object under an inactive holder, outside the live hierarchy, that Instantiate clones.
         public static GameObject Prefab(string name, Transform holder)
         {

@@ -181,7 +181,17 @@ namespace UnityEngine
                 {
                     var child = new GameObject(name);
                     child.transform.SetParent(host.transform, false);
-                    return t == typeof(GameObject) ? child : (Object)child.AddComponent(t);
+                    if (t == typeof(GameObject))
+                    {
+                        return child;
+                    }
+                    Component c = child.AddComponent(t);
+                    if (c is UI.Selectable selectable)
+                    {
+                        // As the editor's default button or toggle: an Image child as its target graphic.
+                        selectable.targetGraphic = child.AddComponent<UI.Image>();
+                    }
+                    return c;
                 }
                 Object asset = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)Fields.Create(t);
                 asset.name = name;

@@ -547,6 +547,7 @@ namespace UnityEngine
                     }
                 }
             }
+            to.data.clip?.Apply(gameObject);
             AnimatorStateInfo info = Info(rt);
             foreach (StateMachineBehaviour b in to.behaviours)
             {

@@ -88,9 +88,29 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Motion
     {
-        // Data: {"$type": "AnimationClip", "name": "Attack", "length": 0.5, "loop": false}
+        // Data: {"$type": "AnimationClip", "name": "Attack", "length": 0.5, "loop": false,
+        //        "values": [{"component": "CanvasGroup", "property": "alpha", "value": 1}]}
+        // The values are the clip's animated properties, set on the animator's object when its state is entered.
         public float length = 1f;
         [SerializeField] internal bool loop;
+        [SerializeField] internal List<StandIn.AnimatedValue> values = new List<StandIn.AnimatedValue>();
+
+        internal void Apply(GameObject target)
+        {
+            foreach (StandIn.AnimatedValue v in values)
+            {
+                foreach (Component c in target.components)
+                {
+                    if (c.GetType().Name != v.component)
+                    {
+                        continue;
+                    }
+                    var p = c.GetType().GetProperty(v.property);
+                    object value = p.PropertyType == typeof(bool) ? v.value != 0f : (object)v.value;
+                    p.SetValue(c, value);
+                }
+            }
+        }
     }
 
     public sealed class Animation : Behaviour
@@ -178,6 +198,14 @@ namespace UnityEngine.StandIn
         public bool hasExitTime;
         public float exitTime = 1f;
         public bool canTransitionToSelf;
+    }
+
+    [Serializable]
+    internal class AnimatedValue
+    {
+        public string component = "";
+        public string property = "";
+        public float value;
     }
 
     [Serializable]

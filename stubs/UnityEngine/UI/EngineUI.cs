@@ -87,6 +87,53 @@ namespace UnityEngine.StandIn
             data.pointerEnter = target;
         }
 
+        // A mouse click at the object's place, as the player's mouse gives it: a UI object at its rect's centre, a world
+        // object where the camera of an event raycaster shows it (the mouse moves there). What is drawn over the place
+        // takes the click: a full-screen backdrop above it, else for a world object the first collider the raycasters hit.
+        // Returns the object that took the click, or null when the place holds nothing that takes it.
+        public static GameObject ClickAt(GameObject target)
+        {
+            var rt = target.transform as RectTransform;
+            if (rt != null)
+            {
+                GameObject cover = UIUtil.Backdrop(rt);
+                if (cover != null)
+                {
+                    Click(cover);
+                    return cover;
+                }
+                return Click(target) ? target : null;
+            }
+            foreach (var raycaster in BaseRaycaster.s_Raycasters.ToArray())
+            {
+                var cam = raycaster ? raycaster.GetComponent<Camera>() : null;
+                if (cam == null || !raycaster.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                Vector3 point = cam.WorldToScreenPoint(target.transform.position);
+                if (point.x < 0f || point.y < 0f || point.x > Screen.width || point.y > Screen.height)
+                {
+                    continue;
+                }
+                Input.mousePosition = new Vector3(point.x, point.y, 0f);
+                GameObject taken = UIUtil.Backdrop(null);
+                if (taken != null)
+                {
+                    Click(taken);
+                    return taken;
+                }
+                var hits = new List<RaycastResult>();
+                raycaster.Raycast(new PointerEventData(EventSystem.current) { position = point }, hits);
+                hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+                if (hits.Count > 0)
+                {
+                    return Click(hits[0].gameObject) ? hits[0].gameObject : null;
+                }
+            }
+            return null;
+        }
+
         public static bool Click(GameObject go)
         {
             if (go == null || !go.activeInHierarchy || !UIUtil.BlocksRaycastsAllowed(go.transform))

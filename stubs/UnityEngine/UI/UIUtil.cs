@@ -65,7 +65,7 @@ namespace UnityEngine.UI
             return true;
         }
 
-        private static List<int> SiblingPath(Transform t)
+        internal static List<int> SiblingPath(Transform t)
         {
             var path = new List<int>();
             for (; t != null; t = t.parent)
@@ -75,7 +75,7 @@ namespace UnityEngine.UI
             return path;
         }
 
-        private static int ComparePaths(List<int> a, List<int> b)
+        internal static int ComparePaths(List<int> a, List<int> b)
         {
             for (int i = 0; i < a.Count && i < b.Count; i++)
             {
@@ -85,6 +85,38 @@ namespace UnityEngine.UI
                 }
             }
             return a.Count.CompareTo(b.Count);
+        }
+
+        // The topmost raycast target that covers the whole screen (a popup's or a screen's backdrop) drawn above the
+        // given place in the canvases (sorting order, then hierarchy order); for a place in the world, any such one.
+        internal static GameObject Backdrop(Transform above)
+        {
+            Canvas aboveCanvas = above == null ? null : RootCanvas(above);
+            (int order, List<int> path) floor = aboveCanvas == null ? (int.MinValue, null) : (aboveCanvas.sortingOrder, SiblingPath(above));
+            (int order, List<int> path) best = floor;
+            GameObject found = null;
+            foreach (var g in Graphic.s_Graphics.ToArray())
+            {
+                var rt = g ? g.rectTransform : null;
+                var canvas = rt == null ? null : RootCanvas(rt);
+                if (canvas == null || !g.isActiveAndEnabled || !g.raycastTarget || !canvas.isActiveAndEnabled || !BlocksRaycastsAllowed(rt))
+                {
+                    continue;
+                }
+                rt.GetScreenRect(out var min, out var max);
+                if (min.x > 0f || min.y > 0f || max.x < Screen.width || max.y < Screen.height)
+                {
+                    continue;
+                }
+                var place = (canvas.sortingOrder, SiblingPath(rt));
+                bool higher = place.sortingOrder != best.order ? place.sortingOrder > best.order : best.path == null || ComparePaths(place.Item2, best.path) > 0;
+                if (higher)
+                {
+                    best = place;
+                    found = g.gameObject;
+                }
+            }
+            return found;
         }
 
         internal static void GraphicRaycast(Vector2 position, List<RaycastResult> results)

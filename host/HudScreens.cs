@@ -1,0 +1,149 @@
+// The in-game HUD and the screens it opens, on the managers root as the editor's persistent canvas holds them
+// (host; no Unity counterpart): PlayerScreen with its quest log, the customization, glossary and dialogue screens,
+// and the interactable tooltip.
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        static void HudScreens(Transform canvas, Transform prefabs)
+        {
+            PlayerHud(canvas);
+            CustomizationScreenBuilder(canvas, prefabs);
+            GlossaryScreenBuilder(canvas);
+            DialogueScreenBuilder(canvas);
+            GameObject tooltip = Ui("InteractableTooltip", canvas);
+            Add<InteractableTooltip>(tooltip, "textLocalizer", MakeLocalized("Text", tooltip.transform));
+        }
+
+        // PlayerScreen: its animator shows and hides it (Animators/PlayerScreen); the quest log sits inside it.
+        static void PlayerHud(Transform canvas)
+        {
+            GameObject go = Ui("PlayerScreen", canvas);
+            go.AddComponent<CanvasGroup>();
+            go.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/PlayerScreen");
+            Transform group = Ui("TopRightGroup", go.transform).transform;
+            Button options = MakeButton("OptionsButton", group), glossary = MakeButton("GlossaryButton", group), customize = MakeButton("CustomizeButton", group);
+            GameObject toggle = Ui("QuestsToggle", group);
+            toggle.AddComponent<Image>();
+            toggle.AddComponent<Toggle>().isOn = true;
+            GameObject points = Ui("UnspentPoints", group);
+            GameObject box = Ui("LocationBox", go.transform);
+            TextLocalizer location = MakeLocalized("Location", box.transform);
+            LocationBox locationBox = Add<LocationBox>(box, "rectTransform", box.transform, "textRectTransform", location.transform, "textLocalizer", location);
+            GameObject quests = Ui("QuestLog", go.transform);
+            Add<QuestLog>(quests, "contentTransform", Ui("Content", quests.transform).transform, "scrollRect", ScrollView("Scroll", quests.transform));
+            Add<QuestManager>(quests);
+            Add<PlayerScreen>(go, "topRightGroup", group.gameObject, "optionsButton", options, "glossaryButton", glossary, "customizeButton", customize,
+                "questsToggle", toggle.GetComponent<Toggle>(), "unspentPointsGroup", points, "unspentPointsText", MakeText("Points", points.transform),
+                "locationBox", locationBox);
+        }
+
+        static void CustomizationScreenBuilder(Transform canvas, Transform prefabs)
+        {
+            GameObject go = Ui("CustomizationScreen", canvas);
+            go.AddComponent<Animator>();
+            Button close = MakeButton("CloseButton", go.transform);
+            GameObject character = Ui("CharacterPanel", go.transform), items = Ui("ItemsPanel", go.transform);
+            Add<CustomizationItems>(go, "disableOnStart", false, "unitSlots", Widgets<UseItemUnitSlot>("UnitSlot", items.transform, 4),
+                "slider", ScrollView("ItemsScroll", items.transform));
+            GameObject equipment = Ui("CustomizationEquipment", character.transform), skills = Ui("CustomizationSkills", character.transform);
+            List<EquipmentSlot> tomeSlots = Widgets<EquipmentSlot>("TomeSlot", character.transform, 3);
+            tomeSlots.ForEach(slot => Set(slot, "effectLabels", Many<TextMeshProUGUI>("Effect", slot.transform, 3)));
+            ItemButton itemButton = Widget<ItemButton>("ItemButton", prefabs);
+            Set(itemButton, "effectLabels", Many<TextMeshProUGUI>("Effect", itemButton.transform, 3));
+            Set(UnityEngine.Object.FindObjectOfType<ResourcesLibrary>(), "itemButtonTemplate", itemButton);
+            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "equipmentSlots", tomeSlots, "itemButtonPrefab", itemButton);
+            List<SkillSlot> skillSlots = Widgets<SkillSlot>("SkillSlot", character.transform, 3);
+            foreach (SkillSlot slot in skillSlots)
+            {
+                Set(slot, "actionPointsIcons", Many<Image>("ActionPoint", slot.transform, 2));
+                Set(slot, "effectGroups", Array.ConvertAll(Many<RectTransform>("EffectGroup", slot.transform, 4), t => t.gameObject));
+                Set(slot, "effectLocalizers", Many<TextLocalizer>("Effect", slot.transform, 4));
+                Set(slot, "effectValues", Many<TextMeshProUGUI>("EffectValue", slot.transform, 4));
+            }
+            CustomizationSkills skillWindow = Add<CustomizationSkills>(skills, "customizationEquipment", tomes,
+                "skillSlots", skillSlots);
+            Set(tomes, "customizationSkills", skillWindow);
+            GameObject attributes = Ui("CustomizationAttributes", character.transform);
+            Add<CustomizationAttributes>(attributes, "mightAttributeRow", Widget<AttributeRow>("MightRow", attributes.transform),
+                "finesseAttributeRow", Widget<AttributeRow>("FinesseRow", attributes.transform), "armorAttributeRow", Widget<AttributeRow>("ArmorRow", attributes.transform),
+                "mightNodes", Widgets<AttributeNode>("MightNode", attributes.transform, 10), "finesseNodes", Widgets<AttributeNode>("FinesseNode", attributes.transform, 10),
+                "armorNodes", Widgets<AttributeNode>("ArmorNode", attributes.transform, 10));
+            CustomizationScreen screen = Add<CustomizationScreen>(go, "closeButton", close, "itemsPanel", items, "characterPanel", character,
+                "changeUnitLeft", new[] { MakeButton("PreviousUnitButton", go.transform) }, "changeUnitRight", new[] { MakeButton("NextUnitButton", go.transform) },
+                "tipLabel", MakeText("Tip", go.transform), "cogniText", MakeText("Cogni", go.transform));
+            Parts(screen, typeof(TextLocalizer));
+        }
+
+        // A scroll view with the game's slider link on it.
+        static ScrollRectToSliderValue ScrollView(string name, Transform parent)
+        {
+            GameObject go = Ui(name, parent);
+            go.AddComponent<ScrollRect>();
+            return go.AddComponent<ScrollRectToSliderValue>();
+        }
+
+        // A widget of the game's own UI (a slot, a row, a button prefab) with its text localizers.
+        static T Widget<T>(string name, Transform parent) where T : Component
+        {
+            GameObject go = Ui(name, parent);
+            Image image = typeof(Selectable).IsAssignableFrom(typeof(T)) ? go.AddComponent<Image>() : null;
+            T widget = Add<T>(go);
+            if (widget is Selectable selectable)
+            {
+                selectable.targetGraphic = image;
+            }
+            Parts(widget, typeof(TextLocalizer));
+            return widget;
+        }
+
+        static List<T> Widgets<T>(string name, Transform parent, int count) where T : Component
+        {
+            var list = new List<T>();
+            for (int i = 1; i <= count; i++)
+            {
+                list.Add(Widget<T>(name + i, parent));
+            }
+            return list;
+        }
+
+        static void GlossaryScreenBuilder(Transform canvas)
+        {
+            GameObject go = Ui("GlossaryScreen", canvas);
+            Transform tabs = Ui("Tabs", go.transform).transform;
+            var tabButtons = new List<Button>();
+            for (int i = 1; i <= 2; i++)
+            {
+                tabButtons.Add(MakeButton("Tab" + i, tabs));
+                MakeLocalized("Name", tabButtons[i - 1].transform);
+            }
+            Add<GlossaryScreen>(go, "glossary", Load<Glossary>("Glossary"), "closeButton", MakeButton("CloseButton", go.transform), "tabs", tabButtons,
+                "tabsContainer", tabs, "scrollRectToSlider", ScrollView("Scroll", go.transform));
+        }
+
+        // DialogueScreen and DialogueManager on one object (DialogueManager.Awake reads the screen beside it).
+        static void DialogueScreenBuilder(Transform canvas)
+        {
+            GameObject go = Ui("DialogueScreen", canvas);
+            go.AddComponent<Animator>();
+            GameObject answers = Ui("Answers", go.transform);
+            answers.AddComponent<CanvasGroup>();
+            Button answerPrefab = MakeButton("AnswerButton", Ui("AnswerPrefab", go.transform, false).transform);
+            MakeLocalized("Answer", answerPrefab.transform);
+            TextMeshProUGUI text = MakeText("DialogueText", go.transform);
+            Add<TextTyper>(text.gameObject, "targetText", text);
+            DialogueScreen screen = Add<DialogueScreen>(go, "dialogueText", text, "answersCanvasGroup", answers.GetComponent<CanvasGroup>(),
+                "answerButtonPrefab", answerPrefab, "selectablesContainer", answers.transform, "skipButton", MakeButton("SkipButton", go.transform),
+                "continueButton", MakeButton("ContinueButton", go.transform));
+            Parts(screen, typeof(TextLocalizer), typeof(ScaleTransitioner));
+            Add<DialogueManager>(go);
+        }
+    }
+}
