@@ -79,8 +79,7 @@ namespace Host
                     Press(arg);
                     break;
                 case "tile":
-                    output.WriteLine("tile: no battle grid to point at yet");
-                    settle = 0f;
+                    Tile(arg);
                     break;
                 case "wait":
                     if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out settle))
@@ -239,6 +238,7 @@ namespace Host
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "  (screen fader at {0:0.00})\n", fader.alpha);
             }
+            DescribeBoard(sb);
             foreach (GameObject root in Engine.GameObjects().Where(g => g.transform.parent == null).ToList())
             {
                 Describe(root, sb);
@@ -264,10 +264,98 @@ namespace Host
             {
                 sb.Append("  button ").Append(go.name).Append(selectable.IsInteractable() ? "" : " (not interactable)").Append('\n');
             }
+            DescribeImage(go, sb);
             for (int i = 0; i < go.transform.childCount; i++)
             {
                 Describe(go.transform.GetChild(i).gameObject, sb);
             }
+        }
+
+        // The battle board as the camera shows it: the units on their tiles, and the tiles the game coloured (deploy and
+        // move tiles blue, sprint tiles yellow, skill ranges red, areas green).
+        static void DescribeBoard(StringBuilder sb)
+        {
+            var grid = UnityEngine.Object.FindObjectOfType<global::Grid>();
+            if (grid == null)
+            {
+                return;
+            }
+            Func<global::Tile, string> at = t => (int)t.Coordinates.x + "," + (int)t.Coordinates.y;
+            var units = Engine.LiveComponents().OfType<Unit>().Where(u => u.gameObject.activeInHierarchy && u.IsAlive && u.CurrentTile != null);
+            sb.Append("  board  ").Append(string.Join(", ", units.Select(u => u.LocalizedName + " " + at(u.CurrentTile)))).Append('\n');
+            FieldInfo fill = typeof(global::Tile).GetField("fillRenderer", AnyInstance);
+            foreach (var (color, name) in new[] { (DCColors.tileBlue, "blue"), (DCColors.tileYellow, "yellow"), (DCColors.tileRed, "red"), (DCColors.tileGreen, "green") })
+            {
+                var tiles = grid.tileList.Where(t => t.gameObject.activeInHierarchy && fill.GetValue(t) is SpriteRenderer r && r.enabled && r.color == color).ToList();
+                if (tiles.Count > 0)
+                {
+                    sb.Append("  board  ").Append(name).Append(" tiles ").Append(string.Join(" ", tiles.Select(at))).Append('\n');
+                }
+            }
+        }
+
+        // An image the game gave a sprite (icons such as action points), by the sprite's name.
+        static void DescribeImage(GameObject go, StringBuilder sb)
+        {
+            var image = go.GetComponent<Image>();
+            if (image != null && image.enabled && image.sprite != null && image.color.a > 0.01f && image.canvasRenderer.GetAlpha() > 0.01f)
+            {
+                sb.Append("  image  ").Append(go.name).Append(": ").Append(image.sprite.name).Append('\n');
+            }
+        }
+
+        // The battle cursor walks to the tile as the d-pad or the arrow keys move it (PlayerController.OnTileMove: one
+        // press a step), then Return confirms it (OnConfirm). The host looks where the cursor is, as the player sees it.
+        void Tile(string arg)
+        {
+            string[] parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !int.TryParse(parts[0], out int x) || !int.TryParse(parts[1], out int y))
+            {
+                output.WriteLine("tile: x y expected");
+                return;
+            }
+            PlayerController player = PlayerController.Instance;
+            var grid = UnityEngine.Object.FindObjectOfType<global::Grid>();
+            if (player == null || grid == null || !grid.tiles.ContainsKey(new Vector2(x, y)))
+            {
+                output.WriteLine("tile: no battle tile at " + x + " " + y);
+                return;
+            }
+            FieldInfo hovered = typeof(PlayerController).GetField("hoveredTile", AnyInstance);
+            var keys = new[] { (KeyCode.RightArrow, new Vector2(1, 0)), (KeyCode.LeftArrow, new Vector2(-1, 0)), (KeyCode.UpArrow, new Vector2(0, 1)), (KeyCode.DownArrow, new Vector2(0, -1)) };
+            for (int step = 0; ; step++)
+            {
+                var at = hovered.GetValue(player) as global::Tile;
+                Vector2 delta = new Vector2(x, y) - (at != null ? at.Coordinates : new Vector2(float.NaN, float.NaN));
+                if (delta == Vector2.zero)
+                {
+                    break;
+                }
+                if (step == 64)
+                {
+                    output.WriteLine("tile: the battle cursor does not reach " + x + " " + y);
+                    return;
+                }
+                // The arrow whose grid step (turned a quarter when the options mirror the moves) leads toward the tile, x first.
+                KeyCode key = keys[0].Item1;
+                foreach (var (k, d) in keys)
+                {
+                    Vector2 move = player.mirrorMoveDirection ? new Vector2(d.y, -d.x) : d;
+                    if (at != null && (delta.x != 0f ? move.x * delta.x > 0f : move.y * delta.y > 0f))
+                    {
+                        key = k;
+                        break;
+                    }
+                }
+                Engine.PressKey(key);
+                Engine.Frames(2);
+                if (hovered.GetValue(player) == at && at != null)
+                {
+                    output.WriteLine("tile: the battle cursor does not move (no control of the battle now)");
+                    return;
+                }
+            }
+            Engine.PressKey(KeyCode.Return);
         }
 
         static bool Hidden(GameObject go)

@@ -70,6 +70,7 @@ namespace Host
             Engine.RegisterScene(IntroScene, IntroBuilder);
             Engine.RegisterScene(WorldMapScene, WorldMapBuilder);
             Engine.RegisterScene(VillageScene, VillageBuilder);
+            Engine.RegisterScene(ForestScene, ForestBuilder);
         }
 
         // A full-screen raycast target, as the editor's popups and screens have behind their panels.
@@ -145,7 +146,7 @@ namespace Host
             var units = new List<Unit>();
             for (int i = 0; i < PartyUnits.Length; i++)
             {
-                units.Add(Add<PlayerUnit>(Prefab(PartyUnits[i], prefabs), "identifier", PartyUnits[i], "sortOrder", i, "skills", new List<Skill> { null, null, null }));
+                units.Add(Load<PlayerUnit>("Units/" + PartyUnits[i]));
             }
             Add<PartyManager>(Go("PartyManager", root.transform), "units", units);
             Add<ChaosManager>(Go("ChaosManager", root.transform));
@@ -155,6 +156,7 @@ namespace Host
             Transform canvas = NewCanvas("Canvas", root.transform);
             canvas.GetComponent<Canvas>().sortingOrder = 1;
             PlayParts(root.transform, canvas, prefabs);
+            BattleParts(root.transform, canvas, prefabs);
             OptionsMenu options = Add<OptionsMenu>(Ui("OptionsMenu", canvas));
             Parts(options, typeof(TextLocalizer), typeof(UISelectEventListener), typeof(TipElement));
             foreach (string slider in new[] { "soundVolumeSlider", "musicVolumeSlider", "sfxVolumeSlider" })

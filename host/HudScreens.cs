@@ -119,13 +119,17 @@ namespace Host
             GameObject go = Ui("GlossaryScreen", canvas);
             Transform tabs = Ui("Tabs", go.transform).transform;
             var tabButtons = new List<Button>();
+            var highlights = new List<GameObject>();
+            var counts = new List<TextMeshProUGUI>();
             for (int i = 1; i <= 2; i++)
             {
                 tabButtons.Add(MakeButton("Tab" + i, tabs));
                 MakeLocalized("Name", tabButtons[i - 1].transform);
+                highlights.Add(Ui("NewEntries", tabButtons[i - 1].transform));
+                counts.Add(MakeText("NewCount", highlights[i - 1].transform));
             }
             Add<GlossaryScreen>(go, "glossary", Load<Glossary>("Glossary"), "closeButton", MakeButton("CloseButton", go.transform), "tabs", tabButtons,
-                "tabsContainer", tabs, "scrollRectToSlider", ScrollView("Scroll", go.transform));
+                "tabsContainer", tabs, "scrollRectToSlider", ScrollView("Scroll", go.transform), "tabHighlight", highlights, "tabUpdatedCount", counts);
         }
 
         // DialogueScreen and DialogueManager on one object (DialogueManager.Awake reads the screen beside it).

@@ -91,7 +91,8 @@ namespace UnityEngine
             {
                 foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (r != null && GetComponent(r) == null)
+                    // The component being added meets its own requirement (SharedBattleData requires itself).
+                    if (r != null && !r.IsAssignableFrom(type) && GetComponent(r) == null)
                     {
                         AddComponent(r);
                     }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorControllerParameter and StateMachineBehaviour
-// (Unity engine; not rebuilt). One layer (0); transitions are instant; the controller is a data asset
-// (RuntimeAnimatorController.cs).
+// (Unity engine; not rebuilt). Layers are numbered by their states (a state's "layer", 0 by default), each with its
+// own current state; transitions are instant; clips set their values and send their events (a method on the
+// animator's object) as they play; the controller is a data asset (AnimatorController.cs).
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -67,7 +68,18 @@ namespace UnityEngine
             public AnimatorStateData data;
             public int fullPath;
             public int shortName;
+            public int layer;
             public StateMachineBehaviour[] behaviours;
+        }
+
+        sealed class Layer
+        {
+            public State current;
+            public float normalizedTime;
+            public bool entered;
+            public bool pending;
+            public int pendingHash;
+            public float pendingTime;
         }
 
         sealed class Param
@@ -86,12 +98,7 @@ namespace UnityEngine
             public Dictionary<int, Param> parameters = new Dictionary<int, Param>();
             public List<State> states = new List<State>();
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
-            public State current;
-            public float normalizedTime;
-            public bool entered;
-            public bool pending;
-            public int pendingHash;
-            public float pendingTime;
+            public SortedDictionary<int, Layer> layers = new SortedDictionary<int, Layer>();
             public bool evaluating;
             public bool resetOnEnable;
             public GraphData graph;
@@ -180,8 +187,9 @@ namespace UnityEngine
                     var s = new State
                     {
                         data = d,
-                        fullPath = StringToHash("Base Layer." + d.name),
+                        fullPath = StringToHash((d.layer == 0 ? "Base Layer." : "Layer " + d.layer + ".") + d.name),
                         shortName = StringToHash(d.name),
+                        layer = d.layer,
                         behaviours = new StateMachineBehaviour[d.behaviours?.Count ?? 0]
                     };
                     for (int i = 0; i < s.behaviours.Length; i++)
@@ -209,14 +217,23 @@ namespace UnityEngine
                 p.i = p.def.defaultInt;
                 p.b = p.def.defaultBool;
             }
-            rt.current = null;
-            if (rt.source != null && rt.states.Count > 0)
+            rt.layers.Clear();
+            foreach (State s in rt.states)
             {
-                rt.current = Find(rt, StringToHash(rt.source.defaultState)) ?? rt.states[0];
+                if (!rt.layers.TryGetValue(s.layer, out Layer l))
+                {
+                    rt.layers[s.layer] = l = new Layer { current = s };
+                }
+                if (rt.source.defaultState == s.data.name)
+                {
+                    l.current = s;
+                }
             }
-            rt.normalizedTime = 0f;
-            rt.entered = false;
-            rt.pending = false;
+        }
+
+        Layer LayerOf(Runtime rt, int index)
+        {
+            return rt.layers.TryGetValue(index, out Layer l) ? l : null;
         }
 
         static State Find(Runtime rt, int hash)
@@ -266,33 +283,33 @@ namespace UnityEngine
             return sp > 0f ? len / sp : len;
         }
 
-        float Normalized(Runtime rt)
+        float Normalized(Layer l)
         {
-            return rt.current != null && ClipLength(rt.current) > 0f ? rt.normalizedTime : 1f;
+            return l.current != null && ClipLength(l.current) > 0f ? l.normalizedTime : 1f;
         }
 
-        AnimatorStateInfo Info(Runtime rt)
+        AnimatorStateInfo Info(Layer l)
         {
-            if (rt.current == null)
+            if (l == null || l.current == null)
             {
                 return default;
             }
             return new AnimatorStateInfo
             {
-                m_FullPath = rt.current.fullPath,
-                m_Name = rt.current.shortName,
-                m_Length = StateLength(rt.current),
-                m_NormalizedTime = Normalized(rt)
+                m_FullPath = l.current.fullPath,
+                m_Name = l.current.shortName,
+                m_Length = StateLength(l.current),
+                m_NormalizedTime = Normalized(l)
             };
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            Runtime rt = Rt();
             if (layerIndex != 0)
             {
-                return default;
+                return Info(LayerOf(rt, layerIndex));
             }
-            Runtime rt = Rt();
             if (rt.graph != null && rt.graph.valid && rt.graph.root != null && rt.graph.root.clip != null)
             {
                 PlayableNode n = rt.graph.root;
@@ -306,7 +323,7 @@ namespace UnityEngine
                     m_NormalizedTime = len > 0f ? (float)(n.time / len) : 1f
                 };
             }
-            return Info(rt);
+            return Info(LayerOf(rt, 0));
         }
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
@@ -377,14 +394,16 @@ namespace UnityEngine
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            if (layer > 0)
+            Runtime rt = Rt();
+            State target = stateNameHash == 0 ? null : Find(rt, stateNameHash);
+            Layer l = LayerOf(rt, layer >= 0 ? layer : target?.layer ?? 0);
+            if (l == null)
             {
                 return;
             }
-            Runtime rt = Rt();
-            rt.pending = true;
-            rt.pendingHash = stateNameHash;
-            rt.pendingTime = normalizedTime;
+            l.pending = true;
+            l.pendingHash = stateNameHash;
+            l.pendingTime = normalizedTime;
         }
 
         public void Rebind()
@@ -465,62 +484,12 @@ namespace UnityEngine
                     return;
                 }
             }
-            if (rt.current == null)
-            {
-                return;
-            }
             rt.evaluating = true;
             try
             {
-                if (rt.pending)
+                foreach (Layer layer in new List<Layer>(rt.layers.Values))
                 {
-                    rt.pending = false;
-                    State target = rt.pendingHash == 0 ? rt.current : Find(rt, rt.pendingHash);
-                    if (target != null)
-                    {
-                        float start = float.IsNegativeInfinity(rt.pendingTime) ? (target == rt.current ? rt.normalizedTime : 0f) : rt.pendingTime;
-                        if (target == rt.current && rt.entered)
-                        {
-                            rt.normalizedTime = start;
-                        }
-                        else
-                        {
-                            Go(rt, target, start);
-                        }
-                    }
-                }
-                bool justEntered = false;
-                if (!rt.entered)
-                {
-                    Go(rt, rt.current, rt.normalizedTime);
-                    justEntered = true;
-                }
-                float len = StateLength(rt.current);
-                if (len > 0f)
-                {
-                    rt.normalizedTime += dt * Math.Sign(rt.current.data.speed) / len;
-                }
-                for (int guard = 0; guard < 16; guard++)
-                {
-                    AnimatorTransitionData t = FindTransition(rt);
-                    if (t == null)
-                    {
-                        break;
-                    }
-                    Consume(rt, t);
-                    Go(rt, FindByName(rt, t.to), 0f);
-                    justEntered = true;
-                }
-                if (!justEntered && rt.current != null)
-                {
-                    AnimatorStateInfo info = Info(rt);
-                    foreach (StateMachineBehaviour b in rt.current.behaviours)
-                    {
-                        if (b != null)
-                        {
-                            b.OnStateUpdate(this, info, 0);
-                        }
-                    }
+                    Evaluate(rt, layer, dt);
                 }
             }
             finally
@@ -529,36 +498,112 @@ namespace UnityEngine
             }
         }
 
-        void Go(Runtime rt, State to, float normalizedTime)
+        void Evaluate(Runtime rt, Layer l, float dt)
         {
-            State from = rt.current;
-            bool exit = rt.entered && from != null;
-            AnimatorStateInfo old = Info(rt);
-            rt.current = to;
-            rt.normalizedTime = normalizedTime;
-            rt.entered = true;
+            if (l.pending)
+            {
+                l.pending = false;
+                State target = l.pendingHash == 0 ? l.current : Find(rt, l.pendingHash);
+                if (target != null && target.layer == l.current.layer)
+                {
+                    float start = float.IsNegativeInfinity(l.pendingTime) ? (target == l.current ? l.normalizedTime : 0f) : l.pendingTime;
+                    if (target == l.current && l.entered)
+                    {
+                        l.normalizedTime = start;
+                    }
+                    else
+                    {
+                        Go(l, target, start);
+                    }
+                }
+            }
+            bool justEntered = false;
+            if (!l.entered)
+            {
+                Go(l, l.current, l.normalizedTime);
+                justEntered = true;
+            }
+            float len = StateLength(l.current);
+            if (len > 0f)
+            {
+                State playing = l.current;
+                float from = l.normalizedTime;
+                l.normalizedTime += dt * Math.Sign(playing.data.speed) / len;
+                SendEvents(playing, from, l.normalizedTime);
+            }
+            for (int guard = 0; guard < 16 && l.current != null; guard++)
+            {
+                AnimatorTransitionData t = FindTransition(rt, l);
+                if (t == null)
+                {
+                    break;
+                }
+                Consume(rt, t);
+                Go(l, FindByName(rt, t.to), 0f);
+                justEntered = true;
+            }
+            if (!justEntered && l.current != null)
+            {
+                AnimatorStateInfo info = Info(l);
+                foreach (StateMachineBehaviour b in l.current.behaviours)
+                {
+                    if (b != null)
+                    {
+                        b.OnStateUpdate(this, info, l.current.layer);
+                    }
+                }
+            }
+        }
+
+        // The clip's events whose time the playback passed (Unity's AnimationEvent: a method on the animator's object).
+        void SendEvents(State state, float from, float to)
+        {
+            AnimationClip clip = state.data.clip;
+            float length = ClipLength(state);
+            if (clip == null || clip.events == null || length <= 0f)
+            {
+                return;
+            }
+            foreach (StandIn.AnimationEventData e in clip.events)
+            {
+                float at = e.time / length;
+                if (from < at && at <= to)
+                {
+                    gameObject.SendMessage(e.functionName);
+                }
+            }
+        }
+
+        void Go(Layer l, State to, float normalizedTime)
+        {
+            State from = l.current;
+            bool exit = l.entered && from != null;
+            AnimatorStateInfo old = Info(l);
+            l.current = to;
+            l.normalizedTime = normalizedTime;
+            l.entered = true;
             if (exit)
             {
                 foreach (StateMachineBehaviour b in from.behaviours)
                 {
                     if (b != null)
                     {
-                        b.OnStateExit(this, old, 0);
+                        b.OnStateExit(this, old, from.layer);
                     }
                 }
             }
             to.data.clip?.Apply(gameObject);
-            AnimatorStateInfo info = Info(rt);
+            AnimatorStateInfo info = Info(l);
             foreach (StateMachineBehaviour b in to.behaviours)
             {
                 if (b != null)
                 {
-                    b.OnStateEnter(this, info, 0);
+                    b.OnStateEnter(this, info, to.layer);
                 }
             }
         }
 
-        AnimatorTransitionData FindTransition(Runtime rt)
+        AnimatorTransitionData FindTransition(Runtime rt, Layer l)
         {
             List<AnimatorTransitionData> all = rt.source.transitions;
             if (all == null)
@@ -574,16 +619,16 @@ namespace UnityEngine
                         continue;
                     }
                     bool any = string.IsNullOrEmpty(t.from) || t.from == "Any";
-                    if (any != (pass == 0) || (!any && t.from != rt.current.data.name))
+                    if (any != (pass == 0) || (!any && t.from != l.current.data.name))
                     {
                         continue;
                     }
                     State to = FindByName(rt, t.to);
-                    if (to == null || (any && to == rt.current && !t.canTransitionToSelf))
+                    if (to == null || to.layer != l.current.layer || (any && to == l.current && !t.canTransitionToSelf))
                     {
                         continue;
                     }
-                    if (t.hasExitTime && Normalized(rt) < t.exitTime)
+                    if (t.hasExitTime && Normalized(l) < t.exitTime)
                     {
                         continue;
                     }

@@ -2,7 +2,7 @@
 // Animation (Unity engine; not rebuilt). A controller is a data asset loaded from JSON by Resources:
 // {"$type": "RuntimeAnimatorController", "name": "...", "defaultState": "Idle",
 //  "parameters": [{"name": "Open", "type": "Bool", "defaultBool": false}],
-//  "states": [{"name": "Idle", "length": 1, "speed": 1, "clip": null, "behaviours": [{"$type": "SomeBehaviour"}]}],
+//  "states": [{"name": "Idle", "layer": 0, "length": 1, "speed": 1, "clip": null, "behaviours": [{"$type": "SomeBehaviour"}]}],
 //  "transitions": [{"from": "Any", "to": "Idle", "conditions": [{"mode": "If", "parameter": "Open", "threshold": 0}],
 //                   "hasExitTime": false, "exitTime": 1, "canTransitionToSelf": false}]}
 using System;
@@ -89,17 +89,25 @@ namespace UnityEngine
     public sealed class AnimationClip : Motion
     {
         // Data: {"$type": "AnimationClip", "name": "Attack", "length": 0.5, "loop": false,
-        //        "values": [{"component": "CanvasGroup", "property": "alpha", "value": 1}]}
-        // The values are the clip's animated properties, set on the animator's object when its state is entered.
+        //        "values": [{"path": "Child/Grandchild", "component": "CanvasGroup", "property": "alpha", "value": 1}],
+        //        "events": [{"time": 0.25, "functionName": "AnimSync"}]}
+        // The values are the clip's animated properties, set on the animator's object (or the child at "path") when its
+        // state is entered; an event calls its method on the animator's object when the playback passes its time.
         public float length = 1f;
         [SerializeField] internal bool loop;
         [SerializeField] internal List<StandIn.AnimatedValue> values = new List<StandIn.AnimatedValue>();
+        [SerializeField] internal List<StandIn.AnimationEventData> events = new List<StandIn.AnimationEventData>();
 
         internal void Apply(GameObject target)
         {
             foreach (StandIn.AnimatedValue v in values)
             {
-                foreach (Component c in target.components)
+                Transform at = target.transform;
+                foreach (string part in (v.path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    at = at?.children.Find(c => c.gameObject.name == part);
+                }
+                foreach (Component c in at != null ? at.gameObject.components : new List<Component>())
                 {
                     if (c.GetType().Name != v.component)
                     {
@@ -175,6 +183,7 @@ namespace UnityEngine.StandIn
     internal class AnimatorStateData
     {
         public string name = "";
+        public int layer;
         public float length;
         public float speed = 1f;
         public AnimationClip clip;
@@ -203,9 +212,17 @@ namespace UnityEngine.StandIn
     [Serializable]
     internal class AnimatedValue
     {
+        public string path = "";
         public string component = "";
         public string property = "";
         public float value;
+    }
+
+    [Serializable]
+    internal class AnimationEventData
+    {
+        public float time;
+        public string functionName = "";
     }
 
     [Serializable]

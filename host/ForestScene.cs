@@ -1,0 +1,144 @@
+// SCN_Forest as the editor's scene file holds it, and the battle pieces the managers root holds for every battle
+// (host; no Unity counterpart). The map calls BattleSetup before the battle scene loads, and PlayerController,
+// CameraController and BattleScreen outlive scenes, so BattleManager with its judge and setup, AIController and the
+// grid highlighter sit on the managers root beside them. BattleIntro shares BattleScreen's object and animator
+// (Animators/BattleScreen): its setup and battle-start animations bring the battle HUD in. The scene holds the grid.
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        public const string ForestScene = "SCN_Forest";
+
+        // The forest: a 9 x 6 grid of tiles one world unit apart (coordinates x, y at local x, 0, y).
+        static void ForestBuilder()
+        {
+            Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
+            GameObject grid = Go("Grid");
+            for (int x = 0; x < 9; x++)
+            {
+                for (int y = 0; y < 6; y++)
+                {
+                    GameObject tile = Go("Tile " + x + "," + y, grid.transform);
+                    tile.transform.localPosition = new Vector3(x, 0f, y);
+                    Add<Tile>(tile, "coordinates", new Vector2(x, y));
+                }
+            }
+            Add<Grid>(grid, "size", new Vector2(9, 6));
+        }
+
+        static void BattleParts(Transform root, Transform canvas, Transform prefabs)
+        {
+            GameObject manager = Go("BattleManager", root);
+            Add<BattleJudge>(Go("BattleJudge", manager.transform));
+            Add<BattleSetup>(Go("BattleSetup", manager.transform));
+            Add<BattleManager>(manager, "showBombTutorial", Load<global::Boolean>("Booleans/ShowBombTutorial"));
+            Add<AIController>(Go("AIController", root));
+            Highlighter(root, prefabs);
+            CameraController camera = root.GetComponentInChildren<CameraController>(true);
+            Get<Camera>(camera, "camera").gameObject.AddComponent<CameraShake>();
+            ResourcesLibrary library = root.GetComponentInChildren<ResourcesLibrary>(true);
+            Set(library, "actionPointSprite", Load<Sprite>("Sprites/ActionPoint"));
+            Set(library, "blankActionPointSprite", Load<Sprite>("Sprites/ActionPointSpent"));
+            Set(library, "statusEffectIcons", new[] { Load<Sprite>("Sprites/StatusIcon_Unaware"), Load<Sprite>("Sprites/StatusIcon_Bleed"),
+                Load<Sprite>("Sprites/StatusIcon_Focus") });
+            UnitSnapshot snapshot = Get<UnitSnapshot>(root.GetComponentInChildren<BattleSnapshots>(true), "snapshotPrefab");
+            Set(snapshot, "actionPointGlows", Many<Image>("APGlow", snapshot.transform, 2));
+            BattleScreen screen = root.GetComponentInChildren<BattleScreen>(true);
+            screen.transform.SetParent(canvas, false);
+            GameObject popUp = Prefab("DamagePopUp", prefabs);
+            Add<AutoDestroy>(popUp, "lifeTime", 1f);
+            Set(screen, "damagePopUp", Add<DamagePopUp>(popUp, "text", MakeText("Text", popUp.transform)));
+            BattleHud(screen, prefabs);
+        }
+
+        // The highlighter's pools as its editor Setup command made them, from its particle and marker prefabs.
+        static void Highlighter(Transform root, Transform prefabs)
+        {
+            GameObject particles = Prefab("TileParticles", prefabs);
+            particles.AddComponent<ParticleSystem>();
+            GameObject path = Prefab("PathHighlight", prefabs);
+            Go("Particles", path.transform).AddComponent<ParticleSystem>();
+            GridHighlighter highlighter = Add<GridHighlighter>(Go("GridHighlighter", root), "particlesPrefab", particles, "pathHighlightPrefab", path);
+            typeof(GridHighlighter).GetMethod("EditorSetup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(highlighter, null);
+        }
+
+        // The battle HUD inside BattleScreen: the intro's banners and start button, the unit panels, the action bar.
+        static void BattleHud(BattleScreen screen, Transform prefabs)
+        {
+            GameObject go = screen.gameObject;
+            CanvasGroup group = go.AddComponent<CanvasGroup>();
+            group.alpha = 0f;
+            group.interactable = group.blocksRaycasts = false;
+            go.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/BattleScreen");
+            Transform setup = Banner("SetupBanner", go.transform), start = Banner("StartBanner", go.transform), phase = Banner("PhaseBanner", go.transform);
+            MakeLocalized("SetupText", setup, "UI/SETUPFORCES");
+            Button startButton = MakeButton("StartBattleButton", go.transform);
+            startButton.gameObject.AddComponent<CanvasGroup>();
+            MakeLocalized("Label", startButton.transform, "UI/STARTBATTLE");
+            BattleIntro intro = Add<BattleIntro>(go, "startBattleButton", startButton, "battleActions", Get<BattleActionsListener>(screen, "battleActions"),
+                "phaseImages", Many<Image>("PhaseImage", phase, 4), "playerPhaseColors", new Color[3], "enemyPhaseColors", new Color[3],
+                "phaseTextLocalizer", MakeLocalized("PhaseText", phase), "phaseTextBGLocalizer", MakeLocalized("PhaseShadow", phase),
+                "startBattleLocalizers", new[] { MakeLocalized("StartText", start) });
+            startButton.onClick.AddListener(intro.PlayBattleStartAnim);
+            UnitPanels(go.transform, prefabs);
+            ActionBar(go.transform);
+            GameObject arrow = Ui("ActiveUnitArrow", go.transform);
+            Ui("Arrow", arrow.transform).AddComponent<Image>();
+            arrow.AddComponent<ActiveUnitArrow>();
+        }
+
+        static Transform Banner(string name, Transform parent)
+        {
+            GameObject banner = Ui(name, parent);
+            banner.AddComponent<CanvasGroup>().alpha = 0f;
+            return banner.transform;
+        }
+
+        // The playing unit's panel and the inspected unit's panel: name, HP, MP, focus, attributes, AP icons.
+        static void UnitPanels(Transform parent, Transform prefabs)
+        {
+            GameObject go = Ui("BattleScreenUnits", parent);
+            go.AddComponent<Animator>();
+            GameObject icon = Prefab("StatusEffectIcon", prefabs);
+            var fields = new List<object> { "statusEffectIconPrefab", Add<StatusEffectIcon>(icon, "statusIcon", icon.AddComponent<Image>()) };
+            foreach (var (field, name) in new[] { ("unit", "Unit"), ("selectedUnit", "Inspected") })
+            {
+                Transform panel = Ui(name + "Panel", go.transform).transform;
+                fields.AddRange(new object[] { field + "NameText", MakeLocalized(name + "Name", panel), field + "HealthValue", MakeText(name + "HP", panel),
+                    field + "ManaValue", MakeText(name + "MP", panel), field + "FuryValue", MakeText(name + "Focus", panel),
+                    field + "MightValue", MakeText(name + "Might", panel), field + "FinesseValue", MakeText(name + "Finesse", panel),
+                    field + "ArmorValue", MakeText(name + "Armor", panel), field + "ActionPoints", Many<Image>(name + "AP", panel, 2),
+                    field + "FuryBarFills", Many<Image>(name + "FocusBar", panel, 2), field + "StatusEffectsGrid", Ui(name + "Statuses", panel).transform });
+            }
+            Add<BattleScreenUnits>(go, fields.ToArray());
+        }
+
+        // The action bar: attack, focus and three skill buttons, move, guard, items and end turn, their AP icons.
+        static void ActionBar(Transform parent)
+        {
+            GameObject go = Ui("BattleScreenActions", parent);
+            var skills = new List<SkillActionButton>();
+            foreach (string name in new[] { "AttackButton", "FocusButton", "Skill1Button", "Skill2Button", "Skill3Button" })
+            {
+                GameObject button = Ui(name, go.transform);
+                GameObject cost = Ui("Cost", button.transform);
+                skills.Add(Add<SkillActionButton>(button, "skillIcon", Ui("Icon", button.transform).AddComponent<Image>(), "resourceCostGroup", cost,
+                    "resourceText", MakeText("Resource", cost.transform), "resourceValue", MakeText("Value", cost.transform)));
+            }
+            Button move = MakeButton("MoveButton", go.transform), guard = MakeButton("GuardButton", go.transform);
+            Button items = MakeButton("ItemsButton", go.transform), endTurn = MakeButton("EndTurnButton", go.transform);
+            var buttons = new List<Selectable>(skills) { move, guard, items, endTurn };
+            Add<BattleScreenActions>(go, "attackButton", skills[0], "focusButton", skills[1], "skillButtons", skills.GetRange(2, 3),
+                "moveButton", move, "guardButton", guard, "itemsButton", items, "endTurnButton", endTurn, "buttons", buttons,
+                "moveAPIcons", Many<Image>("MoveAP", move.transform, 2), "guardAPIcons", Many<Image>("GuardAP", guard.transform, 2),
+                "focusAPIcons", Many<Image>("FocusAP", skills[1].transform, 2), "consumptionAPIcons", Many<Image>("CostAP", go.transform, 2));
+        }
+    }
+}
