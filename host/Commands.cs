@@ -349,7 +349,7 @@ namespace Host
                 }
                 Engine.PressKey(key);
                 Engine.Frames(2);
-                if (hovered.GetValue(player) == at && at != null)
+                if (hovered.GetValue(player) == at)
                 {
                     output.WriteLine("tile: the battle cursor does not move (no control of the battle now)");
                     return;

@@ -99,7 +99,7 @@ namespace UnityEngine
             public List<State> states = new List<State>();
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
             public SortedDictionary<int, Layer> layers = new SortedDictionary<int, Layer>();
-            public bool evaluating;
+            public int depth;
             public bool resetOnEnable;
             public GraphData graph;
         }
@@ -459,7 +459,8 @@ namespace UnityEngine
         void Evaluate(float deltaTime)
         {
             Runtime rt = Rt();
-            if (rt.evaluating)
+            // A state callback may update the animator again (SetTriggerInstant), as Unity allows; the depth bounds a loop.
+            if (rt.depth > 2)
             {
                 return;
             }
@@ -484,7 +485,7 @@ namespace UnityEngine
                     return;
                 }
             }
-            rt.evaluating = true;
+            rt.depth++;
             try
             {
                 foreach (Layer layer in new List<Layer>(rt.layers.Values))
@@ -494,7 +495,7 @@ namespace UnityEngine
             }
             finally
             {
-                rt.evaluating = false;
+                rt.depth--;
             }
         }
 
