@@ -14,16 +14,17 @@ namespace Host
     {
         static void HudScreens(Transform canvas, Transform prefabs)
         {
-            PlayerHud(canvas);
+            PlayerHud(canvas, prefabs);
             CustomizationScreenBuilder(canvas, prefabs);
             GlossaryScreenBuilder(canvas);
             DialogueScreenBuilder(canvas);
             GameObject tooltip = Ui("InteractableTooltip", canvas);
             Add<InteractableTooltip>(tooltip, "textLocalizer", MakeLocalized("Text", tooltip.transform));
+            StoryScreens(canvas);
         }
 
         // PlayerScreen: its animator shows and hides it (Animators/PlayerScreen); the quest log sits inside it.
-        static void PlayerHud(Transform canvas)
+        static void PlayerHud(Transform canvas, Transform prefabs)
         {
             GameObject go = Ui("PlayerScreen", canvas);
             go.AddComponent<CanvasGroup>();
@@ -38,7 +39,10 @@ namespace Host
             TextLocalizer location = MakeLocalized("Location", box.transform);
             LocationBox locationBox = Add<LocationBox>(box, "rectTransform", box.transform, "textRectTransform", location.transform, "textLocalizer", location);
             GameObject quests = Ui("QuestLog", go.transform);
-            Add<QuestLog>(quests, "contentTransform", Ui("Content", quests.transform).transform, "scrollRect", ScrollView("Scroll", quests.transform));
+            GameObject entry = Prefab("QuestLogEntry", prefabs);
+            entry.AddComponent<Toggle>();
+            Add<QuestLog>(quests, "contentTransform", Ui("Content", quests.transform).transform, "scrollRect", ScrollView("Scroll", quests.transform),
+                "questLogEntryPrefab", Add<QuestLogEntry>(entry, "titleText", MakeText("Title", entry.transform)), "questLogDivisionPrefab", Prefab("QuestLogDivision", prefabs));
             Add<QuestManager>(quests);
             Add<PlayerScreen>(go, "topRightGroup", group.gameObject, "optionsButton", options, "glossaryButton", glossary, "customizeButton", customize,
                 "questsToggle", toggle.GetComponent<Toggle>(), "unspentPointsGroup", points, "unspentPointsText", MakeText("Points", points.transform),
@@ -135,13 +139,21 @@ namespace Host
             go.AddComponent<Animator>();
             GameObject answers = Ui("Answers", go.transform);
             answers.AddComponent<CanvasGroup>();
+            for (int i = 1; i <= 5; i++)
+            {
+                MakeLocalized("Text", MakeButton("Answer" + i, answers.transform).transform);
+            }
             Button answerPrefab = MakeButton("AnswerButton", Ui("AnswerPrefab", go.transform, false).transform);
             MakeLocalized("Answer", answerPrefab.transform);
-            TextMeshProUGUI text = MakeText("DialogueText", go.transform);
+            GameObject box = Ui("DialogueBox", go.transform);
+            TextLocalizer leftName = MakeLocalized("LeftName", box.transform), rightName = MakeLocalized("RightName", box.transform);
+            TextMeshProUGUI text = MakeText("DialogueText", box.transform);
             Add<TextTyper>(text.gameObject, "targetText", text);
             DialogueScreen screen = Add<DialogueScreen>(go, "dialogueText", text, "answersCanvasGroup", answers.GetComponent<CanvasGroup>(),
                 "answerButtonPrefab", answerPrefab, "selectablesContainer", answers.transform, "skipButton", MakeButton("SkipButton", go.transform),
-                "continueButton", MakeButton("ContinueButton", go.transform));
+                "continueButton", MakeButton("ContinueButton", go.transform), "dialogueCanvasGroup", box.AddComponent<CanvasGroup>(),
+                "leftNameText", leftName.GetComponent<TextMeshProUGUI>(), "leftNameLocalizer", leftName, "rightNameText", rightName.GetComponent<TextMeshProUGUI>(),
+                "rightNameLocalizer", rightName, "reactionObjects", new List<GameObject>(), "chaosIcon", Add<ChaosIcon>(Ui("ChaosIcon", go.transform)));
             Parts(screen, typeof(TextLocalizer), typeof(ScaleTransitioner));
             Add<DialogueManager>(go);
         }

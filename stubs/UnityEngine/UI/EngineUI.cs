@@ -168,14 +168,16 @@ namespace UnityEngine.StandIn
                 return false;
             }
             ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+            // Whether it responds is read before the click: a button may hide or lock itself on its click.
+            var s = pressed.GetComponent<Selectable>();
+            bool interactable = s == null || s.IsInteractable();
             bool clicked = false;
             if (pressed == clickHandler && data.eligibleForClick && pressed.activeInHierarchy)
             {
                 clicked = ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
             }
             data.pointerPress = null;
-            var s = pressed.GetComponent<Selectable>();
-            if (s != null && !s.IsInteractable())
+            if (!interactable)
             {
                 return false;
             }

@@ -52,6 +52,14 @@ public class QuestManager:MonoBehaviour
         quest.successful = successful;
 
         questLog.SetEntryCompleted(quest.hash, successful);
+
+        if (successful)
+        {
+            report.Clear();
+            report.AddRewards(quest);
+            AbstractMessenger<SystemMessages>.Broadcast<Rewards, EventCollection, bool>(SystemMessages.PrepareVictoryScreen, report, null, true);
+            AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.ShowVictoryScreen);
+        }
     }
 
     void OnWillLoadGame()

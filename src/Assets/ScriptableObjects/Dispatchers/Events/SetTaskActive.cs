@@ -8,6 +8,12 @@ public class SetTaskActive : GameEvent
 
 	public override void Execute()
 	{
+		if (quest.state == QuestState.NotStarted)
+		{
+			quest.state = QuestState.Started;
+			QuestManager.Instance.AddQuest(quest);
+		}
+
 		task.active = true;
 		QuestLog.Instance.AddTask(task);
 	}

@@ -51,6 +51,7 @@ public class VictoryScreen : ScreenBase
     #region NON-SERIALIZED FIELDS
     public static VictoryScreen Instance;
     private EventCollection continueEvents;
+    private Rewards questReport;
     private int cogniEarned;
     private int experienceEarned;
     private int experienceToGive;
@@ -138,7 +139,14 @@ public class VictoryScreen : ScreenBase
             var emission = particleSystems[i].emission;
             emission.enabled = false;
         }
-        BattleManager.Instance.ApplyBattleRewards();
+        if (questReport != null)
+        {
+            questReport.ApplyInventoryRewards();
+        }
+        else
+        {
+            BattleManager.Instance.ApplyBattleRewards();
+        }
         GameManager.EventSystem.SetSelectedGameObject(null);
         StartCoroutine(anim.PlayAndExecute(hash_Victory, () =>
         {
@@ -152,6 +160,7 @@ public class VictoryScreen : ScreenBase
         continueButtonLocalizer.SetKey("UI/SKIP");
         cogniEarnedGroup.SetActive(GameManager.CogniEnabled);
         continueEvents = events;
+        questReport = isQuest ? report : null;
         experienceEarned = report.experience;
         experienceToGive = report.experience;
         cogniEarned = report.experience / 2;

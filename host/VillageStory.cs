@@ -1,0 +1,62 @@
+// The village's story as the editor's scene and persistent canvas hold it (issue 12; host, no Unity counterpart):
+// the Elder, an NPC whose dialogue (Story/Dialogues/Elder) starts the well quest, with its marker and its reaction
+// once asked; the old well that completes the quest's tasks, then the quest; the Elder's scene event
+// (Story/Events/ElderCalls). On the managers root: the item rewards popup and the victory screen that shows a
+// completed quest's rewards.
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        static void StoryInVillage(Transform village)
+        {
+            GameObject elder = Go("Elder", village);
+            elder.transform.position = new Vector3(-4f, 2f, 0f);
+            elder.AddComponent<BoxCollider2D>();
+            Interactive(elder.AddComponent<Interactable>(), "Story/Events/TalkToElder", Load<ReactionCollection>("Story/Events/ElderReactions"));
+            Add<InteractableMarker>(elder, "marker", MakeText("ElderMarker", elder.transform, "!").gameObject,
+                "markables", new[] { Load<Quest>("Story/Quests/ClearTheWell") });
+            GameObject well = Go("OldWell", village);
+            well.transform.position = new Vector3(4f, 2f, 0f);
+            well.AddComponent<BoxCollider2D>();
+            Interactive(well.AddComponent<Interactable>(), "Story/Events/WellIdle", Load<ReactionCollection>("Story/Events/WellReactions"));
+            GameObject calls = Go("ElderCalls", village);
+            Add<SceneEvent>(calls, "eventCollection", Load<EventCollection>("Story/Events/ElderReminder"),
+                "sceneEventReference", Load<EventDispatcherReference>("Story/Events/ElderCalls"));
+        }
+
+        static void StoryScreens(Transform canvas)
+        {
+            GameObject popup = Ui("ItemRewardsPopup", canvas);
+            Add<ItemRewardsPopup>(popup, "closeButton", MakeButton("RewardsCloseButton", popup.transform), "itemsContainer", Ui("Items", popup.transform).transform);
+            VictoryScreenBuilder(canvas);
+        }
+
+        static void VictoryScreenBuilder(Transform canvas)
+        {
+            GameObject go = Ui("VictoryScreen", canvas);
+            go.AddComponent<Animator>();
+            var slots = new List<VictoryUnitSlot>();
+            for (int i = 1; i <= 4; i++)
+            {
+                GameObject slot = Ui("UnitSlot" + i, go.transform);
+                slot.AddComponent<Animator>();
+                slots.Add(Add<VictoryUnitSlot>(slot));
+            }
+            Button continueButton = MakeButton("ContinueButton", go.transform);
+            VictoryScreen screen = Add<VictoryScreen>(go, "continueButton", continueButton, "retryButton", MakeButton("RetryButton", go.transform),
+                "rankContinueButton", MakeButton("RankContinueButton", go.transform), "lootContainer", Ui("Loot", go.transform).transform,
+                "continueButtonLocalizer", MakeLocalized("ContinueLabel", continueButton.transform), "unitSlots", slots,
+                "cogniEarnedText", MakeText("Cogni", go.transform), "experienceEarnedText", MakeText("Experience", go.transform),
+                "rankingGems", Array.ConvertAll(Many<RectTransform>("Gem", go.transform, 3), gem => gem.gameObject),
+                "particleSystems", Many<ParticleSystem>("GemParticles", go.transform, 3), "titleTexts", Many<TextMeshProUGUI>("Title", go.transform, 1));
+            Parts(screen, typeof(TextLocalizer));
+        }
+    }
+}
