@@ -1,0 +1,171 @@
+// The village's story (issue 12): jobs W4, W5, W6 through the host's commands, then the quest and reaction rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+[Collection("Engine")]
+public class StoryTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
+    readonly CommandRunner runner = new CommandRunner(new StringWriter());
+
+    public StoryTests()
+    {
+        runner.Boot(data);
+        runner.Run(new[] { "wait 13" });
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(data))
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    string Screen(params string[] commands)
+    {
+        runner.Run(commands);
+        runner.Execute("screen");
+        return runner.LastScreen;
+    }
+
+    void ToVillage()
+    {
+        runner.Run(new[] { "click StartGameButton", "click NormalModeButton", "click SaveSlot1", "wait 8", "click VillageNode", "wait 2" });
+    }
+
+    // From the Elder's first line: accept, take the potion, to the dialogue's end.
+    static readonly string[] Accept = { "click ContinueButton", "wait 2", "click Answer1", "wait 1", "click RewardsCloseButton", "wait 3", "click ContinueButton", "wait 2" };
+    static readonly string[] Refuse = { "click ContinueButton", "wait 2", "click Answer2", "wait 3", "click ContinueButton", "wait 2" };
+
+    static T Asset<T>(string path) where T : UnityEngine.Object
+    {
+        return Resources.Load<T>(path);
+    }
+
+    [Fact]
+    public void W4_TheElderTalksThenReactsOnceAskedAndItsSceneEventRunsOncePerDispatch()
+    {
+        ToVillage();
+        Assert.Contains("DialogueText: \"Ah, a traveller.\"", Screen("click Elder", "wait 1"));
+        runner.Run(Accept);
+        Assert.True(Asset<global::Boolean>("Story/Booleans/ElderAsked").isTrue);
+
+        runner.Run(new[] { "click ExitToMap", "wait 3", "click VillageNode", "wait 3" });
+        var shown = new List<TextPhase>();
+        AbstractMessenger<DialogueMessages>.AddHandler<TextPhase>(DialogueMessages.ShowTextPhase, shown.Add);
+        Assert.Contains("DialogueText: \"Is the well clear yet?\"", Screen("click Elder", "wait 2"));
+        Assert.Equal(new[] { "Waiting" }, shown.ConvertAll(p => p.name));
+    }
+
+    [Fact]
+    public void W5_TheDialogueTypesShowsPassingAnswersMovesChaosRunsItsEventsAndEnds()
+    {
+        ToVillage();
+        runner.SettleSeconds = 0f;
+        runner.Execute("click Elder");
+        runner.SettleSeconds = 1f;
+        TextMeshProUGUI text = SceneKit.Get<TextMeshProUGUI>(DialogueScreen.Instance, "dialogueText");
+        var typed = new List<string>();
+        Assert.True(Engine.RunUntil(() => { typed.Add(text.text); return text.text == "Ah, a traveller."; }, 2));
+        Assert.Contains(typed, t => t.Length > 0 && t.Length < "Ah, a traveller.".Length);
+
+        string answers = Screen("wait 1", "click ContinueButton", "wait 2");
+        Assert.Contains("Text: \"I will clear it.\"", answers);
+        Assert.Contains("Text: \"Clear it yourself.\"", answers);
+        Assert.DoesNotContain("The well is clear already.", answers);
+        Assert.DoesNotContain("Answer3", answers);
+        Assert.Contains("\"Think it over. The offer stands.\"", Screen("click Answer2", "wait 3"));
+        Assert.Equal(1, ChaosManager.Instance.chaosValue);
+        string ended = Screen("click ContinueButton", "wait 2");
+        Assert.Empty(GameManager.States);
+        Assert.Contains("button OptionsButton", ended);
+
+        Item potion = Asset<Item>("Items/Item_Potion");
+        int potions = potion.amountOwned;
+        Assert.Contains("button Answer1", Screen("click Elder", "wait 2", "click SkipButton"));
+        runner.Run(new[] { "click Answer1", "wait 1" });
+        Assert.True(Asset<global::Boolean>("Story/Booleans/ElderAsked").isTrue);
+        Assert.Equal(potions + 1, potion.amountOwned);
+        Assert.Contains("\"So you came back after all.\"", Screen("click RewardsCloseButton", "wait 3"));
+    }
+
+    [Fact]
+    public void W6_TheWellQuestIsListedItsTasksCompleteAndTheQuestPays()
+    {
+        ToVillage();
+        Assert.DoesNotContain("ElderMarker", Screen());
+        Assert.Contains("ElderMarker: \"!\"", Screen(new[] { "click Elder", "wait 1" }.Concat(Refuse).ToArray()));
+        string accepted = Screen(new[] { "click Elder", "wait 1" }.Concat(Accept).ToArray());
+        Assert.Contains("Title: \"Clear the well\"\n  text   Title: \"Lower the bucket\"", accepted);
+        Assert.DoesNotContain("ElderMarker", accepted);
+
+        string first = Screen("click OldWell");
+        Assert.Contains("Title: \"Clear the well\"\n  text   Title: \"Raise the bucket\"", first);
+        Assert.DoesNotContain("Lower the bucket", first);
+        Assert.DoesNotContain("Raise the bucket", Screen("click OldWell"));
+        Item potion = Asset<Item>("Items/Item_Potion");
+        int potions = potion.amountOwned;
+        string victory = Screen("click OldWell", "wait 2");
+        Assert.Contains("Title1: \"Quest completed\"", victory);
+        Assert.DoesNotContain("Clear the well", victory);
+        Assert.Equal(QuestState.Completed, Asset<Quest>("Story/Quests/ClearTheWell").state);
+
+        runner.Run(new[] { "click RankContinueButton", "click ConfirmButton", "wait 6", "click ContinueButton", "wait 2" });
+        Assert.Equal(10, Inventory.Instance.Cogni);
+        Assert.Equal(potions + 2, potion.amountOwned);
+        Assert.Empty(GameManager.States);
+    }
+
+    [Fact]
+    public void Quests_ATaskStartsItsQuestOnceAndOnlyASuccessfulCompletionPays()
+    {
+        var quest = Asset<Quest>("Story/Quests/ClearTheWell");
+        var complete = ScriptableObject.CreateInstance<SetQuestCompleted>();
+        complete.quest = quest;
+        complete.Execute();
+        Assert.Equal(QuestState.NotStarted, quest.state);
+
+        foreach (Task task in quest.tasks)
+        {
+            var active = ScriptableObject.CreateInstance<SetTaskActive>();
+            active.task = task;
+            active.quest = quest;
+            active.Execute();
+        }
+        Assert.Equal(QuestState.Started, quest.state);
+        Assert.Single(QuestManager.Quests);
+        Assert.Equal(new[] { 3001, 3101, 3102 }, new List<int>(QuestLog.Instance.EntriesDictionary.Keys).ToArray());
+
+        complete.successful = false;
+        complete.Execute();
+        runner.Run(new[] { "wait 1" });
+        Assert.Equal(QuestState.Completed, quest.state);
+        Assert.False(quest.successful);
+        Assert.DoesNotContain(3001, QuestLog.Instance.EntriesDictionary.Keys);
+        Assert.False(VictoryScreen.Instance.gameObject.activeSelf);
+        Assert.Equal(0, Inventory.Instance.Cogni);
+    }
+
+    [Fact]
+    public void Reactions_OnlyAReactionWhoseConditionsAllHoldRuns()
+    {
+        var well = Asset<ReactionCollection>("Story/Events/WellReactions");
+        Assert.False(well.React());
+        Assert.True(ScriptableObject.CreateInstance<ConditionCollection>().Check());
+
+        Asset<global::Boolean>("Story/Booleans/ElderAsked").isTrue = true;
+        Asset<global::Boolean>("Story/Booleans/BucketLowered").isTrue = true;
+        Assert.Equal(new[] { false, true, false }, Array.ConvertAll(well.reactions, r => r.conditionCollection.Check()));
+        Asset<global::Boolean>("Story/Booleans/BucketRaised").isTrue = true;
+        Assert.Equal(new[] { false, false, true }, Array.ConvertAll(well.reactions, r => r.conditionCollection.Check()));
+    }
+}
