@@ -11,6 +11,7 @@ using System.Text;
 using InControl;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -43,6 +44,8 @@ namespace Host
             }
             GameScenes.Register(persistentDataPath);
             SceneManager.LoadScene(GameScenes.FirstScene);
+            // The player's mouse rests mid-screen.
+            Engine.SetMousePosition(new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f));
             Ended = false;
         }
 
@@ -78,6 +81,19 @@ namespace Host
                 case "press":
                     Press(arg);
                     break;
+                case "mouse":
+                    Mouse(arg);
+                    break;
+                case "wheel":
+                    if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float notches))
+                    {
+                        Wheel(notches);
+                    }
+                    else
+                    {
+                        output.WriteLine("wheel: notches expected");
+                    }
+                    break;
                 case "tile":
                     output.WriteLine("tile: no battle grid to point at yet");
                     settle = 0f;
@@ -97,7 +113,7 @@ namespace Host
                     Ended = true;
                     return;
                 default:
-                    output.WriteLine("unknown command '" + command + "' (click, press, tile, wait, screen, quit)");
+                    output.WriteLine("unknown command '" + command + "' (click, press, mouse, wheel, tile, wait, screen, quit)");
                     settle = 0f;
                     break;
             }
@@ -143,33 +159,113 @@ namespace Host
         }
 
         // An action of the game's InControl action sets (by action or field name), else a KeyCode, else a gamepad control,
-        // else the first action whose name starts so.
-        void Press(string name)
+        // else the first action whose name starts so; `A+B` presses several together. Tapped for one frame, or held
+        // for the seconds given after the name.
+        void Press(string arg)
         {
-            Action press = FindAction(name, false);
-            if (press != null)
+            string[] parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            float hold = 0f;
+            if (parts.Length == 0 || (parts.Length > 1 && !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out hold)))
             {
-                press();
+                output.WriteLine("press: a name, then seconds to hold it, expected");
+                return;
             }
-            else if (!name.All(char.IsDigit) && Enum.TryParse(name, true, out KeyCode key))
+            var inputs = new List<Action<bool, bool>>();
+            foreach (string name in parts[0].Split('+'))
             {
-                Engine.PressKey(key);
+                Action<bool, bool> input = FindInput(name);
+                if (input == null)
+                {
+                    output.WriteLine("press: no action, key or control named '" + name + "'");
+                    return;
+                }
+                inputs.Add(input);
             }
-            else if (!name.All(char.IsDigit) && Enum.TryParse(name, true, out InputControlType control))
+            inputs.ForEach(input => input(true, hold <= 0f));
+            if (hold > 0f)
             {
-                Engine.PressControl(control.ToString());
-            }
-            else if ((press = FindAction(name, true)) != null)
-            {
-                press();
-            }
-            else
-            {
-                output.WriteLine("press: no action, key or control named '" + name + "'");
+                Engine.Seconds(hold);
+                inputs.ForEach(input => input(false, false));
             }
         }
 
-        static Action FindAction(string name, bool byPrefix)
+        // The input as (down, for one frame only) => ...: an action's first key or gamepad binding, a key or a control.
+        static Action<bool, bool> FindInput(string name)
+        {
+            Action<bool, bool> input = FindAction(name, false);
+            if (input == null && !name.All(char.IsDigit) && Enum.TryParse(name, true, out KeyCode key))
+            {
+                input = (down, once) => Key(key, down, once);
+            }
+            else if (input == null && !name.All(char.IsDigit) && Enum.TryParse(name, true, out InputControlType control))
+            {
+                input = (down, once) => Control(control.ToString(), down, once);
+            }
+            return input ?? FindAction(name, true);
+        }
+
+        static void Key(KeyCode key, bool down, bool once)
+        {
+            if (once)
+            {
+                Engine.PressKey(key);
+            }
+            else
+            {
+                Engine.SetKey(key, down);
+            }
+        }
+
+        static void Control(string control, bool down, bool once)
+        {
+            if (once)
+            {
+                Engine.PressControl(control);
+            }
+            else
+            {
+                Engine.SetControl(control, down ? 1f : 0f);
+            }
+        }
+
+        // The mouse moves to a screen position; holding a button where one is named, it travels there over a few frames (a drag).
+        void Mouse(string arg)
+        {
+            string[] parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int button = parts.Length > 2 ? Array.IndexOf(new[] { "left", "right", "middle" }, parts[2].ToLowerInvariant()) : -1;
+            if (parts.Length < 2 || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) || (parts.Length > 2 && button < 0))
+            {
+                output.WriteLine("mouse: x y in screen pixels, then left, right or middle for a drag, expected");
+                return;
+            }
+            Vector3 from = Input.mousePosition, to = new Vector3(x, y, 0f);
+            if (button >= 0)
+            {
+                Engine.SetMouseButton(button, true);
+                Engine.Frames(1);
+            }
+            int steps = button >= 0 ? 10 : 1;
+            for (int i = 1; i <= steps; i++)
+            {
+                Engine.SetMousePosition(Vector3.Lerp(from, to, i / (float)steps));
+                Engine.Frames(1);
+            }
+            if (button >= 0)
+            {
+                Engine.SetMouseButton(button, false);
+            }
+        }
+
+        // The wheel turned by some notches (positive: away from the player) for one frame.
+        static void Wheel(float notches)
+        {
+            Engine.SetAxis("Mouse ScrollWheel", notches * 0.1f);
+            Engine.Frames(1);
+            Engine.SetAxis("Mouse ScrollWheel", 0f);
+        }
+
+        static Action<bool, bool> FindAction(string name, bool byPrefix)
         {
             var actions = new List<(string field, string actionName, PlayerAction action)>();
             foreach (Component c in Engine.LiveComponents())
@@ -205,8 +301,8 @@ namespace Host
             }
         }
 
-        // The action's first key or gamepad binding, pressed for one frame as the player would.
-        static Action PressBinding(PlayerAction action)
+        // The action's first key or gamepad binding, as the player would press it.
+        static Action<bool, bool> PressBinding(PlayerAction action)
         {
             var bindings = typeof(PlayerAction).GetField("bindings", AnyInstance)?.GetValue(action) as IEnumerable;
             foreach (Delegate binding in bindings ?? new Delegate[0])
@@ -216,11 +312,11 @@ namespace Host
                 {
                     if (f.GetValue(closure) is Key[] keys && keys.Length > 0)
                     {
-                        return () => Array.ForEach(keys, k => Engine.PressKey((KeyCode)(int)k));
+                        return (down, once) => Array.ForEach(keys, k => Key((KeyCode)(int)k, down, once));
                     }
                     if (f.GetValue(closure) is string control)
                     {
-                        return () => Engine.PressControl(control);
+                        return (down, once) => Control(control, down, once);
                     }
                 }
             }
@@ -233,8 +329,12 @@ namespace Host
             var sb = new StringBuilder();
             var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
             string states = gameManager ? "[" + string.Join(", ", GameManager.States) + "]" : "(no GameManager)";
-            sb.AppendFormat(CultureInfo.InvariantCulture, "--- screen: scene {0}, t={1:0.0}s, states {2}\n",
-                SceneManager.GetActiveScene().name, Time.time, states);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "--- screen: scene {0}, t={1:0.0}s, states {2}{3}\n",
+                SceneManager.GetActiveScene().name, Time.time, states, Cursor.visible ? "" : ", mouse cursor hidden");
+            if (CameraController.Instance is CameraController view && view.Camera && view.Camera.enabled)
+            {
+                sb.AppendFormat(CultureInfo.InvariantCulture, "  (camera at {0:0.0}, {1:0.0}, size {2:0.0})\n", view.transform.position.x, view.transform.position.y, view.CameraSize);
+            }
             if (ScreenFader.Instance && ScreenFader.Instance.GetComponent<CanvasGroup>() is CanvasGroup fader && fader.alpha > 0.01f)
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "  (screen fader at {0:0.00})\n", fader.alpha);
@@ -259,10 +359,15 @@ namespace Host
             {
                 sb.Append("  text   ").Append(go.name).Append(": \"").Append(text.Replace("\n", "\\n")).Append("\"\n");
             }
+            if (go.GetComponent<Image>() is Image image && image.overrideSprite != null && image.enabled && image.canvasRenderer.GetAlpha() > 0.01f)
+            {
+                sb.Append("  image  ").Append(go.name).Append(": ").Append(image.overrideSprite.name).Append('\n');
+            }
             var selectable = go.GetComponent<Selectable>();
             if (selectable != null && selectable.enabled)
             {
-                sb.Append("  button ").Append(go.name).Append(selectable.IsInteractable() ? "" : " (not interactable)").Append('\n');
+                sb.Append("  button ").Append(go.name).Append(selectable.IsInteractable() ? "" : " (not interactable)")
+                    .Append(EventSystem.current && EventSystem.current.currentSelectedGameObject == go ? " (selected)" : "").Append('\n');
             }
             for (int i = 0; i < go.transform.childCount; i++)
             {

@@ -117,7 +117,7 @@ namespace Host
                 story = MakeButton("StoryModeButton", modes), back = MakeButton("BackButton", modes);
             Transform links = Ui("LinkGroup", go.transform).transform;
             Button discord = MakeButton("DiscordButton", links), wishlist = MakeButton("WishlistButton", links);
-            MainMenu menu = Add<MainMenu>(go, "disableOnStart", false, "m_CanBeClosed", false, "selectables", new[] { start, load, options, credits, quit },
+            MainMenu menu = Add<MainMenu>(go, "disableOnStart", false, "firstSelected", start.gameObject, "m_CanBeClosed", false, "selectables", new[] { start, load, options, credits, quit },
                 "startGameButton", start, "loadGameButton", load, "optionsButton", options, "creditsButton", credits, "quitGameButton", quit,
                 "hardModeButton", hard, "normalModeButton", normal, "storyModeButton", story, "backButton", back,
                 "canvasGroup", group, "mainButtons", main.gameObject, "startGameButtons", modes.gameObject, "linkGroup", links.gameObject,

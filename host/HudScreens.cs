@@ -14,12 +14,35 @@ namespace Host
     {
         static void HudScreens(Transform canvas, Transform prefabs)
         {
+            InputParts(canvas);
             PlayerHud(canvas);
             CustomizationScreenBuilder(canvas, prefabs);
             GlossaryScreenBuilder(canvas);
             DialogueScreenBuilder(canvas);
             GameObject tooltip = Ui("InteractableTooltip", canvas);
             Add<InteractableTooltip>(tooltip, "textLocalizer", MakeLocalized("Text", tooltip.transform));
+        }
+
+        // The input manager's pad sprite maps and the virtual cursor beside it on the event system, off until a pad is used.
+        static void InputParts(Transform canvas)
+        {
+            InputManager input = UnityEngine.Object.FindObjectOfType<InputManager>();
+            GamepadSpriteMap xbox = Load<GamepadSpriteMap>("Input/XboxSpriteMap");
+            Set(input, "activeSpriteMap", xbox);
+            Set(input, "xboxSpriteMap", xbox);
+            Set(input, "playstationSpriteMap", Load<GamepadSpriteMap>("Input/PlaystationSpriteMap"));
+            Set(input, "switchSpriteMap", Load<GamepadSpriteMap>("Input/SwitchSpriteMap"));
+            GameObject image = Ui("VirtualCursor", canvas);
+            image.AddComponent<Image>().sprite = Load<Sprite>("Input/VirtualCursor");
+            Add<VirtualCursor>(input.gameObject, "canvas", canvas.GetComponent<Canvas>(), "imageTransform", image.transform).enabled = false;
+        }
+
+        // A button's pad prompt: the pad's sprite for it, shown while a pad is in use.
+        static void Prompt(Component button, GamepadButton padButton)
+        {
+            GameObject go = Ui("Prompt", button.transform);
+            Add<UIInputDeviceImageSwap>(go, "targetImage", go.AddComponent<Image>(), "gamepadButton", padButton);
+            Add<UIInputDeviceVisibility>(go, "visibleOnDevices", InputDeviceType.Xbox | InputDeviceType.Playstation | InputDeviceType.Joycon);
         }
 
         // PlayerScreen: its animator shows and hides it (Animators/PlayerScreen); the quest log sits inside it.
@@ -33,6 +56,10 @@ namespace Host
             GameObject toggle = Ui("QuestsToggle", group);
             toggle.AddComponent<Image>();
             toggle.AddComponent<Toggle>().isOn = true;
+            Prompt(options, GamepadButton.StartButton);
+            Prompt(glossary, GamepadButton.LeftArrow);
+            Prompt(customize, GamepadButton.UpArrow);
+            Prompt(toggle.transform, GamepadButton.DownArrow);
             GameObject points = Ui("UnspentPoints", group);
             GameObject box = Ui("LocationBox", go.transform);
             TextLocalizer location = MakeLocalized("Location", box.transform);

@@ -14,7 +14,7 @@ namespace Host
         static void WorldMapBuilder()
         {
             GameObject map = Go("Map");
-            Add<CameraSettings>(Go("CameraSettings", map.transform), "cameraType", CameraSettings.CameraType.SideView);
+            Add<CameraSettings>(Go("CameraSettings", map.transform), "boundsRect", new Rect { x = -20f, y = -12f, width = 40f, height = 24f });
             Transform player = Go("PlayerMarker", map.transform).transform;
             MapNode village = Node("VillageNode", map.transform, "Locations/Village", "Map/VillageNode", 0f);
             MapNode forest = Node("ForestNode", map.transform, "Locations/Forest", "Map/ForestNode", 4f);

@@ -31,7 +31,7 @@ public class CameraActionSet : PlayerActionSet
 		mouseUp = CreatePlayerAction("MouseUp");
 		mouseDown = CreatePlayerAction("MouseDown");
 		dragButtonHeld = CreatePlayerAction("DragButtonHeld");
-		mouseMove = CreateTwoAxisPlayerAction(rightStickLeft, rightStickRight, rightStickDown, rightStickUp);
+		mouseMove = CreateTwoAxisPlayerAction(mouseLeft, mouseRight, mouseDown, mouseUp);
 		zoomIn = CreatePlayerAction("ZoomIn");
 		zoomOut = CreatePlayerAction("ZoomOut");
 		zoom = CreateOneAxisPlayerAction(zoomOut, zoomIn);

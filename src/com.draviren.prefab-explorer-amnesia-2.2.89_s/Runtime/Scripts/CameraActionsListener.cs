@@ -22,7 +22,7 @@ public class CameraActionsListener : MonoBehaviour
 		actionSet.gamepadZoom.AddDefaultBinding(InputControlType.RightStickButton);
 		actionSet.gamepadZoom.AddDefaultBinding(Key.F3);
 		actionSet.mouseLeft.AddDefaultBinding(Mouse.NegativeX);
-		actionSet.mouseRight.AddDefaultBinding(Mouse.PositiveY);
+		actionSet.mouseRight.AddDefaultBinding(Mouse.PositiveX);
 		actionSet.mouseUp.AddDefaultBinding(Mouse.PositiveY);
 		actionSet.mouseDown.AddDefaultBinding(Mouse.NegativeY);
 		actionSet.dragButtonHeld.AddDefaultBinding(Mouse.MiddleButton);

@@ -1,0 +1,89 @@
+// Controls and devices, the camera (issue 22): jobs M9, M11, from the start.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+[Collection("Engine")]
+public class ControlsTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
+    readonly CommandRunner runner = new CommandRunner(new StringWriter());
+
+    public ControlsTests()
+    {
+        runner.Boot(data);
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(data))
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    string Screen(params string[] commands)
+    {
+        runner.Run(commands);
+        runner.Execute("screen");
+        return runner.LastScreen;
+    }
+
+    void NewGame()
+    {
+        runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "click ConfirmButton", "wait 6" });
+    }
+
+    [Fact]
+    public void M9_APadButtonSwitchesToGamepadModeAndTheMouseSwitchesBack()
+    {
+        runner.Execute("wait 13");
+        string pad = Screen("press Action1 0.3");
+        Assert.True(InputManager.IsGamepad);
+        Assert.Contains("mouse cursor hidden", pad);
+        Assert.Contains("button StartGameButton (selected)", pad);
+
+        Assert.Contains("button LoadGameButton (selected)", Screen("press DPadDown"));
+        Assert.Contains("text   Title: \"Load Game\"", Screen("press Action1"));
+
+        runner.Run(new[] { "press Action2", "mouse 980 560" });
+        Assert.True(InputManager.IsGamepad);
+        Assert.DoesNotContain("mouse cursor hidden", Screen("mouse 1100 560"));
+        Assert.False(InputManager.IsGamepad);
+    }
+
+    [Fact]
+    public void M9_ThePadShowsItsPromptsAndTheVirtualCursorInPlay()
+    {
+        NewGame();
+        runner.Run(new[] { "click VillageNode", "wait 3" });
+        Assert.DoesNotContain("Prompt", Screen());
+
+        string pad = Screen("press LeftStickRight 0.3");
+        Assert.Contains("image  VirtualCursor: VirtualCursor", pad);
+        Assert.Contains("button CustomizeButton\n  image  Prompt: Xbox_DPadUp", pad);
+        Assert.True(VirtualCursor.Instance.enabled);
+    }
+
+    [Fact]
+    public void M11_TheWheelZoomsTheEdgeScrollsAndADragPullsTheCameraWithinBounds()
+    {
+        NewGame();
+        Assert.Contains("(camera at 0.0, 0.0, size 10.0)", Screen());
+        Assert.Contains("size 8.0", Screen("wheel 1"));
+        Assert.Contains("size 8.0", Screen("wheel 1"));
+        Assert.Contains("size 10.0", Screen("wheel -1"));
+
+        Assert.Contains("(camera at 2.2, 0.0, size 10.0)", Screen("mouse 1919 540", "wait 2"));
+        Assert.Contains("(camera at 2.2, 0.0, size 10.0)", Screen("wait 2"));
+
+        runner.Execute("mouse 960 540");
+        float before = CameraController.Instance.transform.position.x;
+        runner.Execute("mouse 1068 540 middle");
+        Assert.Equal(before - 2f, CameraController.Instance.transform.position.x, 1);
+    }
+}
