@@ -33,8 +33,10 @@ namespace Host
 
         static void StoryScreens(Transform canvas)
         {
-            GameObject popup = Ui("ItemRewardsPopup", canvas);
-            Add<ItemRewardsPopup>(popup, "closeButton", MakeButton("RewardsCloseButton", popup.transform), "itemsContainer", Ui("Items", popup.transform).transform);
+            // As the items issue (13) places it: the lead keeps one of the two.
+            GameObject rewards = Ui("ItemRewardsPopup", canvas);
+            Backdrop(rewards);
+            Add<ItemRewardsPopup>(rewards);
             VictoryScreenBuilder(canvas);
         }
 

@@ -43,7 +43,7 @@ public class StoryTests : IDisposable
     }
 
     // From the Elder's first line: accept, take the potion, to the dialogue's end.
-    static readonly string[] Accept = { "click ContinueButton", "wait 2", "click Answer1", "wait 1", "click RewardsCloseButton", "wait 3", "click ContinueButton", "wait 2" };
+    static readonly string[] Accept = { "click ContinueButton", "wait 2", "click Answer1", "wait 1", "click closeButton", "wait 3", "click ContinueButton", "wait 2" };
     static readonly string[] Refuse = { "click ContinueButton", "wait 2", "click Answer2", "wait 3", "click ContinueButton", "wait 2" };
 
     static T Asset<T>(string path) where T : UnityEngine.Object
@@ -95,7 +95,7 @@ public class StoryTests : IDisposable
         runner.Run(new[] { "click Answer1", "wait 1" });
         Assert.True(Asset<global::Boolean>("Story/Booleans/ElderAsked").isTrue);
         Assert.Equal(potions + 1, potion.amountOwned);
-        Assert.Contains("\"So you came back after all.\"", Screen("click RewardsCloseButton", "wait 3"));
+        Assert.Contains("\"So you came back after all.\"", Screen("click closeButton", "wait 3"));
     }
 
     [Fact]
