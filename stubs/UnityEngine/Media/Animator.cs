@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorControllerParameter and StateMachineBehaviour
 // (Unity engine; not rebuilt). One layer (0); transitions are instant; the controller is a data asset
-// (RuntimeAnimatorController.cs).
+// (RuntimeAnimatorController.cs); its clips' AnimationEvents are sent as the state's time passes them.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -496,10 +496,13 @@ namespace UnityEngine
                     justEntered = true;
                 }
                 float len = StateLength(rt.current);
+                float before = rt.normalizedTime;
                 if (len > 0f)
                 {
                     rt.normalizedTime += dt * Math.Sign(rt.current.data.speed) / len;
                 }
+                float clipLength = ClipLength(rt.current);
+                rt.current.data.clip?.Fire(gameObject, before * clipLength, rt.normalizedTime * clipLength);
                 for (int guard = 0; guard < 16; guard++)
                 {
                     AnimatorTransitionData t = FindTransition(rt);

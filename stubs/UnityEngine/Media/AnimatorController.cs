@@ -89,11 +89,27 @@ namespace UnityEngine
     public sealed class AnimationClip : Motion
     {
         // Data: {"$type": "AnimationClip", "name": "Attack", "length": 0.5, "loop": false,
-        //        "values": [{"component": "CanvasGroup", "property": "alpha", "value": 1}]}
+        //        "values": [{"component": "CanvasGroup", "property": "alpha", "value": 1}],
+        //        "events": [{"time": 0.5, "functionName": "Hit"}]}
         // The values are the clip's animated properties, set on the animator's object when its state is entered.
+        // The events are its AnimationEvents: at their time in the state the method is called by name on the
+        // animator's object, as SendMessage does.
         public float length = 1f;
         [SerializeField] internal bool loop;
         [SerializeField] internal List<StandIn.AnimatedValue> values = new List<StandIn.AnimatedValue>();
+        [SerializeField] internal List<StandIn.AnimationEventData> events = new List<StandIn.AnimationEventData>();
+
+        // Sends the events whose time lies in [from, to) seconds of the clip.
+        internal void Fire(GameObject target, float from, float to)
+        {
+            foreach (StandIn.AnimationEventData e in events)
+            {
+                if (e.time >= from && e.time < to)
+                {
+                    target.SendMessage(e.functionName);
+                }
+            }
+        }
 
         internal void Apply(GameObject target)
         {
@@ -206,6 +222,13 @@ namespace UnityEngine.StandIn
         public string component = "";
         public string property = "";
         public float value;
+    }
+
+    [Serializable]
+    internal class AnimationEventData
+    {
+        public float time;
+        public string functionName = "";
     }
 
     [Serializable]
