@@ -93,11 +93,15 @@ namespace Host
                     output.Write(Screen());
                     settle = 0f;
                     break;
+                case "inspect":
+                    Inspect(arg);
+                    settle = 0f;
+                    break;
                 case "quit":
                     Ended = true;
                     return;
                 default:
-                    output.WriteLine("unknown command '" + command + "' (click, press, tile, wait, screen, quit)");
+                    output.WriteLine("unknown command '" + command + "' (click, press, tile, wait, screen, inspect, quit)");
                     settle = 0f;
                     break;
             }
@@ -225,6 +229,57 @@ namespace Host
                 }
             }
             return null;
+        }
+
+        // A member of an active object's components, as the editor's inspector shows it: `inspect <GameObject> <field[.field]>`.
+        void Inspect(string arg)
+        {
+            string[] parts = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            GameObject go = parts.Length == 2 ? Engine.Find(parts[0]) : null;
+            if (go == null)
+            {
+                output.WriteLine("inspect: an active object's name and a field expected");
+                return;
+            }
+            string[] path = parts[1].Split('.');
+            object value = Engine.LiveComponents().FirstOrDefault(c => c.gameObject == go && Member(c, path[0]) != null);
+            foreach (string name in path)
+            {
+                MemberInfo m = value == null ? null : Member(value, name);
+                if (m == null)
+                {
+                    output.WriteLine("inspect: no field '" + name + "'");
+                    return;
+                }
+                value = m is FieldInfo f ? f.GetValue(value) : ((PropertyInfo)m).GetValue(value);
+            }
+            output.WriteLine("  " + arg + " = " + Format(value));
+        }
+
+        static MemberInfo Member(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                MemberInfo m = (MemberInfo)t.GetField(name, AnyInstance | BindingFlags.DeclaredOnly) ?? t.GetProperty(name, AnyInstance | BindingFlags.DeclaredOnly);
+                if (m != null)
+                {
+                    return m;
+                }
+            }
+            return null;
+        }
+
+        static string Format(object value)
+        {
+            if (value is UnityEngine.Object o)
+            {
+                return o ? o.name : "null";
+            }
+            if (value is IEnumerable items && !(value is string))
+            {
+                return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
+            }
+            return value == null ? "null" : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         // The screen: active scene, play time, game-state stack, then the visible texts and selectables in hierarchy order.
