@@ -70,6 +70,8 @@ namespace Host
             Engine.RegisterScene(IntroScene, IntroBuilder);
             Engine.RegisterScene(WorldMapScene, WorldMapBuilder);
             Engine.RegisterScene(VillageScene, VillageBuilder);
+            Engine.RegisterScene(GardenScene, GardenBuilder);
+            Engine.RegisterScene(ShrineScene, ShrineBuilder);
         }
 
         // A full-screen raycast target, as the editor's popups and screens have behind their panels.
@@ -162,6 +164,7 @@ namespace Host
                 Get<Slider>(options, slider).maxValue = 100f;
             }
             HudScreens(canvas, prefabs);
+            PuzzleScreens(canvas);
             Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);

@@ -142,7 +142,7 @@ namespace Host
             DialogueScreen screen = Add<DialogueScreen>(go, "dialogueText", text, "answersCanvasGroup", answers.GetComponent<CanvasGroup>(),
                 "answerButtonPrefab", answerPrefab, "selectablesContainer", answers.transform, "skipButton", MakeButton("SkipButton", go.transform),
                 "continueButton", MakeButton("ContinueButton", go.transform));
-            Parts(screen, typeof(TextLocalizer), typeof(ScaleTransitioner));
+            Parts(screen, typeof(TextLocalizer), typeof(ScaleTransitioner), typeof(ChaosIcon));
             Add<DialogueManager>(go);
         }
     }
