@@ -167,6 +167,9 @@ namespace UnityEngine.StandIn
             {
                 return false;
             }
+            // Interactable as the click lands: a button its own click turns off has still taken it.
+            var s = pressed.GetComponent<Selectable>();
+            bool interactable = s == null || s.IsInteractable();
             ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
             bool clicked = false;
             if (pressed == clickHandler && data.eligibleForClick && pressed.activeInHierarchy)
@@ -174,8 +177,7 @@ namespace UnityEngine.StandIn
                 clicked = ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
             }
             data.pointerPress = null;
-            var s = pressed.GetComponent<Selectable>();
-            if (s != null && !s.IsInteractable())
+            if (!interactable)
             {
                 return false;
             }
