@@ -92,5 +92,35 @@ namespace Host
             WorldInteractable("Inscription", null, new Vector3(0f, -3f, 0f), "Puzzles/Inscription");
             WorldInteractable("ExitToVillage", null, new Vector3(3f, -3f, 0f), "Puzzles/ToVillage");
         }
+
+        // The mines' rune puzzle (P4), for SCN_Mines to place by one line: two runes and one required ray on a panel
+        // whose animator restores the alpha that the puzzle's Start zeroes. The altar dispatches its start event;
+        // the scene event on the panel answers with StartPuzzle (a Unity event) and the animator's Show.
+        static void RunePuzzle(Transform mines)
+        {
+            GameObject go = Ui("RunePuzzle", NewCanvas("RuneCanvas", mines), false);
+            go.AddComponent<CanvasGroup>();
+            Animator animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = Load<RuntimeAnimatorController>("Puzzles/RunePuzzleAnimator");
+            var runes = new List<Rune>();
+            for (int i = 0; i < 2; i++)
+            {
+                var ways = new List<bool>(new bool[12]) { [0] = true };
+                runes.Add(Add<Rune>(Ui("Rune" + (i + 1), go.transform), "ways", ways, "rotateButton", MakeButton("RuneButton" + (i + 1), go.transform)));
+            }
+            RayData ray = Add<RayData>(Ui("Ray1", go.transform), "required", true, "link0", new Vector2Int(0, 1), "link1", new Vector2Int(1, 0));
+            MinesPuzzleController puzzle = Add<MinesPuzzleController>(go, "runes", runes, "rays", new[] { ray }, "redRays", new[] { ray },
+                "continueSceneEvent", Add<SceneEvent>(Go("ContinueEvent", go.transform), "eventCollection", Load<EventCollection>("Puzzles/RunesSolved")));
+            var start = ScriptableObject.CreateInstance<ExecuteUnityEvent>();
+            start.unityEvent.AddListener(puzzle.StartPuzzle);
+            var show = ScriptableObject.CreateInstance<SetAnimatorTrigger>();
+            show.anim = animator;
+            show.triggerName = "Show";
+            var events = ScriptableObject.CreateInstance<EventCollection>();
+            events.events = new GameEvent[] { start, show };
+            Add<SceneEvent>(go, "eventCollection", events, "sceneEventReference", Load<EventDispatcherReference>("Puzzles/StartRunePuzzle"));
+            go.SetActive(true);
+            WorldInteractable("RuneAltar", mines, new Vector3(0f, -3f, 0f), "Puzzles/RuneAltar");
+        }
     }
 }
