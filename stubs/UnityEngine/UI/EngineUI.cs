@@ -167,7 +167,7 @@ namespace UnityEngine.StandIn
             {
                 return false;
             }
-            // Interactable as the click lands: a button its own click turns off has still taken it.
+            // Whether it responds is decided before the click: the click itself may turn it off (a tab, a last step).
             var s = pressed.GetComponent<Selectable>();
             bool interactable = s == null || s.IsInteractable();
             ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
