@@ -70,6 +70,8 @@ namespace Host
             Engine.RegisterScene(IntroScene, IntroBuilder);
             Engine.RegisterScene(WorldMapScene, WorldMapBuilder);
             Engine.RegisterScene(VillageScene, VillageBuilder);
+            Engine.RegisterScene(GardenScene, GardenBuilder);
+            Engine.RegisterScene(ShrineScene, ShrineBuilder);
             Engine.RegisterScene(ForestScene, ForestBuilder);
         }
 
@@ -164,6 +166,7 @@ namespace Host
                 Get<Slider>(options, slider).maxValue = 100f;
             }
             HudScreens(canvas, prefabs);
+            PuzzleScreens(canvas);
             Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);

@@ -73,6 +73,7 @@ namespace Host
             exit.AddComponent<BoxCollider2D>();
             Interactive(exit.AddComponent<Interactable>(), "Scenes/ExitToMap");
             StoryInVillage(village.transform);
+            PuzzlesInVillage(village.transform);
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorControllerParameter and StateMachineBehaviour
 // (Unity engine; not rebuilt). Layers are numbered by their states (a state's "layer", 0 by default), each with its
-// own current state; transitions are instant; clips set their values and send their events (a method on the
-// animator's object) as they play; the controller is a data asset (AnimatorController.cs).
+// own current state; transitions are instant; clips set their values as their state is entered and send their
+// AnimationEvents as the state's time passes them; the controller is a data asset (AnimatorController.cs).
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -525,13 +525,13 @@ namespace UnityEngine
                 justEntered = true;
             }
             float len = StateLength(l.current);
+            float before = l.normalizedTime;
             if (len > 0f)
             {
-                State playing = l.current;
-                float from = l.normalizedTime;
-                l.normalizedTime += dt * Math.Sign(playing.data.speed) / len;
-                SendEvents(playing, from, l.normalizedTime);
+                l.normalizedTime += dt * Math.Sign(l.current.data.speed) / len;
             }
+            float clipLength = ClipLength(l.current);
+            l.current.data.clip?.Fire(gameObject, before * clipLength, l.normalizedTime * clipLength);
             for (int guard = 0; guard < 16 && l.current != null; guard++)
             {
                 AnimatorTransitionData t = FindTransition(rt, l);
@@ -552,25 +552,6 @@ namespace UnityEngine
                     {
                         b.OnStateUpdate(this, info, l.current.layer);
                     }
-                }
-            }
-        }
-
-        // The clip's events whose time the playback passed (Unity's AnimationEvent: a method on the animator's object).
-        void SendEvents(State state, float from, float to)
-        {
-            AnimationClip clip = state.data.clip;
-            float length = ClipLength(state);
-            if (clip == null || clip.events == null || length <= 0f)
-            {
-                return;
-            }
-            foreach (StandIn.AnimationEventData e in clip.events)
-            {
-                float at = e.time / length;
-                if (from < at && at <= to)
-                {
-                    gameObject.SendMessage(e.functionName);
                 }
             }
         }
