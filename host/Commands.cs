@@ -424,7 +424,6 @@ namespace Host
                 sb.Append("  button ").Append(go.name).Append(selectable.IsInteractable() ? "" : " (not interactable)")
                     .Append(EventSystem.current && EventSystem.current.currentSelectedGameObject == go ? " (selected)" : "").Append('\n');
             }
-            DescribeImage(go, sb);
             for (int i = 0; i < go.transform.childCount; i++)
             {
                 Describe(go.transform.GetChild(i).gameObject, sb);
@@ -451,16 +450,6 @@ namespace Host
                 {
                     sb.Append("  board  ").Append(name).Append(" tiles ").Append(string.Join(" ", tiles.Select(at))).Append('\n');
                 }
-            }
-        }
-
-        // An image the game gave a sprite (icons such as action points), by the sprite's name.
-        static void DescribeImage(GameObject go, StringBuilder sb)
-        {
-            var image = go.GetComponent<Image>();
-            if (image != null && image.enabled && image.sprite != null && image.color.a > 0.01f && image.canvasRenderer.GetAlpha() > 0.01f)
-            {
-                sb.Append("  image  ").Append(go.name).Append(": ").Append(image.sprite.name).Append('\n');
             }
         }
 
