@@ -498,7 +498,7 @@ namespace Host
                 }
                 Engine.PressKey(key);
                 Engine.Frames(2);
-                if (hovered.GetValue(player) == at)
+                if (ReferenceEquals(hovered.GetValue(player), at))
                 {
                     output.WriteLine("tile: the battle cursor does not move (no control of the battle now)");
                     return;
