@@ -109,9 +109,13 @@ namespace Host
             }
         }
 
+        // `click <name> <n>`: the n-th active object of that name with a selectable (clones share their prefab's name).
         void Click(string name)
         {
-            GameObject go = Engine.FindUI(name);
+            int space = name.LastIndexOf(' ');
+            GameObject go = space > 0 && int.TryParse(name.Substring(space + 1), out int n)
+                ? Engine.GameObjects().Where(g => g.name == name.Substring(0, space) && g.activeInHierarchy && g.GetComponent<Selectable>()).Skip(n - 1).FirstOrDefault()
+                : Engine.FindUI(name);
             if (go == null)
             {
                 output.WriteLine("click: no active button or selectable named '" + name + "'");

@@ -162,6 +162,7 @@ namespace Host
                 Get<Slider>(options, slider).maxValue = 100f;
             }
             HudScreens(canvas, prefabs);
+            ItemScreens(canvas, prefabs);
             Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);

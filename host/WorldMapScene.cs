@@ -72,6 +72,7 @@ namespace Host
             GameObject exit = Go("ExitToMap", village.transform);
             exit.AddComponent<BoxCollider2D>();
             Interactive(exit.AddComponent<Interactable>(), "Scenes/ExitToMap");
+            ItemsInVillage(village.transform);
         }
     }
 }

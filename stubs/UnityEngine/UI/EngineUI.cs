@@ -167,6 +167,9 @@ namespace UnityEngine.StandIn
             {
                 return false;
             }
+            // Whether it responds is decided before the click: the click itself may turn it off (a tab, a last step).
+            var s = pressed.GetComponent<Selectable>();
+            bool interactable = s == null || s.IsInteractable();
             ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
             bool clicked = false;
             if (pressed == clickHandler && data.eligibleForClick && pressed.activeInHierarchy)
@@ -174,8 +177,7 @@ namespace UnityEngine.StandIn
                 clicked = ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
             }
             data.pointerPress = null;
-            var s = pressed.GetComponent<Selectable>();
-            if (s != null && !s.IsInteractable())
+            if (!interactable)
             {
                 return false;
             }
