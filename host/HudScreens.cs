@@ -59,7 +59,7 @@ namespace Host
             ItemButton itemButton = Widget<ItemButton>("ItemButton", prefabs);
             Set(itemButton, "effectLabels", Many<TextMeshProUGUI>("Effect", itemButton.transform, 3));
             Set(UnityEngine.Object.FindObjectOfType<ResourcesLibrary>(), "itemButtonTemplate", itemButton);
-            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "equipmentSlots", tomeSlots, "itemButtonPrefab", itemButton);
+            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "disableOnStart", false, "equipmentSlots", tomeSlots, "itemButtonPrefab", itemButton);
             List<SkillSlot> skillSlots = Widgets<SkillSlot>("SkillSlot", character.transform, 3);
             foreach (SkillSlot slot in skillSlots)
             {

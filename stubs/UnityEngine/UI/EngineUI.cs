@@ -167,10 +167,10 @@ namespace UnityEngine.StandIn
             {
                 return false;
             }
-            // Whether it responds is decided before the click: the click itself may turn it off (a tab, a last step).
+            ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+            // Whether it responds is read before the click: a button may hide or lock itself on its click.
             var s = pressed.GetComponent<Selectable>();
             bool interactable = s == null || s.IsInteractable();
-            ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
             bool clicked = false;
             if (pressed == clickHandler && data.eligibleForClick && pressed.activeInHierarchy)
             {
