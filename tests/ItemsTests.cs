@@ -123,6 +123,18 @@ public class ItemsTests : IDisposable
     }
 
     [Fact]
+    public void Cogni_ARewardPaysCogniOnlyOnceTheScribeVisitHasEnabledIt()
+    {
+        ChestOpened();
+        var reward = new Rewards { cogni = 50 };
+        reward.ApplyInventoryRewards();
+        Assert.Equal(0, Inventory.Instance.Cogni);
+        runner.Run(new[] { "click Scribe", "click closeButton" });
+        reward.ApplyInventoryRewards();
+        Assert.Equal(50, Inventory.Instance.Cogni);
+    }
+
+    [Fact]
     public void Crafting_TheScarcestIngredientBoundsTheAmountAndEachIsSpent()
     {
         ChestOpened();
