@@ -1,7 +1,7 @@
 // Items in SCN_Village and their screens on the managers root, as the editor's scene files hold them (host; no
 // Unity counterpart): a chest that gives items once (Items/Chest/*), a beggar who takes potions (RemoveItem), a
-// crafter (Recipes/*) and a scribe (Stores/*); ItemRewardsPopup, CraftingScreen with CraftingPopup, ScribeScreen
-// with its TransactionPopup.
+// crafter (Recipes/*) and a scribe (Stores/*); CraftingScreen with CraftingPopup, ScribeScreen with its
+// TransactionPopup (the ItemRewardsPopup that the chest opens stands in StoryScreens).
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,10 +29,6 @@ namespace Host
 
         static void ItemScreens(Transform canvas, Transform prefabs)
         {
-            GameObject rewards = Ui("ItemRewardsPopup", canvas);
-            Backdrop(rewards);
-            Add<ItemRewardsPopup>(rewards);
-
             GameObject crafting = Ui("CraftingScreen", canvas);
             Backdrop(crafting);
             GameObject popup = Ui("CraftingPopup", crafting.transform);
