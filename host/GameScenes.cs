@@ -165,6 +165,7 @@ namespace Host
             }
             HudScreens(canvas, prefabs);
             PuzzleScreens(canvas);
+            ItemScreens(canvas, prefabs);
             Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);
