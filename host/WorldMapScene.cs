@@ -74,6 +74,7 @@ namespace Host
             Interactive(exit.AddComponent<Interactable>(), "Scenes/ExitToMap");
             StoryInVillage(village.transform);
             PuzzlesInVillage(village.transform);
+            ItemsInVillage(village.transform);
         }
     }
 }
