@@ -56,6 +56,7 @@ namespace Host
             Add<AutoDestroy>(popUp, "lifeTime", 1f);
             Set(screen, "damagePopUp", Add<DamagePopUp>(popUp, "text", MakeText("Text", popUp.transform)));
             BattleHud(screen, prefabs);
+            ActionParts(root, canvas);
         }
 
         // The highlighter's pools as its editor Setup command made them, from its particle and marker prefabs.

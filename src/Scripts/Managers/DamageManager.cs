@@ -252,8 +252,6 @@ public static class DamageManager
             baseDamage = 0;
         }
 
-        receiver.Damage(baseDamage);
-
         bool willKill = baseDamage >= receiver.Health;
         return willKill;
     }
@@ -305,7 +303,7 @@ public static class DamageManager
                 fullDamage = 0;
             }
 
-            if (fullDamage > receiver.Health && !receiver.HasStatusEffect(StatusEffectType.SecondChance))
+            if (fullDamage >= receiver.Health && !receiver.HasStatusEffect(StatusEffectType.SecondChance))
             {
                 skillResult.fatalBlow = true;
             }

@@ -1,0 +1,57 @@
+// The battle's action pieces on the managers root, as the editor's scene files hold them (host; no Unity counterpart):
+// the tooltip's preview rows that a skill's or item's preview fills, the facing arrows around the playing unit, the
+// team skill, the team attack overlay and the battle items window. In the village, a training ground whose events
+// bring two heroes into the party and start the training battle (Battles/Training), and a way down to the
+// Warmachine (Battles/Warmachine) until the mines reach it.
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        static void ActionsInVillage(Transform village)
+        {
+            WorldInteractable("Armory", village, new Vector3(-2f, 2f, 0f), "Items/Armory");
+            WorldInteractable("TrainingGround", village, new Vector3(0f, 2f, 0f), "Battles/TrainingGround");
+            WorldInteractable("WarmachineGate", village, new Vector3(2f, 2f, 0f), "Battles/WarmachineGate");
+        }
+
+        static void ActionParts(Transform root, Transform canvas)
+        {
+            BattleScreen screen = root.GetComponentInChildren<BattleScreen>(true);
+            BattleTooltip tooltip = screen.GetComponentInChildren<BattleTooltip>(true);
+            Transform rows = Get<GameObject>(tooltip, "actionPreviewGroup").transform;
+            Set(tooltip, "actionPreviewEffectLabelLocalizers", Many<TextLocalizer>("PreviewEffect", rows, 3));
+            Set(tooltip, "actionPreviewEffectValues", Many<TextMeshProUGUI>("PreviewValue", rows, 3));
+            Set(tooltip, "actionPreviewGlanceValues", Many<TextMeshProUGUI>("PreviewGlance", rows, 3));
+            Set(tooltip, "actionPreviewResistanceLabelLocalizers", Many<TextLocalizer>("PreviewResistance", rows, 3));
+            Set(tooltip, "actionPreviewResistanceValues", Many<TextMeshProUGUI>("PreviewResistanceValue", rows, 3));
+
+            // The facing arrows: one a side of the unit, each with its shadow; the game camera's raycaster for them.
+            LookDirectionArrows arrows = root.GetComponentInChildren<LookDirectionArrows>(true);
+            foreach (LookDirection direction in new[] { LookDirection.Up, LookDirection.Right, LookDirection.Down, LookDirection.Left })
+            {
+                GameObject arrow = Go("Arrow" + direction, arrows.transform);
+                arrow.transform.localPosition = direction.AsWorldDirection();
+                Add<LookDirectionArrow>(arrow, "lookDirection", direction, "spriteRenderer", arrow.AddComponent<SpriteRenderer>(),
+                    "shadowRenderer", Go("Shadow", arrow.transform).AddComponent<SpriteRenderer>());
+            }
+
+            Set(root.GetComponentInChildren<PlayerController>(true), "teamSkill", Load<TeamSkill>("Skills/TeamAttack"));
+            GameObject overlay = Ui("TeamAttackOverlay", canvas);
+            overlay.AddComponent<Animator>();
+            TeamAttackOverlay team = Add<TeamAttackOverlay>(overlay);
+            Transform duo = Get<GameObject>(team, "duoAttack").transform;
+            Set(team, "duoSprites", Many<Image>("DuoSprite", duo, 2));
+            Set(team, "duoSpritesBG", Many<Image>("DuoBG", duo, 2));
+
+            GameObject items = Ui("BattleItemsWindow", screen.transform);
+            Add<BattleItemsWindow>(items, "closeButton", MakeButton("CloseItemsButton", items.transform),
+                "selectablesContainer", Ui("ItemList", items.transform).transform);
+        }
+    }
+}
