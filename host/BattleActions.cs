@@ -1,11 +1,10 @@
 // The battle's action pieces on the managers root, as the editor's scene files hold them (host; no Unity counterpart):
-// the tooltip's preview rows that a skill's or item's preview fills, the facing arrows around the playing unit, the
-// team skill, the team attack overlay and the battle items window. In the village, a training ground whose events
-// bring two heroes into the party and start the training battle (Battles/Training), and a way down to the
-// Warmachine (Battles/Warmachine) until the mines reach it.
+// the tooltip's preview and tag rows that a skill's or item's tooltip fills, the facing arrows around the playing unit,
+// the team skill, the team attack overlay and the battle items window. In the village: an armory that gives a Bomb, a
+// training ground whose events bring two heroes into the party and start the training battle (Battles/Training), and
+// a gate to the Warmachine's tunnel (Battles/Warmachine) until the mines reach it.
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Host.SceneKit;
 
@@ -30,8 +29,22 @@ namespace Host
             Set(tooltip, "actionPreviewGlanceValues", Many<TextMeshProUGUI>("PreviewGlance", rows, 3));
             Set(tooltip, "actionPreviewResistanceLabelLocalizers", Many<TextLocalizer>("PreviewResistance", rows, 3));
             Set(tooltip, "actionPreviewResistanceValues", Many<TextMeshProUGUI>("PreviewResistanceValue", rows, 3));
+            // The tooltip's tag rows (an item's damage, range, area and effects), each a group with its label and value.
+            var tags = new GameObject[4];
+            var labels = new TextLocalizer[4];
+            var values = new TextMeshProUGUI[4];
+            for (int i = 0; i < 4; i++)
+            {
+                tags[i] = Ui("Tag" + (i + 1), Get<GameObject>(tooltip, "descriptiveGroup").transform);
+                labels[i] = MakeLocalized("TagLabel", tags[i].transform);
+                values[i] = MakeText("TagValue", tags[i].transform);
+            }
+            Set(tooltip, "descriptiveTagGroups", tags);
+            Set(tooltip, "descriptiveTagEffectLocalizers", labels);
+            Set(tooltip, "descriptiveTagEffectValues", values);
 
-            // The facing arrows: one a side of the unit, each with its shadow; the game camera's raycaster for them.
+            // The facing arrows: one a side of the unit, each with its shadow. Their raycaster stays the blank: the arrow keys
+            // choose (a live one would let the mouse, resting mid-screen where the camera centres the unit, hover them).
             LookDirectionArrows arrows = root.GetComponentInChildren<LookDirectionArrows>(true);
             foreach (LookDirection direction in new[] { LookDirection.Up, LookDirection.Right, LookDirection.Down, LookDirection.Left })
             {
