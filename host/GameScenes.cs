@@ -147,7 +147,8 @@ namespace Host
             var units = new List<Unit>();
             for (int i = 0; i < PartyUnits.Length; i++)
             {
-                units.Add(Add<PlayerUnit>(Prefab(PartyUnits[i], prefabs), "identifier", PartyUnits[i], "sortOrder", i, "skills", new List<Skill> { null, null, null }));
+                units.Add(Add<PlayerUnit>(Prefab(PartyUnits[i], prefabs), "identifier", PartyUnits[i], "sortOrder", i, "skills", new List<Skill> { null, null, null },
+                    "baseHealth", 20, "maxHealth", 20, "baseMight", 3));
             }
             Add<PartyManager>(Go("PartyManager", root.transform), "units", units);
             Add<ChaosManager>(Go("ChaosManager", root.transform));

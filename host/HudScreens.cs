@@ -22,6 +22,7 @@ namespace Host
             GameObject tooltip = Ui("InteractableTooltip", canvas);
             Add<InteractableTooltip>(tooltip, "textLocalizer", MakeLocalized("Text", tooltip.transform));
             StoryScreens(canvas);
+            PartyScreens(canvas, prefabs);
         }
 
         // The input manager's pad sprite maps and the virtual cursor beside it on the event system, off until a pad is used.
@@ -82,8 +83,10 @@ namespace Host
             go.AddComponent<Animator>();
             Button close = MakeButton("CloseButton", go.transform);
             GameObject character = Ui("CharacterPanel", go.transform), items = Ui("ItemsPanel", go.transform);
-            Add<CustomizationItems>(go, "disableOnStart", false, "unitSlots", Widgets<UseItemUnitSlot>("UnitSlot", items.transform, 4),
-                "slider", ScrollView("ItemsScroll", items.transform));
+            List<UseItemUnitSlot> unitSlots = Widgets<UseItemUnitSlot>("UnitSlot", items.transform, 4);
+            unitSlots.ForEach(slot => slot.scaleBobber = Add<SelectableScaler>(slot.gameObject, "selectable", slot));
+            Add<CustomizationItems>(go, "disableOnStart", false, "unitSlots", unitSlots,
+                "slider", ScrollView("ItemsScroll", items.transform), "potionOfUndo", Load<PotionOfUndo>("Items/Item_PotionOfUndo"));
             GameObject equipment = Ui("CustomizationEquipment", character.transform), skills = Ui("CustomizationSkills", character.transform);
             List<EquipmentSlot> tomeSlots = Widgets<EquipmentSlot>("TomeSlot", character.transform, 3);
             tomeSlots.ForEach(slot => Set(slot, "effectLabels", Many<TextMeshProUGUI>("Effect", slot.transform, 3)));

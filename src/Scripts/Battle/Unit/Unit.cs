@@ -1419,7 +1419,7 @@ public class Unit : MonoBehaviour
 		Health = MaxHealth += healthPerLevel;
 		Mana = MaxMana += manaPerLevel;
 		attributePointsAvailable++;
-		newSkillUnlocked = level % 2 == 0;
+		newSkillUnlocked |= level % 2 == 0;
 	}
 
 	public void LevelUpMight()

@@ -1,0 +1,35 @@
+// The party in SCN_Village and its screen on the managers root, as the editor's scene and persistent canvas hold
+// them (issue 16; host, no Unity counterpart): the Innkeeper, whose dialogue (Party/Innkeeper) heals the party
+// (FullyHealParty), poisons it with the stew (PoisonParty, hard mode), gives a Tome of Might and a Potion of Undo,
+// calls the friends in (ModifyParty) and starts a brawl (GiveChaos); the LearnSkillScreen that the victory screen
+// opens when a unit may learn a skill, and the skill button the customization's skill list clones.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        static void PartyInVillage(Transform village)
+        {
+            GameObject innkeeper = Go("Innkeeper", village);
+            innkeeper.transform.position = new Vector3(0f, 3f, 0f);
+            innkeeper.AddComponent<BoxCollider2D>();
+            Interactive(innkeeper.AddComponent<Interactable>(), "Party/TalkToInnkeeper");
+        }
+
+        static void PartyScreens(Transform canvas, Transform prefabs)
+        {
+            GameObject go = Ui("LearnSkillScreen", canvas);
+            go.AddComponent<Animator>();
+            List<SkillCard> cards = Widgets<SkillCard>("SkillCard", go.transform, 2);
+            cards.ForEach(card => Set(card, "actionPoints", Many<Image>("ActionPoint", card.transform, 2)));
+            LearnSkillScreen screen = Add<LearnSkillScreen>(go, "skillCards", cards);
+            Parts(screen, typeof(TextLocalizer));
+            Set(Object.FindObjectOfType<VictoryScreen>(), "learnSkillScreen", screen);
+            Set(Object.FindObjectOfType<ResourcesLibrary>(), "skillButtonTemplate", Widget<SkillButton>("SkillButton", prefabs));
+        }
+    }
+}
