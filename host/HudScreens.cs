@@ -93,7 +93,10 @@ namespace Host
             ItemButton itemButton = Widget<ItemButton>("ItemButton", prefabs);
             Set(itemButton, "effectLabels", Many<TextMeshProUGUI>("Effect", itemButton.transform, 3));
             Set(UnityEngine.Object.FindObjectOfType<ResourcesLibrary>(), "itemButtonTemplate", itemButton);
-            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "disableOnStart", false, "equipmentSlots", tomeSlots, "itemButtonPrefab", itemButton);
+            // The tome list's own button prefab, so that its clones are told apart from the items panel's.
+            ItemButton tomeButton = Widget<ItemButton>("TomeButton", prefabs);
+            Set(tomeButton, "effectLabels", Many<TextMeshProUGUI>("Effect", tomeButton.transform, 3));
+            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "disableOnStart", false, "equipmentSlots", tomeSlots, "itemButtonPrefab", tomeButton);
             List<SkillSlot> skillSlots = Widgets<SkillSlot>("SkillSlot", character.transform, 3);
             foreach (SkillSlot slot in skillSlots)
             {
