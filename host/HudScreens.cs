@@ -112,7 +112,8 @@ namespace Host
             Add<CustomizationAttributes>(attributes, "mightAttributeRow", Widget<AttributeRow>("MightRow", attributes.transform),
                 "finesseAttributeRow", Widget<AttributeRow>("FinesseRow", attributes.transform), "armorAttributeRow", Widget<AttributeRow>("ArmorRow", attributes.transform),
                 "mightNodes", Widgets<AttributeNode>("MightNode", attributes.transform, 10), "finesseNodes", Widgets<AttributeNode>("FinesseNode", attributes.transform, 10),
-                "armorNodes", Widgets<AttributeNode>("ArmorNode", attributes.transform, 10));
+                "armorNodes", Widgets<AttributeNode>("ArmorNode", attributes.transform, 10),
+                "availableParticles", Array.ConvertAll(Many<RectTransform>("AvailableParticles", attributes.transform, 3), t => t.gameObject));
             CustomizationScreen screen = Add<CustomizationScreen>(go, "closeButton", close, "itemsPanel", items, "characterPanel", character,
                 "changeUnitLeft", new[] { MakeButton("PreviousUnitButton", go.transform) }, "changeUnitRight", new[] { MakeButton("NextUnitButton", go.transform) },
                 "tipLabel", MakeText("Tip", go.transform), "cogniText", MakeText("Cogni", go.transform));
