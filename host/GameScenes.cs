@@ -72,6 +72,7 @@ namespace Host
             Engine.RegisterScene(VillageScene, VillageBuilder);
             Engine.RegisterScene(GardenScene, GardenBuilder);
             Engine.RegisterScene(ShrineScene, ShrineBuilder);
+            Engine.RegisterScene(ForestScene, ForestBuilder);
         }
 
         // A full-screen raycast target, as the editor's popups and screens have behind their panels.
@@ -147,8 +148,7 @@ namespace Host
             var units = new List<Unit>();
             for (int i = 0; i < PartyUnits.Length; i++)
             {
-                units.Add(Add<PlayerUnit>(Prefab(PartyUnits[i], prefabs), "identifier", PartyUnits[i], "sortOrder", i, "skills", new List<Skill> { null, null, null },
-                    "baseHealth", 20, "maxHealth", 20, "baseMight", 3));
+                units.Add(Load<PlayerUnit>("Units/" + PartyUnits[i]));
             }
             Add<PartyManager>(Go("PartyManager", root.transform), "units", units);
             Add<ChaosManager>(Go("ChaosManager", root.transform));
@@ -158,6 +158,7 @@ namespace Host
             Transform canvas = NewCanvas("Canvas", root.transform);
             canvas.GetComponent<Canvas>().sortingOrder = 1;
             PlayParts(root.transform, canvas, prefabs);
+            BattleParts(root.transform, canvas, prefabs);
             OptionsMenu options = Add<OptionsMenu>(Ui("OptionsMenu", canvas));
             Parts(options, typeof(TextLocalizer), typeof(UISelectEventListener), typeof(TipElement));
             foreach (string slider in new[] { "soundVolumeSlider", "musicVolumeSlider", "sfxVolumeSlider" })
