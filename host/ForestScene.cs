@@ -19,7 +19,9 @@ namespace Host
         // The forest: a 9 x 6 grid of tiles one world unit apart (coordinates x, y at local x, 0, y).
         static void ForestBuilder()
         {
-            Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
+            GameObject view = Go("CameraSettings");
+            view.transform.SetPositionAndRotation(new Vector3(4f, 0f, 2.5f), Quaternion.Euler(30f, 45f, 0f));
+            Add<CameraSettings>(view, "cameraType", CameraSettings.CameraType.Isometric, "boundsRect", new Rect { x = -20f, y = -12f, width = 40f, height = 24f });
             GameObject grid = Go("Grid");
             for (int x = 0; x < 9; x++)
             {

@@ -1,6 +1,7 @@
 // Controls and devices, the camera (issue 22): jobs M9, M11, from the start.
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -85,5 +86,22 @@ public class ControlsTests : IDisposable
         float before = CameraController.Instance.transform.position.x;
         runner.Execute("mouse 1068 540 middle");
         Assert.Equal(before - 2f, CameraController.Instance.transform.position.x, 1);
+    }
+
+    // How far from the screen's centre the camera shows a unit, in pixels.
+    static float OffCentre(string unit)
+    {
+        Vector3 place = CameraController.Instance.Camera.WorldToScreenPoint(Engine.LiveComponents().OfType<Unit>().First(u => u.identifier == unit && u.gameObject.activeInHierarchy).transform.position);
+        return (new Vector2(place.x, place.y) - new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f)).magnitude;
+    }
+
+    [Fact]
+    public void M11_InBattleTheCameraFollowsTheActiveUnit()
+    {
+        NewGame();
+        runner.Run(new[] { "click ForestNode", "wait 3", "click StartBattleButton", "wait 3" });
+        Assert.True(OffCentre("Aurora") < OffCentre("Wolf"));
+        runner.Run(new[] { "press SelectEndTurn", "wait 4" });
+        Assert.True(OffCentre("Wolf") < OffCentre("Aurora"));
     }
 }

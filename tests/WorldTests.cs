@@ -76,6 +76,7 @@ public class WorldTests : IDisposable
         Assert.True(Vector3.Distance(new Vector3(4f, 0f, 0f), Marker.position) < 0.01f);
         Assert.Equal("Forest", GameManager.CurrentNode);
         Assert.DoesNotContain(GameState.Animation, GameManager.States);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SCN_Forest", 3));
     }
 
     [Fact]
