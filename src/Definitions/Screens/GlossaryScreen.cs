@@ -12,6 +12,8 @@ public class GlossaryScreen : SelectablesScreen<GlossaryEntryButton>
     [SerializeField]
     private Glossary glossary;
     [SerializeField]
+    private SystemMessages openMessage = SystemMessages.OpenGlossary;
+    [SerializeField]
     private GlossaryEntryButton entryButtonPrefab;
     [SerializeField]
     private GlossaryEntryParagrapth paragrapthEntryPrefab;
@@ -89,7 +91,7 @@ public class GlossaryScreen : SelectablesScreen<GlossaryEntryButton>
             tabs[i].GetComponentInChildren<TextLocalizer>().SetKey(glossary.categories[i].nameKey);
         }
         RebuildTabsLayout();
-        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.OpenGlossary, Show);
+        AbstractMessenger<SystemMessages>.AddHandler(openMessage, Show);
         AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.LocalizationChanged, ForceRebuildLayout);
         AbstractMessenger<SystemMessages>.AddHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
     }
@@ -116,7 +118,7 @@ public class GlossaryScreen : SelectablesScreen<GlossaryEntryButton>
 
     protected override void OnDestroy()
     {
-        AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.OpenGlossary, Show);
+        AbstractMessenger<SystemMessages>.RemoveHandler(openMessage, Show);
         AbstractMessenger<SystemMessages>.RemoveHandler<GameState>(SystemMessages.GameStateChanged, OnGameStateChanged);
         AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.LocalizationChanged, ForceRebuildLayout);
         base.OnDestroy();

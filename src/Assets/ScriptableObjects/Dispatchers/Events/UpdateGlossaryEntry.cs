@@ -11,6 +11,6 @@ public class UpdateGlossaryEntry : GameEvent
 	public override void Execute()
 	{
 		var paragraph = glossaryEntry.paragraphs[paragrapthIndex];
-		glossaryEntry.paragraphs[paragrapthIndex].startVisible = paragrapthVisible;
+		glossaryEntry.paragraphs[paragrapthIndex].visible = paragrapthVisible;
 	}
 }
