@@ -166,6 +166,7 @@ namespace Host
             HudScreens(canvas, prefabs);
             PuzzleScreens(canvas);
             ItemScreens(canvas, prefabs);
+            Tutorials(canvas);
             Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);

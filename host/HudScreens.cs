@@ -17,7 +17,8 @@ namespace Host
             InputParts(canvas);
             PlayerHud(canvas, prefabs);
             CustomizationScreenBuilder(canvas, prefabs);
-            GlossaryScreenBuilder(canvas);
+            GlossaryScreenBuilder(canvas, prefabs, "GlossaryScreen", "Glossary", SystemMessages.OpenGlossary);
+            GlossaryScreenBuilder(canvas, prefabs, "JournalScreen", "Journal", SystemMessages.OpenJournal);
             DialogueScreenBuilder(canvas);
             GameObject tooltip = Ui("InteractableTooltip", canvas);
             Add<InteractableTooltip>(tooltip, "textLocalizer", MakeLocalized("Text", tooltip.transform));
@@ -54,6 +55,8 @@ namespace Host
             go.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/PlayerScreen");
             Transform group = Ui("TopRightGroup", go.transform).transform;
             Button options = MakeButton("OptionsButton", group), glossary = MakeButton("GlossaryButton", group), customize = MakeButton("CustomizeButton", group);
+            Button journal = MakeButton("JournalButton", group);
+            journal.onClick.AddListener(Add<MessageBroadcaster>(journal.gameObject, "message", SystemMessages.OpenJournal).Broadcast);
             GameObject toggle = Ui("QuestsToggle", group);
             toggle.AddComponent<Image>();
             toggle.AddComponent<Toggle>().isOn = true;
@@ -145,17 +148,31 @@ namespace Host
             return list;
         }
 
-        static void GlossaryScreenBuilder(Transform canvas)
+        // A glossary screen (the glossary, or the journal that shares its types): a tab per category with its new-entries count,
+        // an entry button per visible entry (marked while new) and the opened entry's title and paragraphs.
+        static void GlossaryScreenBuilder(Transform canvas, Transform prefabs, string name, string data, SystemMessages openMessage)
         {
-            GameObject go = Ui("GlossaryScreen", canvas);
+            GameObject go = Ui(name, canvas);
             Transform tabs = Ui("Tabs", go.transform).transform;
             var tabButtons = new List<Button>();
+            var tabHighlights = new List<GameObject>();
+            var tabCounts = new List<TextMeshProUGUI>();
             for (int i = 1; i <= 2; i++)
             {
                 tabButtons.Add(MakeButton("Tab" + i, tabs));
                 MakeLocalized("Name", tabButtons[i - 1].transform);
+                tabHighlights.Add(Ui("NewEntries", tabButtons[i - 1].transform));
+                tabCounts.Add(MakeText("Count", tabHighlights[i - 1].transform));
             }
-            Add<GlossaryScreen>(go, "glossary", Load<Glossary>("Glossary"), "closeButton", MakeButton("CloseButton", go.transform), "tabs", tabButtons,
+            GlossaryEntryButton entryButton = Widget<GlossaryEntryButton>("EntryButton", prefabs);
+            GameObject marker = Ui("NewMarker", entryButton.transform);
+            MakeLocalized("New", marker.transform, "GLOSSARY/NEW");
+            Set(entryButton, "highlightObject", marker);
+            GameObject title = Ui("HorizontalTitle", go.transform), vertical = Ui("VerticalTitle", go.transform);
+            Add<GlossaryScreen>(go, "glossary", Load<Glossary>(data), "openMessage", openMessage, "closeButton", MakeButton("CloseButton", go.transform), "tabs", tabButtons,
+                "tabHighlight", tabHighlights, "tabUpdatedCount", tabCounts, "entryButtonPrefab", entryButton,
+                "paragrapthEntryPrefab", Widget<GlossaryEntryParagrapth>("Paragraph", prefabs), "horizontalTitleGroup", title, "horizontalTitleText", MakeText("Title", title.transform),
+                "verticalTitleGroup", vertical, "verticalTitleText", MakeText("Title", vertical.transform),
                 "tabsContainer", tabs, "scrollRectToSlider", ScrollView("Scroll", go.transform));
         }
 

@@ -1,0 +1,43 @@
+// The tutorials on the managers root and the village's glossary unlocks, as the editor's scene files hold them (host;
+// no Unity counterpart): under the tutorials' parent the TutorialManager with its input blocker, overlay and popup
+// (its ContinueButton), set before the tutorials' Awake, and the tutorials the story starts; in SCN_Village a
+// notice board whose events unlock glossary and journal entries (Guides/NoticeBoard), and the crafter's first use,
+// which starts the crafting tutorial once (Guides/Crafter).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        static void Tutorials(Transform canvas)
+        {
+            var parent = (RectTransform)Ui("Tutorials", canvas).transform;
+            parent.anchorMin = Vector2.zero;
+            parent.anchorMax = Vector2.one;
+            parent.sizeDelta = Vector2.zero;
+            GameObject blocker = Ui("InputBlocker", parent);
+            Backdrop(blocker);
+            GameObject overlay = Ui("Overlay", parent);
+            GameObject popup = Ui("TutorialPopup", parent);
+            Button next = MakeButton("ContinueButton", popup.transform);
+            TutorialPopup tutorialPopup = Add<TutorialPopup>(popup, "continueButton", next.gameObject, "titleLocalizer", MakeLocalized("Title", popup.transform),
+                "messageLocalizer", MakeLocalized("Message", popup.transform), "transform", popup.transform);
+            Add<TutorialManager>(Go("TutorialManager", parent), "popup", tutorialPopup, "continueButton", next, "inputBlocker", blocker,
+                "overlay", overlay.AddComponent<CanvasGroup>());
+            Add<CraftingTutorial>(Ui("CraftingTutorial", parent), "crafter", Load<Crafter>("Recipes/Crafter"),
+                "craftingScreen", Object.FindObjectOfType<CraftingScreen>());
+        }
+
+        static void GuidesInVillage(Transform village)
+        {
+            GameObject board = Go("NoticeBoard", village);
+            board.transform.position = new Vector3(-1.5f, 2f, 0f);
+            board.AddComponent<BoxCollider2D>();
+            Interactive(board.AddComponent<Interactable>(), "Guides/NoticeBoard");
+            Set(village.GetComponentsInChildren<Interactable>().First(i => i.name == "Crafter"), "reactionCollection", Load<ReactionCollection>("Guides/Crafter"));
+        }
+    }
+}
