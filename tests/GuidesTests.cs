@@ -1,0 +1,97 @@
+// Tutorials, the glossary and the journal (issue 19): jobs W8 and W9 from the start, in the village.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+[Collection("Engine")]
+public class GuidesTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
+    readonly CommandRunner runner;
+
+    public GuidesTests()
+    {
+        runner = new CommandRunner(new StringWriter());
+        runner.Boot(data);
+        runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot1", "wait 6", "click VillageNode", "wait 3" });
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(data))
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    string Screen(params string[] commands)
+    {
+        runner.Run(commands);
+        runner.Execute("screen");
+        return runner.LastScreen;
+    }
+
+    [Fact]
+    public void W8_TheCrafterStartsTheCraftingTutorialOnItsFirstUseOnly()
+    {
+        string first = Screen("click Crafter");
+        Assert.Contains("states [Screen, Screen]", first);
+        Assert.Contains("text   Message: \"Pick a recipe to craft an item.\"", first);
+        Assert.Contains("text   Message: \"A recipe needs the items it lists.\"", Screen("click ContinueButton"));
+        Assert.Contains("text   Message: \"Craft to add the item to your bag.\"", Screen("click ContinueButton"));
+
+        string ended = Screen("click ContinueButton");
+        Assert.Contains("states [Screen]", ended);
+        Assert.DoesNotContain("ContinueButton", ended);
+        Assert.Null(TutorialManager.Instance.ActiveTutorial);
+        Assert.True(Resources.Load<global::Boolean>("Guides/CraftingTutorialDone").isTrue);
+
+        string again = Screen("click closeButton", "click Crafter");
+        Assert.Contains("states [Screen]", again);
+        Assert.Contains("screenTitleLocalizer: \"Craft\"", again);
+        Assert.DoesNotContain("ContinueButton", again);
+    }
+
+    [Fact]
+    public void W9_AnUnlockedEntryIsListedAsNewUntilOpenedInTheGlossaryAndTheJournal()
+    {
+        string fresh = Screen("press S");
+        Assert.Contains("labelLocalizer: \"Aurora\"", fresh);
+        Assert.Contains("newEntriesCountLabel: \"0\"", fresh);
+        Assert.DoesNotContain("The Elder", fresh);
+
+        string unlocked = Screen("click CloseButton", "click NoticeBoard", "press S");
+        Assert.Contains("newEntriesCountLabel: \"2\"", unlocked);
+        Assert.Contains("labelLocalizer: \"The Elder\"\n  text   New: \"New\"", unlocked);
+
+        string seen = Screen("click EntryButton(Clone) 2");
+        Assert.Contains("newEntriesCountLabel: \"1\"", seen);
+        Assert.DoesNotContain("New: \"New\"", seen);
+        Assert.Contains("paragraphLocalizer: \"He keeps the notice board.\"", seen);
+        Assert.Contains("newEntriesCountLabel: \"0\"", Screen("click Tab2"));
+
+        string journal = Screen("click CloseButton", "click JournalButton");
+        Assert.Contains("paragraphLocalizer: \"The village has a notice board.\"", journal);
+        Assert.Contains("newEntriesCountLabel: \"1\"", journal);
+        string errand = Screen("click Tab2");
+        Assert.Contains("labelLocalizer: \"The notice board\"", errand);
+        Assert.Contains("newEntriesCountLabel: \"0\"", errand);
+    }
+
+    // A load resets the glossary to its start and then applies the save: what was unlocked after the save is hidden again.
+    [Fact]
+    public void W9_ALoadGivesBackTheGlossaryOfTheSave()
+    {
+        runner.Run(new[] { "press Escape", "click saveButton", "click SaveSlot2", "click ConfirmButton", "press Escape", "click NoticeBoard" });
+        Assert.True(Resources.Load<GlossaryEntry>("Guides/Glossary/Elder").Visible);
+        runner.Run(new[] { "press Escape", "click loadButton", "click SaveSlot2", "click ConfirmButton", "wait 3" });
+        string loaded = Screen("press S");
+        Assert.Contains("labelLocalizer: \"Aurora\"", loaded);
+        Assert.DoesNotContain("The Elder", loaded);
+        Assert.Contains("newEntriesCountLabel: \"0\"", loaded);
+    }
+}
