@@ -2,7 +2,7 @@
 // Animation (Unity engine; not rebuilt). A controller is a data asset loaded from JSON by Resources:
 // {"$type": "RuntimeAnimatorController", "name": "...", "defaultState": "Idle",
 //  "parameters": [{"name": "Open", "type": "Bool", "defaultBool": false}],
-//  "states": [{"name": "Idle", "length": 1, "speed": 1, "clip": null, "behaviours": [{"$type": "SomeBehaviour"}]}],
+//  "states": [{"name": "Idle", "layer": 0, "length": 1, "speed": 1, "clip": null, "behaviours": [{"$type": "SomeBehaviour"}]}],
 //  "transitions": [{"from": "Any", "to": "Idle", "conditions": [{"mode": "If", "parameter": "Open", "threshold": 0}],
 //                   "hasExitTime": false, "exitTime": 1, "canTransitionToSelf": false}]}
 using System;
@@ -89,11 +89,11 @@ namespace UnityEngine
     public sealed class AnimationClip : Motion
     {
         // Data: {"$type": "AnimationClip", "name": "Attack", "length": 0.5, "loop": false,
-        //        "values": [{"component": "CanvasGroup", "property": "alpha", "value": 1}],
+        //        "values": [{"path": "Child/Grandchild", "component": "CanvasGroup", "property": "alpha", "value": 1}],
         //        "events": [{"time": 0.5, "functionName": "Hit"}]}
-        // The values are the clip's animated properties, set on the animator's object when its state is entered.
-        // The events are its AnimationEvents: at their time in the state the method is called by name on the
-        // animator's object, as SendMessage does.
+        // The values are the clip's animated properties, set on the animator's object (or the child at "path") when
+        // its state is entered. The events are its AnimationEvents: at their time in the state the method is called
+        // by name on the animator's object, as SendMessage does.
         public float length = 1f;
         [SerializeField] internal bool loop;
         [SerializeField] internal List<StandIn.AnimatedValue> values = new List<StandIn.AnimatedValue>();
@@ -115,7 +115,12 @@ namespace UnityEngine
         {
             foreach (StandIn.AnimatedValue v in values)
             {
-                foreach (Component c in target.components)
+                Transform at = target.transform;
+                foreach (string part in (v.path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    at = at?.children.Find(c => c.gameObject.name == part);
+                }
+                foreach (Component c in at != null ? at.gameObject.components : new List<Component>())
                 {
                     if (c.GetType().Name != v.component)
                     {
@@ -191,6 +196,7 @@ namespace UnityEngine.StandIn
     internal class AnimatorStateData
     {
         public string name = "";
+        public int layer;
         public float length;
         public float speed = 1f;
         public AnimationClip clip;
@@ -219,6 +225,7 @@ namespace UnityEngine.StandIn
     [Serializable]
     internal class AnimatedValue
     {
+        public string path = "";
         public string component = "";
         public string property = "";
         public float value;
