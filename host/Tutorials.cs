@@ -5,6 +5,7 @@
 // which starts the crafting tutorial once (Guides/Crafter).
 using System.Linq;
 using UnityEngine;
+using LastPrincess.Tutorial;
 using UnityEngine.UI;
 using static Host.SceneKit;
 
@@ -29,6 +30,19 @@ namespace Host
                 "overlay", overlay.AddComponent<CanvasGroup>());
             Add<CraftingTutorial>(Ui("CraftingTutorial", parent), "crafter", Load<Crafter>("Recipes/Crafter"),
                 "craftingScreen", Object.FindObjectOfType<CraftingScreen>());
+            Set(Object.FindObjectOfType<BattleManager>(), "bombTutorial", Load<TutorialAsset>("Guides/BombTutorial"));
+
+            // The battle tutorials point at the battle HUD's buttons and the game camera; the tutorials' own camera places their popups.
+            Ui("TutorialCamera", parent).AddComponent<Camera>();
+            Camera gameCamera = Get<Camera>(Object.FindObjectOfType<CameraController>(), "camera");
+            BattleScreenActions actions = Object.FindObjectOfType<BattleScreenActions>();
+            var skills = Get<System.Collections.Generic.List<SkillActionButton>>(actions, "skillButtons");
+            Add<BattleTutorial>(Ui("BattleTutorial", parent), "battleCamera", gameCamera, "startBattleButton", Get<Button>(Object.FindObjectOfType<BattleIntro>(), "startBattleButton"),
+                "attackButton", Get<SkillActionButton>(actions, "attackButton"), "skillButton0", skills[0], "skillButton1", skills[1], "skillButton2", skills[2],
+                "consumablesButton", Get<Button>(actions, "itemsButton"), "guardButton", Get<Button>(actions, "guardButton"), "moveButton", Get<Button>(actions, "moveButton"),
+                "endTurnButton", Get<Button>(actions, "endTurnButton"), "potionItem", Load<Item>("Items/Item_Potion"), "etherItem", Load<Item>("Items/Item_Ether"),
+                "inventory", Object.FindObjectOfType<Inventory>());
+            Add<ExtraObjectiveTutorial>(Ui("ObjectivesTutorial", parent), "battleScreenCamera", gameCamera);
         }
 
         static void GuidesInVillage(Transform village)
