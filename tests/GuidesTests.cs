@@ -56,6 +56,28 @@ public class GuidesTests : IDisposable
         Assert.DoesNotContain("ContinueButton", again);
     }
 
+    // The notice board sets ShowBombTutorial: the forest battle's start shows the bomb tutorial's two pages, and the
+    // battle starts only once the last one is read; the flag is spent.
+    [Fact]
+    public void W8_TheBombTutorialShowsItsTwoPagesBeforeTheBattleStarts()
+    {
+        runner.Run(new[] { "click NoticeBoard", "click ExitToMap", "wait 4", "click ForestNode" });
+        Assert.True(Engine.RunUntil(() => BattleManager.Instance && BattleManager.Instance.IsSetupPhase, 10));
+        int started = 0;
+        AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleStarted, () => started++);
+        string first = Screen("wait 3", "click StartBattleButton", "wait 1");
+        Assert.Contains("states [Battle, Popup]", first);
+        Assert.Contains("text   Message: \"Bombs on the board explode when hit.\"", first);
+        Assert.Contains("text   Message: \"The blast hurts every unit next to them.\"", Screen("click ContinueButton"));
+        Assert.Equal(0, started);
+
+        string battle = Screen("click ContinueButton");
+        Assert.Equal(1, started);
+        Assert.Contains("text   PhaseText: \"Player Phase\"", battle);
+        Assert.DoesNotContain("ContinueButton", battle);
+        Assert.False(Resources.Load<global::Boolean>("Booleans/ShowBombTutorial").isTrue);
+    }
+
     [Fact]
     public void W9_AnUnlockedEntryIsListedAsNewUntilOpenedInTheGlossaryAndTheJournal()
     {
