@@ -1,8 +1,9 @@
 // The tutorials on the managers root and the village's glossary unlocks, as the editor's scene files hold them (host;
 // no Unity counterpart): under the tutorials' parent the TutorialManager with its input blocker, overlay and popup
-// (its ContinueButton), set before the tutorials' Awake, and the tutorials the story starts; in SCN_Village a
-// notice board whose events unlock glossary and journal entries (Guides/NoticeBoard), and the crafter's first use,
-// which starts the crafting tutorial once (Guides/Crafter).
+// (its ContinueButton), set before the tutorials' Awake, the tutorials the story starts, and the forest BattleManager's
+// bomb tutorial (Guides/BombTutorial); in SCN_Village a notice board whose events unlock glossary and journal entries
+// and set ShowBombTutorial (Guides/NoticeBoard), and the crafter's first use, which starts the crafting tutorial once
+// (Guides/Crafter).
 using System.Linq;
 using UnityEngine;
 using LastPrincess.Tutorial;
