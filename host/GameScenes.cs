@@ -169,6 +169,7 @@ namespace Host
             PuzzleScreens(canvas);
             ItemScreens(canvas, prefabs);
             Tutorials(canvas);
+            PartyScreens(canvas, prefabs);
             Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);

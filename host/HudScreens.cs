@@ -23,7 +23,6 @@ namespace Host
             GameObject tooltip = Ui("InteractableTooltip", canvas);
             Add<InteractableTooltip>(tooltip, "textLocalizer", MakeLocalized("Text", tooltip.transform));
             StoryScreens(canvas);
-            PartyScreens(canvas, prefabs);
         }
 
         // The input manager's pad sprite maps and the virtual cursor beside it on the event system, off until a pad is used.

@@ -2,7 +2,8 @@
 // them (issue 16; host, no Unity counterpart): the Innkeeper, whose dialogue (Party/Innkeeper) heals the party
 // (FullyHealParty), poisons it with the stew (PoisonParty, hard mode), gives a Tome of Might and a Potion of Undo,
 // calls the friends in (ModifyParty) and starts a brawl (GiveChaos); the LearnSkillScreen that the victory screen
-// opens when a unit may learn a skill, and the skill button the customization's skill list clones.
+// opens when a unit may learn a skill with the skill and customization tutorials it starts (under the tutorials'
+// parent), and the skill button the customization's skill list clones.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,6 +31,13 @@ namespace Host
             Parts(screen, typeof(TextLocalizer));
             Set(Object.FindObjectOfType<VictoryScreen>(), "learnSkillScreen", screen);
             Set(Object.FindObjectOfType<ResourcesLibrary>(), "skillButtonTemplate", Widget<SkillButton>("SkillButton", prefabs));
+
+            // The first skill learned and the customization that follows teach themselves, beside the other tutorials.
+            Transform tutorials = Object.FindObjectOfType<TutorialManager>().transform.parent;
+            CustomizationTutorial customization = Add<CustomizationTutorial>(Ui("CustomizationTutorial", tutorials),
+                "customizationScreen", Object.FindObjectOfType<CustomizationScreen>());
+            Set(screen, "customizationTutorial", customization);
+            Add<SkillTutorial>(Ui("SkillTutorial", tutorials), "customizationTutorial", customization, "learnSkillScreen", screen);
         }
     }
 }

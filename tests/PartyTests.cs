@@ -12,10 +12,12 @@ using Xunit;
 public class PartyTests : IDisposable
 {
     readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
+    readonly StringWriter output = new StringWriter();
+    readonly CommandRunner runner;
 
     public PartyTests()
     {
+        runner = new CommandRunner(output);
         runner.Boot(data);
         runner.Run(new[] { "wait 13" });
     }
@@ -49,6 +51,14 @@ public class PartyTests : IDisposable
         return said;
     }
 
+    // What the host printed for one command (a click that did not respond says so).
+    string Said(string command)
+    {
+        int from = output.ToString().Length;
+        runner.Execute(command);
+        return output.ToString().Substring(from);
+    }
+
     static List<Unit> Party => PartyManager.Instance.activeUnits;
 
     static Unit Aurora => Party[0];
@@ -77,6 +87,46 @@ public class PartyTests : IDisposable
         Assert.Contains("pointsAvailableValue: \"0\"", refused);
         Assert.DoesNotContain("Message:", refused);
         Assert.Contains("healthText: \"" + (health + 10) + "/20\"", Screen("click itemsButton", "click ItemButton(Clone)", "click UnitSlot1"));
+
+        // Two points from the forest victory: the customization after the learned skill spends one on Might.
+        runner.Run(new[] { "click CloseButton" });
+        ForestVictory();
+        runner.Run(LearnCleave);
+        runner.Run(Enumerable.Repeat("click ContinueButton", 7).ToArray());
+        string spent = Screen("click MightNode1", "click ConfirmButton");
+        Assert.Contains("pointsAvailableValue: \"1\"", spent);
+        Assert.Contains("totalMightValue: \"<color=#FF0000>8</color>\"", spent);
+        Assert.Contains("pointsAvailableValue: \"0\"", Screen("click MightNode2", "click ConfirmButton"));
+        Assert.Contains("click: 'MightNode3' did not respond", Said("click MightNode3"));
+
+        // The Potion of Undo (asked first) gives both points back: Might 5 + 2 again.
+        string undone = Screen("click itemsButton", "click ItemButton(Clone) 4", "click ConfirmButton", "click customizeButton");
+        Assert.Contains("pointsAvailableValue: \"2\"", undone);
+        Assert.Contains("totalMightValue: \"<color=#FF0000>7</color>\"", undone);
+        Assert.Equal(0, Resources.Load<Item>("Items/Item_PotionOfUndo").amountOwned);
+    }
+
+    // From the victory screen: the skill tutorial's four pages, the second card (Cleave), confirmed and learned.
+    static readonly string[] LearnCleave = { "click ContinueButton", "wait 3", "click ContinueButton", "click ContinueButton", "click ContinueButton",
+        "click ContinueButton", "wait 2", "click SkillCard2", "click ConfirmButton", "wait 1", "click ConfirmButton", "wait 2" };
+
+    [Fact]
+    public void I5_AForestVictoryOf260TakesALevel1HeroToLevel3AndItLearnsOneOfTwoOfferedSkills()
+    {
+        ToVillage();
+        Innkeeper(5, "wait 1");
+        ForestVictory();
+        Assert.Equal((3, 10, 2, true), (Aurora.level, Aurora.exp, Aurora.attributePointsAvailable, Aurora.newSkillUnlocked));
+
+        // Frenzy (chaos 2) and Cleave are offered; Shove, eligible too, is not: at most two cards.
+        string cards = Screen(LearnCleave.Take(7).ToArray());
+        Assert.Contains("nameTextLocalizer: \"Frenzy\"", cards);
+        Assert.Contains("nameTextLocalizer: \"Cleave\"", cards);
+        Assert.DoesNotContain("Shove", cards);
+        runner.Run(LearnCleave.Skip(7));
+        Assert.Equal(new[] { "Cleave", null, null }, Aurora.skills.Select(s => s ? s.name : null));
+        Assert.False(Aurora.newSkillUnlocked);
+        Assert.Contains("Title: \"Customization\"", Screen());
     }
 
     [Fact]
@@ -109,5 +159,14 @@ public class PartyTests : IDisposable
         Assert.DoesNotContain("Message:", Innkeeper(1, "wait 1"));
         Assert.Equal(20, aurora.Health);
         Assert.Empty(GameManager.States);
+    }
+
+    [Fact]
+    public void APotionOnAUnitAtFullHealthIsRefusedAndKept()
+    {
+        ToVillage();
+        int potions = Resources.Load<Item>("Items/Item_Potion").amountOwned;
+        Assert.Contains("healthText: \"20/20\"", Screen("press U", "click itemsButton", "click ItemButton(Clone)", "click UnitSlot1"));
+        Assert.Equal(potions, Resources.Load<Item>("Items/Item_Potion").amountOwned);
     }
 }
