@@ -88,7 +88,7 @@ public class PartyTests : IDisposable
         Assert.DoesNotContain("Message:", refused);
         Assert.Contains("healthText: \"" + (health + 10) + "/20\"", Screen("click itemsButton", "click ItemButton(Clone)", "click UnitSlot1"));
 
-        // Two points from the forest victory: the customization after the learned skill spends one on Might.
+        // Two points from the forest victory: the customization after the learned skill spends them on Might, one a node.
         runner.Run(new[] { "click CloseButton" });
         ForestVictory();
         runner.Run(LearnCleave);
