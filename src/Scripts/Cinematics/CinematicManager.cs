@@ -143,6 +143,10 @@ public class CinematicManager : MonoBehaviour
         {
             EndCinematic();
         }
+        else
+        {
+            PlayNextAct();
+        }
     }
 
     public void EndCinematic()

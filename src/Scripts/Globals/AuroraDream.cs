@@ -109,7 +109,7 @@ public class AuroraDream : MonoBehaviour
 		var currentTile = Vector2.zero;
 		while (tile == null || !tile.walkable)
 		{
-			currentTile = new Vector2(2.0f, UnityEngine.Random.Range(0.0f, grid.size.y));
+			currentTile = new Vector2(2.0f, UnityEngine.Random.Range(0, (int)grid.size.y));
 			Grid.GetTile(currentTile, out tile);
 
 			if (tile == null || !tile.walkable || !tile.IsEmpty)
