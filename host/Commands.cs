@@ -438,7 +438,8 @@ namespace Host
         // move tiles blue, sprint tiles yellow, skill ranges red, areas green).
         static void DescribeBoard(StringBuilder sb)
         {
-            var grid = UnityEngine.Object.FindObjectOfType<global::Grid>();
+            // A hidden grid (a cinematic's) still has the units standing on its tiles.
+            var grid = Engine.LiveComponents().OfType<global::Grid>().FirstOrDefault();
             if (grid == null)
             {
                 return;

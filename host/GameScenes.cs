@@ -73,6 +73,7 @@ namespace Host
             Engine.RegisterScene(GardenScene, GardenBuilder);
             Engine.RegisterScene(ShrineScene, ShrineBuilder);
             Engine.RegisterScene(ForestScene, ForestBuilder);
+            RegisterEnding();
         }
 
         // A full-screen raycast target, as the editor's popups and screens have behind their panels.
@@ -159,6 +160,7 @@ namespace Host
             canvas.GetComponent<Canvas>().sortingOrder = 1;
             PlayParts(root.transform, canvas, prefabs);
             BattleParts(root.transform, canvas, prefabs);
+            EndingParts(root.transform);
             OptionsMenu options = Add<OptionsMenu>(Ui("OptionsMenu", canvas));
             Parts(options, typeof(TextLocalizer), typeof(UISelectEventListener), typeof(TipElement));
             foreach (string slider in new[] { "soundVolumeSlider", "musicVolumeSlider", "sfxVolumeSlider" })
@@ -229,11 +231,19 @@ namespace Host
             return saveManager;
         }
 
+        // The credits as the scene holds them (GenerateEntries has no caller): a title and a name, the final image below
+        // the screen's bottom edge; the container scrolls up until that image reaches it, then the thanks fade in and out.
         static void CreditsBuilder()
         {
             GameObject go = Ui("Credits", NewCanvas("Canvas"));
             SkipBehaviour skip = Add<SkipBehaviour>(Ui("SkipButton", go.transform));
-            Credits credits = Add<Credits>(go, "skipBehaviour", skip, "sceneName", ReloadScene);
+            Transform container = Ui("CreditsContainer", go.transform).transform;
+            MakeText("Title", container, "Music");
+            MakeText("Name", container, "Kieran Volkov");
+            Image final = Ui("FinalImage", container).AddComponent<Image>();
+            final.transform.localPosition = new Vector3(0f, -UnityEngine.Screen.height / 2f - 40f, 0f);
+            Credits credits = Add<Credits>(go, "verticalSpeed", 20f, "skipBehaviour", skip, "sceneName", ReloadScene, "creditsContainer", container, "finalImage", final,
+                "thankYouForPlaying", MakeLocalized("ThankYou", go.transform, "CREDITS/THANKYOU").GetComponent<TMPro.TextMeshProUGUI>());
             skip.OnSkip.AddListener(credits.Continue);
         }
 

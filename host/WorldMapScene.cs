@@ -75,6 +75,7 @@ namespace Host
             StoryInVillage(village.transform);
             PuzzlesInVillage(village.transform);
             ItemsInVillage(village.transform);
+            EndingInVillage(village.transform);
         }
     }
 }

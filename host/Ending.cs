@@ -1,0 +1,117 @@
+// The story's set pieces and the way out of the game, as the editor's scenes hold them (issue 18; host, no Unity
+// counterpart). On the managers root the CinematicManager. In SCN_Village: a forest trail that opens the two-act
+// cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the forest battle's setup),
+// the bell tower's SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way into Aurora's
+// dream: the ending path starts after the mines, whose exit is not built yet, so the village's "DreamGate" leads
+// there for now (the party Brigandine and Fren join on the way, as the story between has them join). The scenes:
+// SCN_MemoryPlayer, SCN_AuroraDream (a 5 x 3 grid, AuroraDream with its warrior and archer, the battle tutorial that
+// readies the party), SCN_Outro and SCN_ToBeContinued; the credits and ReloadScene stand in GameScenes.cs.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static partial class GameScenes
+    {
+        public const string MemoryScene = "SCN_MemoryPlayer";
+        public const string DreamScene = "SCN_AuroraDream";
+        public const string OutroScene = "SCN_Outro";
+        public const string ToBeContinuedScene = "SCN_ToBeContinued";
+
+        static void RegisterEnding()
+        {
+            UnityEngine.StandIn.Engine.RegisterScene(MemoryScene, MemoryBuilder);
+            UnityEngine.StandIn.Engine.RegisterScene(DreamScene, DreamBuilder);
+            UnityEngine.StandIn.Engine.RegisterScene(OutroScene, OutroBuilder);
+            UnityEngine.StandIn.Engine.RegisterScene(ToBeContinuedScene, ToBeContinuedBuilder);
+        }
+
+        static void EndingParts(Transform root)
+        {
+            Add<CinematicManager>(Go("CinematicManager", root));
+        }
+
+        static void EndingInVillage(Transform village)
+        {
+            WorldInteractable("ForestTrail", village, new Vector3(-3f, 5f, 0f), "Ending/ToForestEdge");
+            WorldInteractable("BellTower", village, new Vector3(-1f, 5f, 0f), "Ending/RingBell");
+            GameObject bell = Go("BellAnimation", village, false);
+            Add<SceneAnimation>(bell, "anim", bell.AddComponent<Animator>(), "clip", Load<AnimationClip>("Ending/BellClip"),
+                "eventDispatcherReference", Load<EventDispatcherReference>("Ending/BellRings"));
+            bell.SetActive(true);
+            WorldInteractable("MemoryStone", village, new Vector3(1f, 5f, 0f), "Ending/RecallMemory");
+            WorldInteractable("DreamGate", village, new Vector3(3f, 5f, 0f), "Ending/ToDream");
+        }
+
+        // The memory's lines appear one by one in the middle of a dark screen.
+        static void MemoryBuilder()
+        {
+            GameObject go = Ui("MemoryPlayer", NewCanvas("Canvas"), false);
+            Add<MemoryPlayer>(go, "text", MakeText("MemoryText", go.transform));
+            go.SetActive(true);
+        }
+
+        // Built inactive and switched on last, so that AuroraDream's Awake finds its dispatcher and the battle
+        // tutorial's Awake its manager.
+        static void DreamBuilder()
+        {
+            Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
+            GameObject grid = Go("Grid");
+            for (int x = 0; x < 5; x++)
+            {
+                for (int y = 0; y < 3; y++)
+                {
+                    GameObject tile = Go("Tile " + x + "," + y, grid.transform);
+                    tile.transform.localPosition = new Vector3(x, 0f, y);
+                    Add<Tile>(tile, "coordinates", new Vector2(x, y));
+                }
+            }
+            Add<Grid>(grid, "size", new Vector2(5, 3));
+            GameObject tutorials = Ui("DreamTutorial", NewCanvas("TutorialCanvas"), false);
+            Add<TutorialManager>(Go("TutorialManager", tutorials.transform));
+            Add<BattleTutorial>(Ui("BattleTutorial", tutorials.transform));
+            tutorials.SetActive(true);
+            GameObject go = Go("AuroraDream", null, false);
+            Add<AuroraDream>(go, "continueEvent", Add<SceneEvent>(go, "eventCollection", Load<EventCollection>("Ending/DreamContinue")),
+                "eventDispatcherReference", Load<EventDispatcherReference>("Ending/DreamDefeated"),
+                "warriorUnit", Load<Unit>("Ending/DreamWarrior"), "archerUnit", Load<Unit>("Ending/DreamArcher"));
+            go.SetActive(true);
+        }
+
+        // The ship sails for the outro animator's one state, then the scene event leads on; the party's decisions
+        // (Ending/* booleans) pick the lines shown.
+        static void OutroBuilder()
+        {
+            GameObject go = Ui("Outro", NewCanvas("Canvas"));
+            Add<SceneEvent>(go, "eventCollection", Load<EventCollection>("Ending/OutroEvents"));
+            Animator anim = go.AddComponent<Animator>();
+            anim.runtimeAnimatorController = Load<RuntimeAnimatorController>("Ending/OutroAnimator");
+            Add<OutroScene>(go, "anim", anim, "savedFairy", Load<global::Boolean>("Ending/SavedFairy"), "savedElves", Load<global::Boolean>("Ending/SavedElves"),
+                "banishedFren", Load<global::Boolean>("Ending/BanishedFren"), "absorbedNythrondaar", Load<global::Boolean>("Ending/AbsorbedNythrondaar"),
+                "auroraOrderText0", Localized("AuroraOrder", go.transform, "OUTRO/AURORAORDER"), "auroraChaosText0", Localized("AuroraChaos", go.transform, "OUTRO/AURORACHAOS"));
+        }
+
+        static TextMeshProUGUI Localized(string name, Transform parent, string key)
+        {
+            return MakeLocalized(name, parent, key).GetComponent<TextMeshProUGUI>();
+        }
+
+        static void ToBeContinuedBuilder()
+        {
+            Transform canvas = NewCanvas("Canvas");
+            GameObject go = Ui("ToBeContinued", canvas, false);
+            Transform buttons = Ui("Buttons", go.transform).transform;
+            Button continueButton = MakeButton("ContinueButton", buttons), discord = MakeButton("DiscordButton", buttons), wishlist = MakeButton("WishlistButton", buttons);
+            MakeLocalized("Label", continueButton.transform, "UI/CONTINUE");
+            ToBeContinuedScene screen = Add<ToBeContinuedScene>(go, "sceneName", CreditsScene, "disableOnStart", false, "m_CanBeClosed", false,
+                "firstSelected", continueButton.gameObject, "textGraphic", Localized("Text", go.transform, "ENDING/TOBECONTINUED"),
+                "canvasGroup", buttons.gameObject.AddComponent<CanvasGroup>());
+            continueButton.onClick.AddListener(screen.ContinueButton);
+            discord.onClick.AddListener(screen.DiscordButton);
+            wishlist.onClick.AddListener(screen.WishlistButton);
+            go.SetActive(true);
+        }
+    }
+}
