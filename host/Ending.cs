@@ -1,14 +1,17 @@
 // The story's set pieces and the way out of the game, as the editor's scenes hold them (issue 18; host, no Unity
 // counterpart). On the managers root the CinematicManager. In SCN_Village: a forest trail that opens the two-act
-// cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the forest battle's setup),
-// the bell tower's SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way into Aurora's
-// dream: the ending path starts after the mines, whose exit is not built yet, so the village's "DreamGate" leads
-// there for now (the party Brigandine and Fren join on the way, as the story between has them join). The scenes:
-// SCN_MemoryPlayer, SCN_AuroraDream (a 5 x 3 grid, AuroraDream with its warrior and archer, the battle tutorial that
-// readies the party), SCN_Outro and SCN_ToBeContinued; the credits and ReloadScene stand in GameScenes.cs.
+// cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the forest battle's setup), the
+// bell tower whose events play the SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way
+// into Aurora's dream: the ending path starts at the mines' exit, not built yet, so the village's "DreamGate" leads
+// there for now (Brigandine and Fren join on the way, as the story between has them join). The scenes:
+// SCN_MemoryPlayer; SCN_AuroraDream (a 5 x 3 grid, AuroraDream with its warrior and archer shades, the battle
+// tutorial that readies the party; the battle, Ending/DreamBattle, has a fire tile that shades die in and no win,
+// its defeat dispatches the dream's scripted end); SCN_Outro and SCN_ToBeContinued. The credits and ReloadScene
+// stand in GameScenes.cs.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.StandIn;
 using static Host.SceneKit;
 
 namespace Host
@@ -22,10 +25,10 @@ namespace Host
 
         static void RegisterEnding()
         {
-            UnityEngine.StandIn.Engine.RegisterScene(MemoryScene, MemoryBuilder);
-            UnityEngine.StandIn.Engine.RegisterScene(DreamScene, DreamBuilder);
-            UnityEngine.StandIn.Engine.RegisterScene(OutroScene, OutroBuilder);
-            UnityEngine.StandIn.Engine.RegisterScene(ToBeContinuedScene, ToBeContinuedBuilder);
+            Engine.RegisterScene(MemoryScene, MemoryBuilder);
+            Engine.RegisterScene(DreamScene, DreamBuilder);
+            Engine.RegisterScene(OutroScene, OutroBuilder);
+            Engine.RegisterScene(ToBeContinuedScene, ToBeContinuedBuilder);
         }
 
         static void EndingParts(Transform root)
