@@ -4,10 +4,9 @@
 // bell tower whose events play the SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way
 // into Aurora's dream: the ending path starts at the mines' exit, not built yet, so the village's "DreamGate" leads
 // there for now (Brigandine and Fren join on the way, as the story between has them join). The scenes:
-// SCN_MemoryPlayer; SCN_AuroraDream (a 5 x 3 grid, AuroraDream with its warrior and archer shades, the battle
-// tutorial that readies the party; the battle, Ending/DreamBattle, has a fire tile that shades die in and no win,
-// its defeat dispatches the dream's scripted end); SCN_Outro and SCN_ToBeContinued. The credits and ReloadScene
-// stand in GameScenes.cs.
+// SCN_MemoryPlayer; SCN_AuroraDream (a 5 x 3 grid, AuroraDream with its warrior and archer shades; the battle,
+// Ending/DreamBattle, has a fire tile that shades die in and no win, its defeat dispatches the dream's scripted end);
+// SCN_Outro and SCN_ToBeContinued. The credits and ReloadScene stand in GameScenes.cs.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -56,8 +55,8 @@ namespace Host
             go.SetActive(true);
         }
 
-        // Built inactive and switched on last, so that AuroraDream's Awake finds its dispatcher and the battle
-        // tutorial's Awake its manager.
+        // AuroraDream is built inactive and switched on last, so that its Awake finds its dispatcher. Its Start readies
+        // the party through the battle tutorial on the managers root (Tutorials.cs).
         static void DreamBuilder()
         {
             Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
@@ -72,10 +71,6 @@ namespace Host
                 }
             }
             Add<Grid>(grid, "size", new Vector2(5, 3));
-            GameObject tutorials = Ui("DreamTutorial", NewCanvas("TutorialCanvas"), false);
-            Add<TutorialManager>(Go("TutorialManager", tutorials.transform));
-            Add<BattleTutorial>(Ui("BattleTutorial", tutorials.transform));
-            tutorials.SetActive(true);
             GameObject go = Go("AuroraDream", null, false);
             Add<AuroraDream>(go, "continueEvent", Add<SceneEvent>(go, "eventCollection", Load<EventCollection>("Ending/DreamContinue")),
                 "eventDispatcherReference", Load<EventDispatcherReference>("Ending/DreamDefeated"),
