@@ -76,6 +76,7 @@ namespace Host
             PuzzlesInVillage(village.transform);
             ItemsInVillage(village.transform);
             GuidesInVillage(village.transform);
+            EndingInVillage(village.transform);
             PartyInVillage(village.transform);
         }
     }
