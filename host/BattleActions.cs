@@ -14,9 +14,9 @@ namespace Host
     {
         static void ActionsInVillage(Transform village)
         {
-            WorldInteractable("Armory", village, new Vector3(-2f, 2f, 0f), "Items/Armory");
-            WorldInteractable("TrainingGround", village, new Vector3(0f, 2f, 0f), "Battles/TrainingGround");
-            WorldInteractable("WarmachineGate", village, new Vector3(2f, 2f, 0f), "Battles/WarmachineGate");
+            WorldInteractable("Armory", village, new Vector3(-2f, -4.5f, 0f), "Items/Armory");
+            WorldInteractable("TrainingGround", village, new Vector3(0f, -4.5f, 0f), "Battles/TrainingGround");
+            WorldInteractable("WarmachineGate", village, new Vector3(2f, -4.5f, 0f), "Battles/WarmachineGate");
         }
 
         static void ActionParts(Transform root, Transform canvas)

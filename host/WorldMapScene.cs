@@ -76,6 +76,9 @@ namespace Host
             PuzzlesInVillage(village.transform);
             ItemsInVillage(village.transform);
             ActionsInVillage(village.transform);
+            GuidesInVillage(village.transform);
+            EndingInVillage(village.transform);
+            PartyInVillage(village.transform);
         }
     }
 }
