@@ -1,8 +1,9 @@
 // SCN_Forest as the editor's scene file holds it, and the battle pieces the managers root holds for every battle
 // (host; no Unity counterpart). The map calls BattleSetup before the battle scene loads, and PlayerController,
 // CameraController and BattleScreen outlive scenes, so BattleManager with its judge and setup, AIController and the
-// grid highlighter sit on the managers root beside them. BattleIntro shares BattleScreen's object and animator
-// (Animators/BattleScreen): its setup and battle-start animations bring the battle HUD in. The scene holds the grid.
+// grid highlighter sit on the managers root beside them. BattleIntro holds BattleScreen and has its own animator
+// (Animators/BattleIntro): its setup and battle-start animations bring the battle HUD in, and back on after
+// BattleScreen hid itself on a load (through its own animator, Animators/BattleScreen). The scene holds the grid.
 using System.Collections.Generic;
 using System.Reflection;
 using TMPro;
@@ -31,6 +32,7 @@ namespace Host
                 }
             }
             Add<Grid>(grid, "size", new Vector2(9, 6));
+            BattleEndBoard();
         }
 
         static void BattleParts(Transform root, Transform canvas, Transform prefabs)
@@ -51,11 +53,13 @@ namespace Host
             UnitSnapshot snapshot = Get<UnitSnapshot>(root.GetComponentInChildren<BattleSnapshots>(true), "snapshotPrefab");
             Set(snapshot, "actionPointGlows", Many<Image>("APGlow", snapshot.transform, 2));
             BattleScreen screen = root.GetComponentInChildren<BattleScreen>(true);
-            screen.transform.SetParent(canvas, false);
+            GameObject intro = Ui("BattleIntro", canvas);
+            screen.transform.SetParent(intro.transform, false);
             GameObject popUp = Prefab("DamagePopUp", prefabs);
             Add<AutoDestroy>(popUp, "lifeTime", 1f);
             Set(screen, "damagePopUp", Add<DamagePopUp>(popUp, "text", MakeText("Text", popUp.transform)));
-            BattleHud(screen, prefabs);
+            BattleHud(screen, intro, prefabs);
+            BattleEndParts(root, canvas, screen, prefabs);
         }
 
         // The highlighter's pools as its editor Setup command made them, from its particle and marker prefabs.
@@ -69,20 +73,22 @@ namespace Host
             typeof(GridHighlighter).GetMethod("EditorSetup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(highlighter, null);
         }
 
-        // The battle HUD inside BattleScreen: the intro's banners and start button, the unit panels, the action bar.
-        static void BattleHud(BattleScreen screen, Transform prefabs)
+        // The intro's banners and start button beside the battle HUD; inside BattleScreen the unit panels, the action bar.
+        static void BattleHud(BattleScreen screen, GameObject introObject, Transform prefabs)
         {
             GameObject go = screen.gameObject;
             CanvasGroup group = go.AddComponent<CanvasGroup>();
             group.alpha = 0f;
             group.interactable = group.blocksRaycasts = false;
             go.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/BattleScreen");
-            Transform setup = Banner("SetupBanner", go.transform), start = Banner("StartBanner", go.transform), phase = Banner("PhaseBanner", go.transform);
+            introObject.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/BattleIntro");
+            Transform banners = introObject.transform;
+            Transform setup = Banner("SetupBanner", banners), start = Banner("StartBanner", banners), phase = Banner("PhaseBanner", banners);
             MakeLocalized("SetupText", setup, "UI/SETUPFORCES");
-            Button startButton = MakeButton("StartBattleButton", go.transform);
+            Button startButton = MakeButton("StartBattleButton", banners);
             startButton.gameObject.AddComponent<CanvasGroup>();
             MakeLocalized("Label", startButton.transform, "UI/STARTBATTLE");
-            BattleIntro intro = Add<BattleIntro>(go, "startBattleButton", startButton, "battleActions", Get<BattleActionsListener>(screen, "battleActions"),
+            BattleIntro intro = Add<BattleIntro>(introObject, "startBattleButton", startButton, "battleActions", Get<BattleActionsListener>(screen, "battleActions"),
                 "phaseImages", Many<Image>("PhaseImage", phase, 4), "playerPhaseColors", new Color[3], "enemyPhaseColors", new Color[3],
                 "phaseTextLocalizer", MakeLocalized("PhaseText", phase), "phaseTextBGLocalizer", MakeLocalized("PhaseShadow", phase),
                 "startBattleLocalizers", new[] { MakeLocalized("StartText", start) });

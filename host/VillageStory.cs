@@ -59,6 +59,7 @@ namespace Host
                 "rankingGems", Array.ConvertAll(Many<RectTransform>("Gem", go.transform, 3), gem => gem.gameObject),
                 "particleSystems", Many<ParticleSystem>("GemParticles", go.transform, 3), "titleTexts", Many<TextMeshProUGUI>("Title", go.transform, 1));
             Parts(screen, typeof(TextLocalizer));
+            VictoryScreenParts(screen);
         }
     }
 }

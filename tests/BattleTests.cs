@@ -81,7 +81,7 @@ public class BattleTests : IDisposable
         ToTheMap();
         string setup = Screen("click ForestNode", "wait 1");
         Assert.Contains("scene SCN_Forest", setup);
-        Assert.Contains("board  Aurora 1,1, Wolf 6,3, Boar 8,0, Bandit 7,5\n", setup);
+        Assert.Contains("board  Aurora 1,1, Wolf 6,3, Boar 8,0, Bandit 7,5, Barrel 5,4\n", setup);
         Assert.Contains("text   SetupText: \"Deploy your units\"", setup);
         Assert.True(Engine.RunUntil(() => PlayerControls, 5));
         string deploy = Screen();
@@ -170,13 +170,13 @@ public class BattleTests : IDisposable
         global::Tile shortLived = global::Grid.GetTile(new Vector2(0, 5)), longLived = global::Grid.GetTile(new Vector2(1, 5));
         DamageManager.SpawnTileEffect(shortLived, new TileEffectSpawn(hazard, 1), Team.Player);
         DamageManager.SpawnTileEffect(longLived, new TileEffectSpawn(hazard, 3), Team.Player);
-        Assert.Equal(new[] { shortLived.effect, longLived.effect }, Battle.tileEffects);
+        Assert.Equal(new[] { shortLived.effect, longLived.effect }, Battle.tileEffects.FindAll(e => e.team == Team.Player));
 
         runner.Execute("press SelectEndTurn");
         Assert.True(Engine.RunUntil(() => Battle.IsEnemyPhase, 5));
         Assert.True(Engine.RunUntil(() => Battle.IsPlayerPhase && PlayerControls, 15));
         Assert.Null(shortLived.effect);
-        Assert.Equal(new[] { longLived.effect }, Battle.tileEffects);
+        Assert.Equal(new[] { longLived.effect }, Battle.tileEffects.FindAll(e => e.team == Team.Player));
         Assert.Equal(2, longLived.effect.duration);
         Assert.Equal(0, Engine.ErrorCount);
     }

@@ -7,6 +7,7 @@ public static class Objectives
 
     public static void LoadObjectivesFromBattle(Battle battle)
     {
+        battle.objectives.ForEach(o => o.successful = o.failed = false);
         objectives = new List<Objective>(battle.objectives);
     }
 

@@ -49,7 +49,7 @@ public class FacingArrow : MonoBehaviour
         unit.OnWillDisableUnit -= Hide;
         unit.OnUnitDeath -= OnUnitDeath;
         unit.OnWillDestroyUnit -= RemoveUnit;
-        unit = null;
+        this.unit = null;
         transform.SetParent(FacingArrowsManager.InstanceTransform);
         Hide();
     }

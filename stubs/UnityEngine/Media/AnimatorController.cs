@@ -92,7 +92,8 @@ namespace UnityEngine
         //        "values": [{"path": "Child/Grandchild", "component": "CanvasGroup", "property": "alpha", "value": 1}],
         //        "events": [{"time": 0.5, "functionName": "Hit"}]}
         // The values are the clip's animated properties, set on the animator's object (or the child at "path") when
-        // its state is entered. The events are its AnimationEvents: at their time in the state the method is called
+        // its state is entered ("GameObject" "active" sets the object's active flag, as Unity's clips animate IsActive,
+        // so a clip may show an object that is off). The events are its AnimationEvents: at their time in the state the method is called
         // by name on the animator's object, as SendMessage does.
         public float length = 1f;
         [SerializeField] internal bool loop;
@@ -119,6 +120,11 @@ namespace UnityEngine
                 foreach (string part in (v.path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries))
                 {
                     at = at?.children.Find(c => c.gameObject.name == part);
+                }
+                if (at != null && v.component == "GameObject")
+                {
+                    at.gameObject.SetActive(v.value != 0f);
+                    continue;
                 }
                 foreach (Component c in at != null ? at.gameObject.components : new List<Component>())
                 {

@@ -132,7 +132,7 @@ public class GridHighlighter : MonoBehaviour
 	{
 		GameObject skillTile = Instantiate(
 			skillTilePrefab,
-			transform.position,
+			position,
 			skillTilePrefab.transform.rotation,
 			transform);
 

@@ -144,8 +144,6 @@ public class UnitMotor : MonoBehaviour
                 yield return YieldReturns.oneSecond;
                 yield break;
             }
-            else
-                StartCoroutine(targetTile.effect.OnStepped(controlledUnit));
         }
 
         controlledUnit.SetOnTile(targetTile);

@@ -105,6 +105,39 @@ public class BattleScreen : MonoBehaviour
 		unitArrow = GetComponentInChildren<ActiveUnitArrow>();
 	}
 
+	private void Start()
+	{
+		partyManager = PartyManager.Instance;
+		battleManager = BattleManager.Instance;
+		sceneController = SceneController.Instance;
+		lookDirectionArrows = LookDirectionArrows.Instance;
+
+		partyManager.OnUnitAdded += AddUnitToQuickSelect;
+		partyManager.OnUnitRemoved += RemoveUnitFromQuickSelect;
+		battleActions.OnUIToggleSpeed += OnUIToggleSpeed;
+
+		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
+		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.BattleTutorialStarted, OnBattleTutorialStarted);
+		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.BattleTutorialEnded, OnBattleTutorialEnded);
+		AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleStarted, EnableSkipButtons);
+		AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleEnded, DisableSkipButtons);
+		AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleEnded, OnBattleEnded);
+	}
+
+	private void OnDestroy()
+	{
+		partyManager.OnUnitAdded -= AddUnitToQuickSelect;
+		partyManager.OnUnitRemoved -= RemoveUnitFromQuickSelect;
+		battleActions.OnUIToggleSpeed -= OnUIToggleSpeed;
+
+		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
+		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.BattleTutorialStarted, OnBattleTutorialStarted);
+		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.BattleTutorialEnded, OnBattleTutorialEnded);
+		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleStarted, EnableSkipButtons);
+		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleEnded, DisableSkipButtons);
+		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleEnded, OnBattleEnded);
+	}
+
 	private void EnableSkipButtons()
 	{
 		if (!Debug.isDebugBuild || isInTutorial)

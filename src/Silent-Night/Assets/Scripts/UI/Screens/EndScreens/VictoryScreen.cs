@@ -355,7 +355,7 @@ public class VictoryScreen : ScreenBase
         float secondsPerPoint = 0.01f;
         float cogniPerSecond = cogniEarned / 3.5f;
         float experiencePerSecond = experienceEarned / 3.5f;
-        new WaitForSeconds(secondsPerPoint);
+        yield return new WaitForSeconds(secondsPerPoint);
         while (countingSound.isPlaying)
         {
             if (canPlayCogniClip)

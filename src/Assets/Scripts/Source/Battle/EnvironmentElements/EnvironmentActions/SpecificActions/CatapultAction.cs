@@ -112,7 +112,9 @@ public class CatapultAction : EnvironmentAction
         }
         else
         {
-            UnitFactory.CreateUnit(morningStarUnit).SetOnTile(targetTile);
+            Unit morningStarRock = UnitFactory.CreateUnit(morningStarUnit);
+            morningStarRock.SetOnTile(targetTile);
+            battleManager.AddUnit(morningStarRock);
         }
 
 

@@ -119,6 +119,7 @@ public class RockFallAction : EnvironmentAction
             {
                 Unit instantiatedRock = UnitFactory.CreateUnit(i % 2 == 0 ? rockFallUnit0 : rockFallUnit1);
                 instantiatedRock.SetOnTile(targetTiles[i]);
+                battleManager.AddUnit(instantiatedRock);
             }
 
             Instantiate(rockFallImpactEffect, targetTiles[i].transform.position, rockFallImpactEffect.transform.rotation);
