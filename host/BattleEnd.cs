@@ -30,9 +30,9 @@ namespace Host
             GameObject itemPopUp = Prefab("ItemPopUp", prefabs);
             Add<AutoDestroy>(itemPopUp, "lifeTime", 1f);
             Ui("ItemIcon", Ui("Frame", itemPopUp.transform).transform).AddComponent<Image>();
-            GameObject quick = Prefab("QuickUnitSelection", prefabs);
-            Add<QuickUnitSelection>(quick, "button", quick.AddComponent<Button>(), "actionPoints", Many<Image>("QuickAP", quick.transform, 2));
+            GameObject quick = Ui("QuickUnitSelection", prefabs);
             quick.AddComponent<Image>();
+            Add<QuickUnitSelection>(quick, "button", quick.AddComponent<Button>(), "actionPoints", Many<Image>("QuickAP", quick.transform, 2));
             Set(screen, "itemPopUp", itemPopUp);
             Set(screen, "unitSelectionPrefab", quick.GetComponent<QuickUnitSelection>());
             Set(screen, "normalSpeedSprite", Load<Sprite>("Sprites/SpeedNormal"));

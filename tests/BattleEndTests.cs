@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -68,30 +69,186 @@ public class BattleEndTests : IDisposable
         Assert.True(Engine.RunUntil(() => Battle.BattlePhase == BattleStates.Battle && Battle.IsPlayerPhase && PlayerControls, 10));
     }
 
+    static int Potions => Resources.Load<Item>("Items/Item_Potion").amountOwned;
+
+    // Aurora deployed at 1,4 walks over the Thorns (2,4) to the chest (3,4).
+    void ToTheChest()
+    {
+        runner.Execute("tile 1 4");
+        StartBattle();
+        runner.Run(new[] { "tile 3 4", "tile 3 4" });
+        Assert.True(Engine.RunUntil(() => PlayerControls, 5));
+    }
+
+    void EndTurnToThePlayerPhase()
+    {
+        runner.Execute("press SelectEndTurn");
+        Assert.True(Engine.RunUntil(() => Battle.IsEnemyPhase, 5));
+        Assert.True(Engine.RunUntil(() => Battle.IsPlayerPhase && PlayerControls, 30));
+    }
+
+    [Fact]
+    public void B7_ThornsHurtTheHeroAndTheCatapultsRockJoinsTheBattle()
+    {
+        ToTheMap();
+        runner.Execute("click ForestNode");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        var triggered = new List<string>();
+        AbstractMessenger<BattleMessages>.AddHandler<TileEffect, Unit>(BattleMessages.TileEffectTriggered, (e, u) => triggered.Add(e.name + " " + u.identifier));
+        runner.Execute("tile 1 4");
+        StartBattle();
+        // One step onto the Thorns: stepped on once.
+        runner.Run(new[] { "tile 2 4", "tile 2 4" });
+        Assert.True(Engine.RunUntil(() => PlayerControls, 5));
+        Unit aurora = UnitNamed("Aurora");
+        Assert.Equal(10, aurora.Health);
+        Assert.True(aurora.HasStatusEffect(StatusEffectType.Bleed));
+        Assert.Equal(new[] { "Thorns(Clone) Aurora" }, triggered);
+
+        EndTurnToThePlayerPhase();
+        var target = (global::Tile)typeof(CatapultAction).GetField("targetTile", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(UnityEngine.Object.FindObjectOfType<CatapultAction>());
+        Assert.Same(aurora.CurrentTile, target);
+        runner.Run(new[] { "tile 2 5", "tile 2 5", "press SelectEndTurn" });
+        Assert.True(Engine.RunUntil(() => target.unit != null, 10));
+        Assert.Equal("MorningStar", target.unit.identifier);
+        Assert.Contains(target.unit, Battle.neutralUnits);
+        Assert.Contains(target.unit, Battle.allUnits);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void B7_ABrokenBarrelBlastsItsNeighboursAfterTheActionDropsItsLootAndItsTileGoes()
+    {
+        ToTheMap(cogni: true);
+        runner.Execute("click ForestNode");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        runner.Execute("tile 1 3");
+        StartBattle();
+        runner.Run(new[] { "tile 4 3", "tile 4 3" });
+        Assert.True(Engine.RunUntil(() => PlayerControls, 5));
+        Unit aurora = UnitNamed("Aurora"), barrel = UnitNamed("Barrel");
+        int ethers = Resources.Load<Item>("Items/Item_Ether").amountOwned;
+        // A hit breaks the barrel; its blast waits for the action's end: here Aurora's next step, beside it.
+        barrel.Damage(1);
+        Assert.Equal(20, aurora.Health);
+        global::Tile tile = barrel.CurrentTile;
+        runner.Run(new[] { "tile 4 4", "tile 4 4" });
+        Assert.True(Engine.RunUntil(() => !tile.walkable, 5));
+        Assert.Equal(14, aurora.Health);
+        Assert.Equal(ethers + 1, Resources.Load<Item>("Items/Item_Ether").amountOwned);
+        Assert.DoesNotContain(barrel, Battle.neutralUnits);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
     [Fact]
     public void B8_KillingTheLastEnemyShowsTheVictoryScreenPaysTheRewardsAndRunsItsEvents()
     {
         ToTheMap(cogni: true);
-        Item potion = Resources.Load<Item>("Items/Item_Potion");
-        int potions = potion.amountOwned, cogni = Inventory.Instance.Cogni;
+        int cogni = Inventory.Instance.Cogni, potions = Potions;
         StartBattle(Resources.Load<Battle>("BattleEnd/Skirmish"));
         var completed = new List<Objective>();
         AbstractMessenger<BattleMessages>.AddHandler<Objective>(BattleMessages.ObjectiveCompleted, o => completed.Add(o));
+        // The straggler walks over the Thorns at the enemy phase and falls: the last enemy.
         runner.Execute("press SelectEndTurn");
-        Engine.RunUntil(() => VictoryScreen.Instance.gameObject.activeSelf, 10);
-        Console.WriteLine(Screen() + output);
-        Assert.True(VictoryScreen.Instance.gameObject.activeSelf);
-        Assert.Single(completed);
-        Assert.True(completed[0].successful);
-        string rank = Screen("wait 3");
-        Console.WriteLine(rank);
+        Assert.True(Engine.RunUntil(() => VictoryScreen.Instance.gameObject.activeSelf, 10));
+        Assert.True(completed.Count == 1 && completed[0].successful);
+        Assert.Contains("text   rankTextLocalizer: \"All objectives completed\"", Screen("wait 3"));
+
         string rewards = Screen("click RankContinueButton", "click ConfirmButton", "wait 6");
-        Console.WriteLine(rewards);
+        Assert.Contains("text   Cogni: \"25\"", rewards);
+        Assert.Contains("text   Experience: \"50\"", rewards);
         Assert.Equal(cogni + 25, Inventory.Instance.Cogni);
-        Assert.Equal(potions + 1, potion.amountOwned);
-        string map = Screen("click ContinueButton", "wait 6");
-        Console.WriteLine(map);
+        Assert.Equal(potions + 1, Potions);
+        Assert.Equal(50, UnitNamed("Aurora").exp);
+        Assert.Contains("scene SCN_WorldMap", Screen("click ContinueButton", "wait 6"));
         Assert.True(Resources.Load<MapConnection>("Map/ForestMines").visible);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void M12_GameOverLoadsTheLastSaveAndM5RetryRestartsTheBattleWithItsObjectivesOpen()
+    {
+        ToTheMap();
+        runner.Execute("click ForestNode");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        int potions = Potions;
+        Objective chest = Resources.Load<Battle>("Battles/Forest").objectives[0];
+        ToTheChest();
+        Assert.True(chest.successful);
+        Assert.Equal(potions + 1, Potions);
+        EndTurnToThePlayerPhase();
+        runner.Execute("press SelectEndTurn");
+        Assert.True(Engine.RunUntil(() => GameOverScreen.Instance.gameObject.activeSelf, 30));
+        Assert.Contains(GameState.Unpausable, GameManager.States);
+        Assert.False(PartyManager.Instance.GetUnit(0).IsAlive);
+
+        runner.Execute("click loadLastSaveButton");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        Assert.Equal(20, UnitNamed("Aurora").Health);
+        Assert.Equal(potions, Potions);
+        Assert.Null(UnitNamed("MorningStar"));
+        Assert.DoesNotContain(GameState.Unpausable, GameManager.States);
+
+        runner.Execute("tile 1 4");
+        StartBattle();
+        runner.Run(new[] { "tile 3 4", "tile 3 4" });
+        Assert.True(chest.successful);
+        runner.Run(new[] { "wait 1", "press Escape", "click retryButton", "click ConfirmButton" });
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        Assert.Equal(potions, Potions);
+        runner.Execute("tile 1 4");
+        StartBattle();
+        Assert.False(chest.Completed);
+        Assert.Same(chest, Objectives.objectives[0]);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void B9_SnapshotAndPopUpShowTheHitTheSpeedToggleAndHotkeySendTheSpeedAndQuickSelectPicksTheNextHero()
+    {
+        ToTheMap();
+        // A second hero joins, as a story event makes one join (ModifyParty).
+        var join = ScriptableObject.CreateInstance<ModifyParty>();
+        join.addUnit = true;
+        SceneKit.Set(join, "identifier", "Fren");
+        join.Execute();
+        runner.Execute("click ForestNode");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        runner.Execute("tile 1 4");
+        StartBattle();
+        runner.Execute("tile 3 4");
+        string hit = Screen("tile 3 4");
+        Assert.Contains("text   Text: \"10\"", hit);
+        Assert.Contains("image  StatusEffectIcon(Clone): StatusIcon_Bleed", hit);
+        UnitSnapshot snapshot = UnitNamed("Aurora").snapshot;
+        Assert.Equal(0.5f, SceneKit.Get<UnityEngine.UI.Image>(snapshot, "healthFill").fillAmount);
+
+        var speeds = new List<bool>();
+        AbstractMessenger<BattleMessages>.AddHandler<bool>(BattleMessages.ChangeBattleSpeed, speeds.Add);
+        runner.Run(new[] { "click speedToggle", "press F1" });
+        Assert.Equal(new[] { true, false }, speeds);
+
+        Assert.Contains("text   UnitName: \"Fren\"", Screen("click QuickUnitSelection(Clone) 2"));
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void HUD_HidesOnALoadAndComesBackWithTheNextBattle()
+    {
+        ToTheMap();
+        runner.Execute("click ForestNode");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        runner.Run(new[] { "press Escape", "click loadButton", "click SaveSlot2", "click ConfirmButton", "wait 5" });
+        Assert.Equal("SCN_WorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(BattleScreen.Instance.gameObject.activeSelf);
+
+        runner.Execute("click ForestNode");
+        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
+        Assert.True(BattleScreen.Instance.gameObject.activeSelf);
+        Assert.Contains("button StartBattleButton", Screen());
+        Vector3 far = new Vector3(0f, 1000f, 0f);
+        Assert.Equal(far, GridHighlighter.Instance.CreateSkillTile(far).transform.position);
         Assert.Equal(0, Engine.ErrorCount);
     }
 }
