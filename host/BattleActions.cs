@@ -1,8 +1,8 @@
 // The battle's action pieces on the managers root, as the editor's scene files hold them (host; no Unity counterpart):
-// the tooltip's preview and tag rows that a skill's or item's tooltip fills, the facing arrows around the playing unit,
-// the team skill, the team attack overlay and the battle items window. In the village: an armory that gives a Bomb, a
-// training ground whose events bring two heroes into the party and start the training battle (Battles/Training), and
-// a gate to the Warmachine's tunnel (Battles/Warmachine) until the mines reach it.
+// the tooltip's tag rows that an item's tooltip fills (BattleEnd.cs places its preview rows), the facing arrows around
+// the playing unit, the team skill, the team attack overlay and the battle items window. In the village: an armory that
+// gives a Bomb, a training ground whose events bring two heroes into the party and start the training battle
+// (Battles/Training), and a gate to the Warmachine's tunnel (Battles/Warmachine) until the mines reach it.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,12 +23,6 @@ namespace Host
         {
             BattleScreen screen = root.GetComponentInChildren<BattleScreen>(true);
             BattleTooltip tooltip = screen.GetComponentInChildren<BattleTooltip>(true);
-            Transform rows = Get<GameObject>(tooltip, "actionPreviewGroup").transform;
-            Set(tooltip, "actionPreviewEffectLabelLocalizers", Many<TextLocalizer>("PreviewEffect", rows, 3));
-            Set(tooltip, "actionPreviewEffectValues", Many<TextMeshProUGUI>("PreviewValue", rows, 3));
-            Set(tooltip, "actionPreviewGlanceValues", Many<TextMeshProUGUI>("PreviewGlance", rows, 3));
-            Set(tooltip, "actionPreviewResistanceLabelLocalizers", Many<TextLocalizer>("PreviewResistance", rows, 3));
-            Set(tooltip, "actionPreviewResistanceValues", Many<TextMeshProUGUI>("PreviewResistanceValue", rows, 3));
             // The tooltip's tag rows (an item's damage, range, area and effects), each a group with its label and value.
             var tags = new GameObject[4];
             var labels = new TextLocalizer[4];
