@@ -73,6 +73,8 @@ namespace Host
             Engine.RegisterScene(GardenScene, GardenBuilder);
             Engine.RegisterScene(ShrineScene, ShrineBuilder);
             Engine.RegisterScene(ForestScene, ForestBuilder);
+            Engine.RegisterScene(MinesScene, MinesBuilder);
+            Engine.RegisterScene(MinesBattleScene, MinesBattleBuilder);
         }
 
         // A full-screen raycast target, as the editor's popups and screens have behind their panels.

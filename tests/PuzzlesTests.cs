@@ -198,4 +198,25 @@ public class PuzzlesTests : IDisposable
         Assert.Equal(2, SceneKit.Get<int>(Gems, "sequencesLeft"));
         Assert.False(Resources.Load<global::Boolean>("Puzzles/GemsSolvedBoolean").isTrue);
     }
+
+    // P4 in the mines (reached as tests/MinesTests.cs reaches them): the altar starts the puzzle, its animator shows the
+    // panel whose alpha Start zeroed; the required rune's turn lights the ray and runs the continue events.
+    [Fact]
+    public void P4_TurningTheRequiredRuneLightsTheRayAndRunsTheContinueEvents()
+    {
+        MinesTests.ToMines(runner);
+        var puzzle = UnityEngine.Object.FindObjectOfType<MinesPuzzleController>();
+        GameObject ray = SceneKit.Get<List<RayData>>(puzzle, "rays")[0].gameObject;
+        Assert.Equal(0f, puzzle.GetComponent<CanvasGroup>().alpha);
+        Assert.Contains("button RuneButton1\n", Screen("click RuneAltar", "wait 1"));
+        Assert.Equal(1f, puzzle.GetComponent<CanvasGroup>().alpha);
+        Assert.Contains(GameState.Puzzle, GameManager.States);
+        Assert.False(ray.activeSelf);
+
+        Assert.Contains("The runes align", Screen("click RuneButton1", "wait 1"));
+        Assert.True(ray.activeSelf);
+        Assert.Equal(new List<int> { 20007 }, phasesShown);
+        Assert.DoesNotContain(GameState.Puzzle, GameManager.States);
+        Assert.Contains("button RuneButton1 (not interactable)", runner.LastScreen);
+    }
 }

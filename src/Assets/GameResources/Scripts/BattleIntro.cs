@@ -63,6 +63,7 @@ public class BattleIntro : MonoBehaviour
 
 		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
 		AbstractMessenger<BattleMessages>.AddHandler(BattleMessages.BattleEnded, OnWillLoadGame);
+		AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillChangeScene, OnWillLoadGame);
 		
 		anim.SetBool(hash_StartBattleButton, false);
 	}
@@ -83,6 +84,7 @@ public class BattleIntro : MonoBehaviour
 	{
 		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillLoadGame, OnWillLoadGame);
 		AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.BattleEnded, OnWillLoadGame);
+		AbstractMessenger<SystemMessages>.RemoveHandler(SystemMessages.WillChangeScene, OnWillLoadGame);
 	}
 
 	public void EnableBattleStart()
