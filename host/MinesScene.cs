@@ -1,6 +1,7 @@
 // SCN_Mines and its node battle scene as the editor's scene files hold them (host; no Unity counterpart). The mines
 // are a dungeon: a node map of its own (MapController with DungeonNodes, Locations under Mines/, Mines/MapInfo) that
-// the player enters on its exit node; the battle node's scene holds the LeaveSceneSettings and the LeaveButton.
+// the player enters on its exit node; the battle node's scene holds the LeaveSceneSettings and the LeaveButton. The
+// boss node (the Warmachine battle) opens when the node battle is won; the rune puzzle's altar stands on the map.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.SceneKit;
