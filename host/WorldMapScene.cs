@@ -77,6 +77,7 @@ namespace Host
             ItemsInVillage(village.transform);
             GuidesInVillage(village.transform);
             EndingInVillage(village.transform);
+            PartyInVillage(village.transform);
         }
     }
 }
