@@ -74,6 +74,8 @@ namespace Host
             Engine.RegisterScene(ShrineScene, ShrineBuilder);
             Engine.RegisterScene(ForestScene, ForestBuilder);
             Engine.RegisterScene(WarmachineScene, WarmachineBuilder);
+            Engine.RegisterScene(MinesScene, MinesBuilder);
+            Engine.RegisterScene(MinesBattleScene, MinesBattleBuilder);
             RegisterEnding();
         }
 
