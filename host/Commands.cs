@@ -112,11 +112,17 @@ namespace Host
                     Inspect(arg);
                     settle = 0f;
                     break;
+                case "restart":
+                    // The player quits (Unity saves PlayerPrefs then) and runs the program again on the same data folder.
+                    string folder = Engine.PersistentDataPath;
+                    UnityEngine.PlayerPrefs.Save();
+                    Boot(folder);
+                    break;
                 case "quit":
                     Ended = true;
                     return;
                 default:
-                    output.WriteLine("unknown command '" + command + "' (click, press, mouse, wheel, tile, wait, screen, inspect, quit)");
+                    output.WriteLine("unknown command '" + command + "' (click, press, mouse, wheel, tile, wait, screen, inspect, restart, quit)");
                     settle = 0f;
                     break;
             }
@@ -397,6 +403,7 @@ namespace Host
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "  (screen fader at {0:0.00})\n", fader.alpha);
             }
+            DescribeSounds(sb);
             DescribeBoard(sb);
             foreach (GameObject root in Engine.GameObjects().Where(g => g.transform.parent == null).ToList())
             {
@@ -434,6 +441,16 @@ namespace Host
             }
         }
 
+        // What the player hears: each source playing or paused (music, ambience, effects), its clip and volume.
+        static void DescribeSounds(StringBuilder sb)
+        {
+            FieldInfo playing = typeof(AudioSource).GetField("m_Playing", AnyInstance);
+            foreach (AudioSource source in Engine.LiveComponents().OfType<AudioSource>().Where(s => s.isActiveAndEnabled && s.clip && (bool)playing.GetValue(s)))
+            {
+                sb.AppendFormat(CultureInfo.InvariantCulture, "  (sound {0} at volume {1:0.00}{2})\n", source.clip.name, source.volume, source.isPlaying ? "" : ", paused");
+            }
+        }
+
         // The battle board as the camera shows it: the units on their tiles, and the tiles the game coloured (deploy and
         // move tiles blue, sprint tiles yellow, skill ranges red, areas green).
         static void DescribeBoard(StringBuilder sb)
@@ -454,6 +471,15 @@ namespace Host
                 {
                     sb.Append("  board  ").Append(name).Append(" tiles ").Append(string.Join(" ", tiles.Select(at))).Append('\n');
                 }
+            }
+            // The grid as the options style it: the outlines and shadows, and whether uncoloured tiles are filled.
+            FieldInfo plain = typeof(global::Tile).GetField("isDefaultColor", AnyInstance);
+            if (grid.tileList.FirstOrDefault(t => (bool)plain.GetValue(t)) is global::Tile tile)
+            {
+                Func<string, SpriteRenderer> renderer = name => (SpriteRenderer)typeof(global::Tile).GetField(name, AnyInstance).GetValue(tile);
+                SpriteRenderer outline = renderer("outlineRenderer");
+                sb.Append("  board  grid outlines ").Append(!outline.enabled ? "off" : outline.color.a < 1f ? "faded" : "full").Append(", shadows ")
+                    .Append(renderer("shadowRenderer").enabled ? "on" : "off").Append(", plain tiles ").Append(renderer("fillRenderer").enabled ? "filled" : "unfilled").Append('\n');
             }
         }
 

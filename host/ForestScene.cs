@@ -33,6 +33,7 @@ namespace Host
                 }
             }
             Add<Grid>(grid, "size", new Vector2(9, 6));
+            Music(null, "Audio/Music_Battle");
         }
 
         static void BattleParts(Transform root, Transform canvas, Transform prefabs)

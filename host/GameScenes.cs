@@ -125,6 +125,7 @@ namespace Host
                 "hardModeButton", hard, "normalModeButton", normal, "storyModeButton", story, "backButton", back,
                 "canvasGroup", group, "mainButtons", main.gameObject, "startGameButtons", modes.gameObject, "linkGroup", links.gameObject,
                 "animator", animator, "creditsSceneName", CreditsScene, "saveManager", saveManager);
+            MenuLabels(start, load, options, credits, quit);
             discord.onClick.AddListener(menu.DiscordButton);
             wishlist.onClick.AddListener(menu.WishlistButton);
             Add<LoginScreen>(go);
@@ -139,6 +140,7 @@ namespace Host
             events.AddComponent<EventSystem>();
             events.AddComponent<InControlInputModule>();
             events.AddComponent<global::InputManager>();
+            Add<pan.StringMap>(Go("StringMap", root.transform));
             Add<LocalizationManager>(Go("LocalizationManager", root.transform));
             Add<AudioManager>(Go("AudioManager", root.transform));
             Add<ScreensManager>(Go("ScreensManager", root.transform));
@@ -165,6 +167,7 @@ namespace Host
             {
                 Get<Slider>(options, slider).maxValue = 100f;
             }
+            OptionsLabels(options);
             HudScreens(canvas, prefabs);
             PuzzleScreens(canvas);
             ItemScreens(canvas, prefabs);

@@ -24,6 +24,7 @@ namespace Host
             var dots = new List<MapDots> { Dots("VillageForestDots", village, forest, "Map/VillageForest"), Dots("ForestMinesDots", forest, mines, "Map/ForestMines") };
             Add<MapController>(map, "mapInfo", Load<MapInfo>("Map/WorldMapInfo"), "nodes", new List<MapNode> { village, forest, mines }, "mapDots", dots,
                 "player", player, "mapAudioComponent", Add<MapAudioComponent>(Go("MapAudio", map.transform)));
+            Music(map.transform, "Audio/Music_WorldMap");
         }
 
         static MapNode Node(string name, Transform parent, string location, string events, float x)
@@ -75,6 +76,7 @@ namespace Host
             StoryInVillage(village.transform);
             PuzzlesInVillage(village.transform);
             ItemsInVillage(village.transform);
+            SoundInVillage(village.transform);
         }
     }
 }

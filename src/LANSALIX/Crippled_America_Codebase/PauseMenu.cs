@@ -147,6 +147,7 @@ public class PauseMenu : SelectablesScreen<Selectable>
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.ChangeGameSpeed, 0f);
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.AddGameState, GameState.Pause);
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.PauseGame);
+		AbstractMessenger<AudioMessages>.Broadcast(AudioMessages.PauseMusic);
 		AudioManager.PlayClip(openClip);
 		base.Show();
 	}
@@ -163,6 +164,7 @@ public class PauseMenu : SelectablesScreen<Selectable>
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.ChangeGameSpeed, oldTimeScale);
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.Pause);
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.ResumeGame);
+		AbstractMessenger<AudioMessages>.Broadcast(AudioMessages.ResumeMusic);
 		return base.Close();
 	}
 

@@ -146,10 +146,12 @@ namespace UnityEngine
 
     public sealed class Screen
     {
-        static int screenWidth = 1920, screenHeight = 1080;
+        // The player starts in the resolution it last set, which Unity keeps in PlayerPrefs; else 1920 x 1080.
+        const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height";
+        static int screenWidth, screenHeight;
 
-        public static int width { get { return screenWidth; } }
-        public static int height { get { return screenHeight; } }
+        public static int width { get { return screenWidth > 0 ? screenWidth : PlayerPrefs.GetInt(WidthKey, 1920); } }
+        public static int height { get { return screenHeight > 0 ? screenHeight : PlayerPrefs.GetInt(HeightKey, 1080); } }
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 
@@ -170,14 +172,15 @@ namespace UnityEngine
         {
             screenWidth = width;
             screenHeight = height;
+            PlayerPrefs.SetInt(WidthKey, width);
+            PlayerPrefs.SetInt(HeightKey, height);
             fullScreen = fullscreen;
             fullScreenMode = fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         }
 
         static void ResetStandIn()
         {
-            screenWidth = 1920;
-            screenHeight = 1080;
+            screenWidth = screenHeight = 0;
             fullScreen = true;
             fullScreenMode = FullScreenMode.FullScreenWindow;
         }

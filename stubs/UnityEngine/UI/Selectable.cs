@@ -264,6 +264,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
+        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public Slider() { }
@@ -298,6 +299,8 @@ namespace UnityEngine.UI
 
         public virtual float value { get => m_Value; set => Set(value); }
 
+        public bool wholeNumbers { get => m_WholeNumbers; set => m_WholeNumbers = value; }
+
         public float normalizedValue
         {
             get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
@@ -307,6 +310,10 @@ namespace UnityEngine.UI
         private void Set(float input)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (m_WholeNumbers)
+            {
+                v = Mathf.Round(v);
+            }
             if (m_Value == v)
             {
                 return;

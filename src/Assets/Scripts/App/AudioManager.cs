@@ -95,6 +95,7 @@ public class AudioManager : Singleton<AudioManager>
 
         AbstractMessenger<AudioMessages>.AddHandler<AudioClip, bool>(AudioMessages.PlayMusic, PlayMusic);
         AbstractMessenger<AudioMessages>.AddHandler<AudioClip, bool>(AudioMessages.SwitchMusic, SwitchMusic);
+        AbstractMessenger<AudioMessages>.AddHandler<AudioClip, bool>(AudioMessages.PlaySameMusicFromBeginning, PlaySameMusicFromBeginning);
         AbstractMessenger<AudioMessages>.AddHandler(AudioMessages.PauseMusic, PauseMusic);
         AbstractMessenger<AudioMessages>.AddHandler(AudioMessages.ResumeMusic, ResumeMusic);
         AbstractMessenger<AudioMessages>.AddHandler(AudioMessages.StopMusic, StopMusic);
@@ -112,6 +113,7 @@ public class AudioManager : Singleton<AudioManager>
     {
         AbstractMessenger<AudioMessages>.RemoveHandler<AudioClip, bool>(AudioMessages.PlayMusic, PlayMusic);
         AbstractMessenger<AudioMessages>.RemoveHandler<AudioClip, bool>(AudioMessages.SwitchMusic, SwitchMusic);
+        AbstractMessenger<AudioMessages>.RemoveHandler<AudioClip, bool>(AudioMessages.PlaySameMusicFromBeginning, PlaySameMusicFromBeginning);
         AbstractMessenger<AudioMessages>.RemoveHandler(AudioMessages.PauseMusic, PauseMusic);
         AbstractMessenger<AudioMessages>.RemoveHandler(AudioMessages.ResumeMusic, ResumeMusic);
         AbstractMessenger<AudioMessages>.RemoveHandler(AudioMessages.StopMusic, StopMusic);
@@ -202,6 +204,16 @@ public class AudioManager : Singleton<AudioManager>
 
         activeMusicSource.Play();
         StartCoroutine(FadeInMusic(activeMusicSource));
+    }
+
+    void PlaySameMusicFromBeginning(AudioClip clip, bool loop)
+    {
+        if (activeMusicSource && activeMusicSource.clip == clip)
+        {
+            activeMusicSource.time = 0f;
+        }
+
+        PlayMusic(clip, loop);
     }
 
     void StopMusic()
