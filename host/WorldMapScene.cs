@@ -76,6 +76,7 @@ namespace Host
             StoryInVillage(village.transform);
             PuzzlesInVillage(village.transform);
             ItemsInVillage(village.transform);
+            GuidesInVillage(village.transform);
             SoundInVillage(village.transform);
         }
     }
