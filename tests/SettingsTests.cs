@@ -130,7 +130,7 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
-    public void M10_PlayFromStartRestartsTheSameClipWherePlayMusicLeavesIt()
+    public void M10_PlayFromStartRestartsTheSameClipWherePlayMusicLeavesItAndALoadFromThePauseMenuPlaysOn()
     {
         NewGame();
         runner.Run(new[] { "click VillageNode", "wait 3" });
@@ -143,6 +143,10 @@ public class SettingsTests : IDisposable
         Assert.Same(village, Music);
         Assert.Equal(0f, village.time);
         Assert.True(village.isPlaying);
+
+        runner.Run(new[] { "press Escape", "click saveButton", "click SaveSlot1", "click ConfirmButton", "click loadButton", "click SaveSlot1", "click ConfirmButton", "wait 4" });
+        Assert.Equal("Music_Village", Music.clip.name);
+        Assert.True(Music.isPlaying);
     }
 
     // The forest's enemies fall in the player phase (struck down here as the heroes' attacks would: issue 14), then the

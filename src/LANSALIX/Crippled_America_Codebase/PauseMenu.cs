@@ -224,6 +224,7 @@ public class PauseMenu : SelectablesScreen<Selectable>
 		globalActions.OnPause += PausePerformed;
 		selected = false;
 		base.Close();
+		AbstractMessenger<AudioMessages>.Broadcast(AudioMessages.ResumeMusic);
 		base.OnWillLoadGame();
 	}
 

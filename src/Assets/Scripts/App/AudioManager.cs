@@ -210,7 +210,7 @@ public class AudioManager : Singleton<AudioManager>
     {
         if (activeMusicSource && activeMusicSource.clip == clip)
         {
-            activeMusicSource.time = 0f;
+            activeMusicSource.Play();
         }
 
         PlayMusic(clip, loop);
