@@ -77,6 +77,7 @@ namespace Host
             PuzzlesInVillage(village.transform);
             ItemsInVillage(village.transform);
             GuidesInVillage(village.transform);
+            EndingInVillage(village.transform);
             SoundInVillage(village.transform);
         }
     }
