@@ -85,15 +85,20 @@ namespace Host
             go.AddComponent<Animator>();
             Button close = MakeButton("CloseButton", go.transform);
             GameObject character = Ui("CharacterPanel", go.transform), items = Ui("ItemsPanel", go.transform);
-            Add<CustomizationItems>(go, "disableOnStart", false, "unitSlots", Widgets<UseItemUnitSlot>("UnitSlot", items.transform, 4),
-                "slider", ScrollView("ItemsScroll", items.transform));
+            List<UseItemUnitSlot> unitSlots = Widgets<UseItemUnitSlot>("UnitSlot", items.transform, 4);
+            unitSlots.ForEach(slot => slot.scaleBobber = Add<SelectableScaler>(slot.gameObject, "selectable", slot));
+            Add<CustomizationItems>(go, "disableOnStart", false, "unitSlots", unitSlots,
+                "slider", ScrollView("ItemsScroll", items.transform), "potionOfUndo", Load<PotionOfUndo>("Items/Item_PotionOfUndo"));
             GameObject equipment = Ui("CustomizationEquipment", character.transform), skills = Ui("CustomizationSkills", character.transform);
             List<EquipmentSlot> tomeSlots = Widgets<EquipmentSlot>("TomeSlot", character.transform, 3);
             tomeSlots.ForEach(slot => Set(slot, "effectLabels", Many<TextMeshProUGUI>("Effect", slot.transform, 3)));
             ItemButton itemButton = Widget<ItemButton>("ItemButton", prefabs);
             Set(itemButton, "effectLabels", Many<TextMeshProUGUI>("Effect", itemButton.transform, 3));
             Set(UnityEngine.Object.FindObjectOfType<ResourcesLibrary>(), "itemButtonTemplate", itemButton);
-            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "disableOnStart", false, "equipmentSlots", tomeSlots, "itemButtonPrefab", itemButton);
+            // The tome list's own button prefab, so that its clones are told apart from the items panel's.
+            ItemButton tomeButton = Widget<ItemButton>("TomeButton", prefabs);
+            Set(tomeButton, "effectLabels", Many<TextMeshProUGUI>("Effect", tomeButton.transform, 3));
+            CustomizationEquipment tomes = Add<CustomizationEquipment>(equipment, "disableOnStart", false, "equipmentSlots", tomeSlots, "itemButtonPrefab", tomeButton);
             List<SkillSlot> skillSlots = Widgets<SkillSlot>("SkillSlot", character.transform, 3);
             foreach (SkillSlot slot in skillSlots)
             {
@@ -109,7 +114,8 @@ namespace Host
             Add<CustomizationAttributes>(attributes, "mightAttributeRow", Widget<AttributeRow>("MightRow", attributes.transform),
                 "finesseAttributeRow", Widget<AttributeRow>("FinesseRow", attributes.transform), "armorAttributeRow", Widget<AttributeRow>("ArmorRow", attributes.transform),
                 "mightNodes", Widgets<AttributeNode>("MightNode", attributes.transform, 10), "finesseNodes", Widgets<AttributeNode>("FinesseNode", attributes.transform, 10),
-                "armorNodes", Widgets<AttributeNode>("ArmorNode", attributes.transform, 10));
+                "armorNodes", Widgets<AttributeNode>("ArmorNode", attributes.transform, 10),
+                "availableParticles", Array.ConvertAll(Many<RectTransform>("AvailableParticles", attributes.transform, 3), t => t.gameObject));
             CustomizationScreen screen = Add<CustomizationScreen>(go, "closeButton", close, "itemsPanel", items, "characterPanel", character,
                 "changeUnitLeft", new[] { MakeButton("PreviousUnitButton", go.transform) }, "changeUnitRight", new[] { MakeButton("NextUnitButton", go.transform) },
                 "tipLabel", MakeText("Tip", go.transform), "cogniText", MakeText("Cogni", go.transform));

@@ -78,6 +78,7 @@ namespace Host
             ItemsInVillage(village.transform);
             GuidesInVillage(village.transform);
             EndingInVillage(village.transform);
+            PartyInVillage(village.transform);
             SoundInVillage(village.transform);
         }
     }
