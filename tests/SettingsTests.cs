@@ -149,10 +149,10 @@ public class SettingsTests : IDisposable
         Assert.True(Music.isPlaying);
     }
 
-    // The forest's enemies fall in the player phase (struck down here as the heroes' attacks would: issue 14), then the
-    // rewards that the victory screen applies (issue 15) report the kills.
+    // The forest's enemies fall in the player phase, struck down here as the heroes' attacks would (B4, issue 14), and
+    // the battle's judge ends it (issue 15); the victory screen's rewards report the kills.
     [Fact]
-    public void M8_EnemiesDefeatedInTheForestAreCountedWithTheBattleRewards()
+    public void M8_EnemiesDefeatedInTheForestAreCountedWithTheVictoryScreensRewards()
     {
         NewGame();
         runner.Execute("click ForestNode");
@@ -163,8 +163,12 @@ public class SettingsTests : IDisposable
         {
             enemy.Damage(enemy.Health);
         }
+        UnityEngine.Object.FindObjectOfType<BattleJudge>().EndBattle(true);
+        runner.Execute("wait 4");
         Assert.Equal(0, Achievements.Instance.enemiesDefeated);
-        BattleManager.Instance.ApplyBattleRewards();
+        runner.Execute("click RankContinueButton");
+        Assert.Equal(0, Achievements.Instance.enemiesDefeated);
+        runner.Execute("click ConfirmButton");
         Assert.Equal(3, Achievements.Instance.enemiesDefeated);
     }
 
