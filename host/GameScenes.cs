@@ -129,6 +129,7 @@ namespace Host
                 "hardModeButton", hard, "normalModeButton", normal, "storyModeButton", story, "backButton", back,
                 "canvasGroup", group, "mainButtons", main.gameObject, "startGameButtons", modes.gameObject, "linkGroup", links.gameObject,
                 "animator", animator, "creditsSceneName", CreditsScene, "saveManager", saveManager);
+            MenuLabels(start, load, options, credits, quit);
             discord.onClick.AddListener(menu.DiscordButton);
             wishlist.onClick.AddListener(menu.WishlistButton);
             Add<LoginScreen>(go);
@@ -143,6 +144,7 @@ namespace Host
             events.AddComponent<EventSystem>();
             events.AddComponent<InControlInputModule>();
             events.AddComponent<global::InputManager>();
+            Add<pan.StringMap>(Go("StringMap", root.transform));
             Add<LocalizationManager>(Go("LocalizationManager", root.transform));
             Add<AudioManager>(Go("AudioManager", root.transform));
             Add<ScreensManager>(Go("ScreensManager", root.transform));
@@ -170,6 +172,7 @@ namespace Host
             {
                 Get<Slider>(options, slider).maxValue = 100f;
             }
+            OptionsLabels(options);
             HudScreens(canvas, prefabs);
             PuzzleScreens(canvas);
             ItemScreens(canvas, prefabs);
