@@ -10,6 +10,8 @@ namespace UnityEngine
     {
         internal bool awoken;
         internal bool started;
+        // The frame messages its type answers (FixedUpdate, Update, LateUpdate), found once.
+        internal System.Reflection.MethodInfo[] frameMessages;
         GameObject owner;
 
         public Component()

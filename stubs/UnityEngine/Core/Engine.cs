@@ -77,9 +77,11 @@ namespace UnityEngine.StandIn
                 UnscaledTimeNow += dt;
                 Input.BeginFrame();
                 Scheduler.TickOperations();
-                Broadcast("FixedUpdate");
-                foreach (Component c in Snapshot())
+                Broadcast(0);
+                // Components only join the list during a frame (they leave it at its end): the count bounds the snapshot.
+                for (int i = 0, n = live.Count; i < n; i++)
                 {
+                    Component c = live[i];
                     if (!c.started && c.awoken && IsLive(c))
                     {
                         c.started = true;
@@ -89,15 +91,18 @@ namespace UnityEngine.StandIn
                         }
                     }
                 }
-                Broadcast("Update");
+                Broadcast(1);
                 Scheduler.Resume(false);
-                Broadcast("LateUpdate");
+                Broadcast(2);
                 inEndOfFrame = true;
                 Scheduler.Resume(true);
                 inEndOfFrame = false;
                 ProcessDestroys();
                 LoadPendingScene();
+                Classify();
                 live.RemoveAll(c => c.destroyed);
+                Array.ForEach(receivers, list => list.RemoveAll(c => c.destroyed));
+                classified = live.Count;
                 gameObjects.RemoveAll(g => g.destroyed);
             }
             finally
@@ -117,35 +122,59 @@ namespace UnityEngine.StandIn
             return !c.destroyed && c.awoken && c.Enabled && c.gameObject.activeInHierarchy;
         }
 
-        static void Broadcast(string message)
+        static readonly string[] FrameMessages = { "FixedUpdate", "Update", "LateUpdate" };
+        // Per frame message, the components whose type answers it, in the order they joined (as `live`).
+        static readonly List<Component>[] receivers = { new List<Component>(), new List<Component>(), new List<Component>() };
+        static int classified;
+
+        static void Classify()
         {
-            foreach (Component c in Snapshot())
+            for (; classified < live.Count; classified++)
             {
+                Component c = live[classified];
+                c.frameMessages = Array.ConvertAll(FrameMessages, name => Messages.Find(c.GetType(), name));
+                for (int m = 0; m < receivers.Length; m++)
+                {
+                    if (c.frameMessages[m] != null)
+                    {
+                        receivers[m].Add(c);
+                    }
+                }
+            }
+        }
+
+        static void Broadcast(int message)
+        {
+            Classify();
+            List<Component> list = receivers[message];
+            for (int i = 0, n = list.Count; i < n; i++)
+            {
+                Component c = list[i];
                 if (c.started && IsLive(c))
                 {
-                    Messages.Call(c, message);
+                    Messages.Call(c, c.frameMessages[message]);
                 }
             }
         }
 
         public static IEnumerable<Component> LiveComponents()
         {
-            foreach (Component c in live.ToArray())
+            for (int i = 0, n = live.Count; i < n && i < live.Count; i++)
             {
-                if (!c.destroyed)
+                if (!live[i].destroyed)
                 {
-                    yield return c;
+                    yield return live[i];
                 }
             }
         }
 
         public static IEnumerable<GameObject> GameObjects()
         {
-            foreach (GameObject go in gameObjects.ToArray())
+            for (int i = 0, n = gameObjects.Count; i < n && i < gameObjects.Count; i++)
             {
-                if (!go.destroyed)
+                if (!gameObjects[i].destroyed)
                 {
-                    yield return go;
+                    yield return gameObjects[i];
                 }
             }
         }
@@ -416,6 +445,8 @@ namespace UnityEngine.StandIn
             Resources.Clear();
             gameObjects.Clear();
             live.Clear();
+            Array.ForEach(receivers, list => list.Clear());
+            classified = 0;
             assets.Clear();
             pendingDestroys.Clear();
             Scheduler.Clear();
@@ -467,7 +498,11 @@ namespace UnityEngine.StandIn
 
         internal static object Call(Object target, string name)
         {
-            MethodInfo m = Find(target.GetType(), name);
+            return Call(target, Find(target.GetType(), name));
+        }
+
+        internal static object Call(Object target, MethodInfo m)
+        {
             if (m == null)
             {
                 return null;

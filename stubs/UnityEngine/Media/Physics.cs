@@ -14,6 +14,12 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
+        // The boxes of the live scenes, woken and not destroyed, for the raycasts.
+        internal static readonly System.Collections.Generic.List<BoxCollider> s_Boxes = new System.Collections.Generic.List<BoxCollider>();
+        static void ResetStandIn() { s_Boxes.Clear(); }
+        void Awake() { s_Boxes.Add(this); }
+        void OnDestroy() { s_Boxes.Remove(this); }
+
         public Vector3 center { get; set; }
 
         public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
@@ -74,6 +80,12 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
+        // The enabled 2D colliders of active objects, for the 2D raycaster.
+        internal static readonly System.Collections.Generic.List<Collider2D> s_Enabled = new System.Collections.Generic.List<Collider2D>();
+        static void ResetStandIn() { s_Enabled.Clear(); }
+        void OnEnable() { s_Enabled.Add(this); }
+        void OnDisable() { s_Enabled.Remove(this); }
+
         public Bounds bounds => ComputeBounds();
 
         internal virtual Bounds ComputeBounds()
@@ -137,7 +149,7 @@ namespace UnityEngine
             BoxCollider best = null;
             float bestDistance = maxDistance;
             Vector3 bestNormal = Vector3.zero;
-            foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+            foreach (BoxCollider box in BoxCollider.s_Boxes)
             {
                 if (!box.enabled || !box.gameObject.activeInHierarchy || (layerMask & (1 << box.gameObject.layer)) == 0)
                 {

@@ -374,7 +374,7 @@ namespace UnityEngine.EventSystems
                 return;
             }
             var p = cam.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
-            foreach (var c in UIUtil.All<Collider2D>())
+            foreach (var c in Collider2D.s_Enabled.ToArray())
             {
                 var b = c.bounds;
                 if (c.isActiveAndEnabled && (eventMask.value & (1 << c.gameObject.layer)) != 0

@@ -54,9 +54,10 @@ namespace UnityEngine.UI
         {
             for (var t = from; t != null; t = t.parent)
             {
-                foreach (var c in Components(t.gameObject))
+                var components = t.gameObject.components;
+                for (int i = 0; i < components.Count; i++)
                 {
-                    if (c is CanvasGroup g && g.enabled && !g.blocksRaycasts)
+                    if (components[i] is CanvasGroup g && !g.destroyed && g.enabled && !g.blocksRaycasts)
                     {
                         return false;
                     }
@@ -70,8 +71,9 @@ namespace UnityEngine.UI
             var path = new List<int>();
             for (; t != null; t = t.parent)
             {
-                path.Insert(0, t.GetSiblingIndex());
+                path.Add(t.GetSiblingIndex());
             }
+            path.Reverse();
             return path;
         }
 
