@@ -61,6 +61,7 @@ namespace Host
             GameObject popUp = Prefab("DamagePopUp", prefabs);
             Add<AutoDestroy>(popUp, "lifeTime", 1f);
             Set(screen, "damagePopUp", Add<DamagePopUp>(popUp, "text", MakeText("Text", popUp.transform)));
+            Ui("DamageFlash", canvas).AddComponent<Image>().gameObject.AddComponent<DamageFlash>();
             BattleHud(screen, intro, prefabs);
             BattleEndParts(root, canvas, screen, prefabs);
             ActionParts(root, canvas);
