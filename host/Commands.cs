@@ -451,8 +451,8 @@ namespace Host
             }
         }
 
-        // The battle board as the camera shows it: the units on their tiles, and the tiles the game coloured (deploy and
-        // move tiles blue, sprint tiles yellow, skill ranges red, areas green).
+        // The battle board as the camera shows it: the units on their tiles, the tiles the game coloured (deploy and
+        // move tiles blue, sprint tiles yellow, skill ranges red, areas green) and the tiles taken out.
         static void DescribeBoard(StringBuilder sb)
         {
             // A hidden grid (a cinematic's) still has the units standing on its tiles.
@@ -472,6 +472,12 @@ namespace Host
                 {
                     sb.Append("  board  ").Append(name).Append(" tiles ").Append(string.Join(" ", tiles.Select(at))).Append('\n');
                 }
+            }
+            // The tiles taken out of the board (a broken barrel's): the grid no longer shows them and no unit walks there.
+            var gone = grid.tileList.Where(t => !t.walkable).ToList();
+            if (gone.Count > 0)
+            {
+                sb.Append("  board  gone tiles ").Append(string.Join(" ", gone.Select(at))).Append('\n');
             }
             // The grid as the options style it: the outlines and shadows, and whether uncoloured tiles are filled.
             FieldInfo plain = typeof(global::Tile).GetField("isDefaultColor", AnyInstance);
