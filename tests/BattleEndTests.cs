@@ -44,26 +44,15 @@ public class BattleEndTests : IDisposable
         return runner.LastScreen;
     }
 
-    // A new game to the map; with cogni, the scribe's first visit in the village enables it on the way.
-    void ToTheMap(bool cogni = false)
+    // A new game to the map.
+    void ToTheMap()
     {
         runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "wait 8" });
-        if (cogni)
-        {
-            runner.Run(new[] { "click VillageNode", "wait 3", "click Scribe", "click closeButton", "click ExitToMap", "wait 3" });
-        }
     }
 
-    void StartBattle(Battle battle = null)
+    void StartBattle()
     {
-        if (battle == null)
-        {
-            runner.Execute("click ForestNode");
-        }
-        else
-        {
-            BattleManager.Setup.LoadAndStartBattle(battle);
-        }
+        runner.Execute("click ForestNode");
         Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
         runner.Execute("click StartBattleButton");
         Assert.True(Engine.RunUntil(() => Battle.BattlePhase == BattleStates.Battle && Battle.IsPlayerPhase && PlayerControls, 10));
@@ -117,51 +106,63 @@ public class BattleEndTests : IDisposable
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    [Fact]
-    public void B7_ABrokenBarrelBlastsItsNeighboursAfterTheActionDropsItsLootAndItsTileGoes()
-    {
-        ToTheMap(cogni: true);
-        runner.Execute("click ForestNode");
-        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
-        runner.Execute("tile 1 3");
-        StartBattle();
-        runner.Run(new[] { "tile 4 3", "tile 4 3" });
-        Assert.True(Engine.RunUntil(() => PlayerControls, 5));
-        Unit aurora = UnitNamed("Aurora"), barrel = UnitNamed("Barrel");
-        int ethers = Resources.Load<Item>("Items/Item_Ether").amountOwned;
-        // A hit breaks the barrel; its blast waits for the action's end: here Aurora's next step, beside it.
-        barrel.Damage(1);
-        Assert.Equal(20, aurora.Health);
-        global::Tile tile = barrel.CurrentTile;
-        runner.Run(new[] { "tile 4 4", "tile 4 4" });
-        Assert.True(Engine.RunUntil(() => !tile.walkable, 5));
-        Assert.Equal(14, aurora.Health);
-        Assert.Equal(ethers + 1, Resources.Load<Item>("Items/Item_Ether").amountOwned);
-        Assert.DoesNotContain(barrel, Battle.neutralUnits);
-        Assert.Equal(0, Engine.ErrorCount);
-    }
+    // The forest won by the party, as host/battle-end.txt plays it after its restart (its comments say each move): in the
+    // village the scribe's first visit turns cogni on and the Innkeeper's friends join; then four turns.
+    static readonly string[] ToTheForest = { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "click ConfirmButton",
+        "wait 8", "click VillageNode", "wait 3", "click Scribe", "click closeButton", "click Innkeeper", "wait 2", "click Answer4", "wait 1",
+        "click ConfirmButton", "wait 2", "click ExitToMap", "wait 3", "click ForestNode", "wait 3", "click StartBattleButton", "wait 3",
+        "tile 1 3", "tile 4 3", "tile 4 3", "wait 3", "tile 1 4", "tile 1 3", "tile 1 3", "wait 2", "tile 1 3", "tile 2 2", "tile 2 2", "wait 2",
+        "press UpArrow", "press Return", "press SelectEndTurn", "wait 15" };
+
+    static readonly string[] RendIntoTheBarrel = { "tile 2 2", "tile 5 2", "tile 5 2", "wait 3", "press SelectSkill0", "tile 5 3", "wait 4",
+        "press UpArrow", "press Return", "tile 4 3", "tile 3 4", "tile 3 4", "wait 3" };
+
+    static readonly string[] ToTheVictory = { "tile 3 3", "tile 3 3", "wait 3", "tile 1 1", "tile 2 3", "tile 2 3", "wait 3", "press SelectEndTurn",
+        "wait 16", "tile 5 2", "press SelectSkill0", "tile 4 2", "wait 4", "tile 3 3", "press SelectAttack", "tile 3 2", "wait 4", "tile 3 4",
+        "tile 4 2", "tile 4 2", "wait 3", "tile 2 3", "tile 4 3", "tile 4 3", "wait 3", "press SelectEndTurn", "wait 15", "tile 5 2",
+        "press SelectAttack", "tile 6 2", "wait 4", "press SelectSkill0", "tile 6 2", "wait 4", "press UpArrow", "press Return", "tile 4 3",
+        "tile 7 3", "tile 7 3", "wait 3", "tile 4 2", "tile 6 2", "tile 6 2", "wait 3", "tile 7 3", "press SelectAttack", "tile 7 2", "wait 9" };
+
+    // From the rewards: the skill Aurora learns (its tutorial's pages) and the customization (its tutorial's), closed.
+    static readonly string[] PastTheLearnedSkill = { "click ContinueButton", "wait 3", "click ContinueButton", "click ContinueButton",
+        "click ContinueButton", "click ContinueButton", "wait 2", "click SkillCard1", "click ConfirmButton", "wait 1", "click ConfirmButton", "wait 2",
+        "click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton",
+        "click ContinueButton", "click CloseButton", "wait 6" };
 
     [Fact]
-    public void B8_KillingTheLastEnemyShowsTheVictoryScreenPaysTheRewardsAndRunsItsEvents()
+    public void B8_TheForestWonByInputBreaksTheBarrelQuickSelectsAHeroShowsTheVictoryPaysTheRewardsAndRunsItsEvents()
     {
-        ToTheMap(cogni: true);
-        int cogni = Inventory.Instance.Cogni, potions = Potions;
-        StartBattle(Resources.Load<Battle>("BattleEnd/Skirmish"));
         var completed = new List<Objective>();
         AbstractMessenger<BattleMessages>.AddHandler<Objective>(BattleMessages.ObjectiveCompleted, o => completed.Add(o));
-        // The straggler walks over the Thorns at the enemy phase and falls: the last enemy.
-        runner.Execute("press SelectEndTurn");
-        Assert.True(Engine.RunUntil(() => VictoryScreen.Instance.gameObject.activeSelf, 10));
-        Assert.True(completed.Count == 1 && completed[0].successful);
-        Assert.Contains("text   rankTextLocalizer: \"All objectives completed\"", Screen("wait 3"));
+        runner.Run(ToTheForest);
+        Unit barrel = UnitNamed("Barrel"), wolf = UnitNamed("Wolf");
+        global::Tile tile = barrel.CurrentTile;
+        Assert.Equal(new Vector2(5, 3), wolf.CurrentTile.Coordinates);
+        Item ether = Resources.Load<Item>("Items/Item_Ether");
+        int ethers = ether.amountOwned, potions = Potions, cogni = Inventory.Instance.Cogni;
 
+        // B7: Rend pushes the Wolf into the barrel, which breaks; its blast after the action ends the Wolf, drops the
+        // barrel's Ether and takes its tile out. Brigandine then takes the chest: its objective is completed.
+        runner.Run(RendIntoTheBarrel);
+        Assert.False(wolf.IsAlive);
+        Assert.DoesNotContain(barrel, Battle.neutralUnits);
+        Assert.False(tile.walkable);
+        Assert.Equal(ethers + 1, ether.amountOwned);
+        Assert.True(completed.Count == 1 && completed[0].successful);
+
+        // B9: the second quick select portrait picks the next hero.
+        Assert.Contains("text   UnitName: \"Fren\"", Screen("click QuickUnitSelection(Clone) 2"));
+
+        runner.Run(ToTheVictory);
+        Assert.True(VictoryScreen.Instance.gameObject.activeSelf);
+        Assert.Contains("text   rankTextLocalizer: \"All objectives completed\"", Screen());
         string rewards = Screen("click RankContinueButton", "click ConfirmButton", "wait 6");
-        Assert.Contains("text   Cogni: \"25\"", rewards);
-        Assert.Contains("text   Experience: \"50\"", rewards);
-        Assert.Equal(cogni + 25, Inventory.Instance.Cogni);
-        Assert.Equal(potions + 1, Potions);
-        Assert.Equal(50, UnitNamed("Aurora").exp);
-        Assert.Contains("scene SCN_WorldMap", Screen("click ContinueButton", "wait 6"));
+        Assert.Contains("text   Cogni: \"140\"", rewards);
+        Assert.Contains("text   Experience: \"270\"", rewards);
+        Assert.Equal(cogni + 50 + 10, Inventory.Instance.Cogni);
+        Assert.Equal(potions + 2, Potions);
+        Assert.Equal((3, 20), (UnitNamed("Aurora").level, UnitNamed("Aurora").exp));
+        Assert.Contains("scene SCN_WorldMap", Screen(PastTheLearnedSkill));
         Assert.True(Resources.Load<MapConnection>("Map/ForestMines").visible);
         Assert.Equal(0, Engine.ErrorCount);
     }
@@ -205,14 +206,9 @@ public class BattleEndTests : IDisposable
     }
 
     [Fact]
-    public void B9_SnapshotAndPopUpShowTheHitTheSpeedToggleAndHotkeySendTheSpeedAndQuickSelectPicksTheNextHero()
+    public void B9_SnapshotAndPopUpShowTheHitAndTheSpeedToggleAndHotkeySendTheSpeed()
     {
         ToTheMap();
-        // A second hero joins, as a story event makes one join (ModifyParty).
-        var join = ScriptableObject.CreateInstance<ModifyParty>();
-        join.addUnit = true;
-        SceneKit.Set(join, "identifier", "Fren");
-        join.Execute();
         runner.Execute("click ForestNode");
         Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerControls, 10));
         runner.Execute("tile 1 4");
@@ -228,8 +224,6 @@ public class BattleEndTests : IDisposable
         AbstractMessenger<BattleMessages>.AddHandler<bool>(BattleMessages.ChangeBattleSpeed, speeds.Add);
         runner.Run(new[] { "click speedToggle", "press F1" });
         Assert.Equal(new[] { true, false }, speeds);
-
-        Assert.Contains("text   UnitName: \"Fren\"", Screen("click QuickUnitSelection(Clone) 2"));
         Assert.Equal(0, Engine.ErrorCount);
     }
 
