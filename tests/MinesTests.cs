@@ -1,5 +1,6 @@
-// The mines (issue 17): job W3, from the start. Until the forest victory (issue 15) reveals the mines in play, the
-// tests take the forest's node on the map, come back by the village's way to the map and run the reveal there.
+// The mines (issue 17): job W3, from the start. host/mines.txt reaches the mines through the forest won by input; to stay
+// short the tests take the forest's node on the map, come back by the village's way to the map and run the victory's
+// reveal (Map/RevealMines) there.
 using System;
 using System.IO;
 using Host;
