@@ -63,8 +63,8 @@ public class PartyTests : IDisposable
 
     static Unit Aurora => Party[0];
 
-    // The forest battle from the village, won at its start through the battle's judge: the attacks that would win it
-    // (B4) and the battle's end screens (issue 15) are not played yet. Its victory screen pays the battle's rewards.
+    // The forest battle from the village, won at its start through the battle's judge to keep the tests short (host/party.txt
+    // wins it by input in four turns, with the Innkeeper's friends). Its victory screen pays the battle's rewards.
     void ForestVictory()
     {
         runner.Run(new[] { "click ExitToMap", "wait 3", "click ForestNode", "wait 3", "click StartBattleButton", "wait 3" });
