@@ -188,6 +188,7 @@ namespace Host
             GameObject fader = Ui("ScreenFader", canvas);
             Add<ScreenFader>(fader, "image", fader.AddComponent<Image>(), "canvasGroup", fader.AddComponent<CanvasGroup>());
             Add<SceneController>(Go("SceneController", root.transform), "screenFader", fader.GetComponent<ScreenFader>());
+            TesterParts(root.transform);
             // Last, so that it outlives the others' OnDestroy when the root goes (ReloadScene), as they read it there.
             Add<GlobalActionsListener>(Go("GlobalActionsListener", root.transform));
             return saveManager;

@@ -104,4 +104,24 @@ public class ControlsTests : IDisposable
         runner.Run(new[] { "press SelectEndTurn", "wait 4" });
         Assert.True(OffCentre("Wolf") < OffCentre("Aurora"));
     }
+
+    [Fact]
+    public void P5_TheTesterKeysOpenTheirScreensWithTheTestersAssetsAndLoadABattle()
+    {
+        NewGame();
+        runner.Run(new[] { "click VillageNode", "wait 3" });
+        Tester tester = Engine.LiveComponents().OfType<Tester>().Single();
+        Assert.DoesNotContain("LockpickCloseButton", Screen("press L"));
+
+        Assert.Contains("button LockpickCloseButton", Screen("press Z+L"));
+        Assert.Same(tester.puzzle, SceneKit.Get<LockpickPuzzle>(LockpickScreen.Instance, "activePuzzle"));
+        Assert.Contains("button Tab1", Screen("click LockpickCloseButton", "press Z+O"));
+        Assert.Contains("button StoreButton(Clone)", Screen("click CloseButton", "press Z+S"));
+        Assert.Same(tester.store, SceneKit.Get<Store>(ScribeScreen.Instance, "store"));
+        Assert.Contains("button RecipeButton(Clone)", Screen("click closeButton", "press Z+G"));
+
+        runner.Run(new[] { "click closeButton", "press Z+B+F1", "wait 3" });
+        Assert.Equal("SCN_Forest", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Same(tester.battles[0], BattleManager.Instance.ActiveBattle);
+    }
 }
