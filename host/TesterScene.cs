@@ -15,7 +15,7 @@ namespace Host
                 "tutorial", root.GetComponentInChildren<CraftingTutorial>(true), "tutorialAsset", Load<TutorialAsset>("Guides/BombTutorial"),
                 "cinematic", Load<Cinematic>("Ending/ForestEdge"), "testerBattle", Load<Battle>("Battles/Training"),
                 "battles", new[] { Load<Battle>("Battles/Forest"), Load<Battle>("Battles/Training"), Load<Battle>("Mines/NodeBattle"),
-                    Load<Battle>("BattleEnd/Skirmish"), Load<Battle>("Ending/DreamBattle") },
+                    Load<Battle>("Battles/Warmachine"), Load<Battle>("Ending/DreamBattle") },
                 "warmachineBattle", Load<Battle>("Battles/Warmachine"));
         }
     }
