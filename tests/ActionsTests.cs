@@ -1,47 +1,19 @@
 // Battle actions (issue 14): jobs B4, B5, B6 through the host's commands from the program's start, in the training battle
 // (Battles/Training) and the Warmachine's tunnel (Battles/Warmachine), then the damage and AI rules they rest on.
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class ActionsTests : IDisposable
+public class ActionsTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter output = new StringWriter();
-    readonly CommandRunner runner;
-
-    public ActionsTests()
-    {
-        runner = new CommandRunner(output);
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    static BattleManager Battle => BattleManager.Instance;
-
-    static bool PlayerControls => PlayerController.Instance.CanControl;
-
     static bool PlayerPhaseBack => Battle.IsPlayerPhase && PlayerControls;
 
     static Unit Named(string identifier) => Battle.allUnits.Find(u => u.identifier == identifier);
 
     static Unit At(int x, int y) => global::Grid.GetTile(new Vector2(x, y)).unit;
-
-    static Vector2 Place(Unit unit) => unit.CurrentTile.Coordinates;
 
     static T Private<T>(object target, string field) => (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 

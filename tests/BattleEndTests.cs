@@ -1,8 +1,6 @@
 // Board reactions, the end of a battle and the battle HUD (issue 15): jobs B7, B8, B9 and M12 game over with M5 retry
 // through the host's commands from the program's start, then the rules they rest on.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Host;
 using UnityEngine;
@@ -10,46 +8,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class BattleEndTests : IDisposable
+public class BattleEndTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter output = new StringWriter();
-    readonly CommandRunner runner;
-
-    public BattleEndTests()
-    {
-        runner = new CommandRunner(output);
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    static BattleManager Battle => BattleManager.Instance;
-
-    static bool PlayerControls => PlayerController.Instance.CanControl;
-
-    static Unit UnitNamed(string identifier) => Battle.allUnits.Find(u => u.identifier == identifier);
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
-    // A new game to the map.
-    void ToTheMap()
-    {
-        runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "wait 8" });
-    }
-
     void StartBattle()
     {
         runner.Execute("click ForestNode");

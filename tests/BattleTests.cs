@@ -2,54 +2,14 @@
 // phase loop's tile effects and the path costs those jobs rest on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class BattleTests : IDisposable
+public class BattleTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter output = new StringWriter();
-    readonly CommandRunner runner;
-
-    public BattleTests()
-    {
-        runner = new CommandRunner(output);
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    static BattleManager Battle => BattleManager.Instance;
-
-    static bool PlayerControls => PlayerController.Instance.CanControl;
-
-    static Unit UnitNamed(string identifier) => Battle.allUnits.Find(u => u.identifier == identifier);
-
-    static Vector2 Place(Unit unit) => unit.CurrentTile.Coordinates;
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
-    void ToTheMap()
-    {
-        runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "wait 8" });
-    }
-
     void EnterForest()
     {
         ToTheMap();

@@ -1,6 +1,4 @@
 // Controls and devices, the camera (issue 22): jobs M9, M11, from the start.
-using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -8,32 +6,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class ControlsTests : IDisposable
+public class ControlsTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
-
-    public ControlsTests()
-    {
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
     void NewGame()
     {
         runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "click ConfirmButton", "wait 6" });

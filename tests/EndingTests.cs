@@ -1,8 +1,6 @@
 // The story's set pieces and the way out (issue 18): jobs W7 (cinematic, scene animation, memory, Aurora's dream)
 // and M12 (outro, to be continued, credits, reload) from the program's start, then the cinematic's act hand-on.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -11,37 +9,11 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class EndingTests : IDisposable
+public class EndingTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
-
-    public EndingTests()
-    {
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    static BattleManager Battle => BattleManager.Instance;
-
     static string Scene => SceneManager.GetActiveScene().name;
 
-    static Vector2? Place(Unit unit) => unit.CurrentTile ? unit.CurrentTile.Coordinates : (Vector2?)null;
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
+    new static Vector2? Place(Unit unit) => unit.CurrentTile ? unit.CurrentTile.Coordinates : (Vector2?)null;
 
     void ToVillage()
     {

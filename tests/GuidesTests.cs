@@ -1,38 +1,14 @@
 // Tutorials, the glossary and the journal (issue 19): jobs W8 and W9 from the start, in the village.
-using System;
-using System.IO;
-using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class GuidesTests : IDisposable
+public class GuidesTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner;
-
     public GuidesTests()
     {
-        runner = new CommandRunner(new StringWriter());
-        runner.Boot(data);
         runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot1", "wait 6", "click VillageNode", "wait 3" });
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
     }
 
     [Fact]

@@ -1,50 +1,13 @@
 // Items (issue 13): jobs I1, I2, I3 in the village, from the start: the chest, the beggar, the crafter, the scribe.
-using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class ItemsTests : IDisposable
+public class ItemsTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter output = new StringWriter();
-    readonly CommandRunner runner;
-
-    public ItemsTests()
-    {
-        runner = new CommandRunner(output);
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
-    // What the host printed for one command (a click that did not respond says so).
-    string Said(string command)
-    {
-        int from = output.ToString().Length;
-        runner.Execute(command);
-        return output.ToString().Substring(from);
-    }
-
     static Item Potion => Resources.Load<Item>("Items/Item_Potion");
     static Item Ether => Resources.Load<Item>("Items/Item_Ether");
     static Item Herb => Resources.Load<Item>("Items/Item_Herb");

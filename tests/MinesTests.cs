@@ -1,8 +1,6 @@
 // The mines (issue 17): job W3, from the start. host/mines.txt reaches the mines through the forest won by input; to stay
 // short the tests take the forest's node on the map, come back by the village's way to the map and run the victory's
 // reveal (Map/RevealMines) there.
-using System;
-using System.IO;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,42 +8,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class MinesTests : IDisposable
+public class MinesTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter log = new StringWriter();
-    readonly CommandRunner runner;
-
-    public MinesTests()
-    {
-        runner = new CommandRunner(log);
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    // What the commands print.
-    string Run(params string[] commands)
-    {
-        int from = log.GetStringBuilder().Length;
-        runner.Run(commands);
-        return log.ToString().Substring(from);
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
     // A new game to the world map; the marker walks to the forest (visited), the way back to the map and the reveal
     // stand in for the forest victory; then the mines' node loads SCN_Mines.
     public static void ToMines(CommandRunner runner)

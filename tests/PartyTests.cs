@@ -1,41 +1,15 @@
 // The party (issue 16): jobs I4, I5, I6 through the host's commands, then the rules they rest on.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Host;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class PartyTests : IDisposable
+public class PartyTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter output = new StringWriter();
-    readonly CommandRunner runner;
-
     public PartyTests()
     {
-        runner = new CommandRunner(output);
-        runner.Boot(data);
         runner.Run(new[] { "wait 13" });
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
     }
 
     void ToVillage(string mode = "HardModeButton")
@@ -49,14 +23,6 @@ public class PartyTests : IDisposable
         string said = Screen("click Innkeeper", "wait 2", "click Answer" + answer, "wait 1");
         runner.Run(new[] { close, "wait 2" });
         return said;
-    }
-
-    // What the host printed for one command (a click that did not respond says so).
-    string Said(string command)
-    {
-        int from = output.ToString().Length;
-        runner.Execute(command);
-        return output.ToString().Substring(from);
     }
 
     static List<Unit> Party => PartyManager.Instance.activeUnits;

@@ -1,7 +1,5 @@
 // The puzzles (issue 20): jobs P1 lockpick, P2 garden letters, P3 Aldaranndill gems, from the start.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -10,42 +8,13 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class PuzzlesTests : IDisposable
+public class PuzzlesTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter log = new StringWriter();
-    readonly CommandRunner runner;
     readonly List<int> phasesShown = new List<int>();
 
     public PuzzlesTests()
     {
-        runner = new CommandRunner(log);
-        runner.Boot(data);
         AbstractMessenger<DialogueMessages>.AddHandler<TextPhase>(DialogueMessages.ShowTextPhase, phase => phasesShown.Add(phase.hash));
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    // What the commands print.
-    string Run(params string[] commands)
-    {
-        int from = log.GetStringBuilder().Length;
-        runner.Run(commands);
-        return log.ToString().Substring(from);
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
     }
 
     // A new game played to the village, then on through the village object that leads to a scene.

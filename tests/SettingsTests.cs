@@ -1,6 +1,5 @@
 // Options, languages, music and achievements (issue 21): jobs M6, M7, M10, M8 through the host's commands from the
 // program's start, then the music rules the scenes rest on.
-using System;
 using System.IO;
 using Host;
 using TMPro;
@@ -9,32 +8,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class SettingsTests : IDisposable
+public class SettingsTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
-
-    public SettingsTests()
-    {
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
     string Saved(string file) => File.Exists(Path.Combine(data, file)) ? File.ReadAllText(Path.Combine(data, file)) : "";
 
     void NewGame() => runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "wait 8" });

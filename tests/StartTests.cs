@@ -1,5 +1,4 @@
 // The program's start (issue 8): jobs M1, M2, M3 + W1, driven through the host's own commands.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Host;
@@ -13,32 +12,8 @@ public class EngineCollection
 }
 
 [Collection("Engine")]
-public class StartTests : IDisposable
+public class StartTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
-
-    public StartTests()
-    {
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
     [Fact]
     public void M1_LogosAndSavingWarningLeadToTheMainMenu()
     {

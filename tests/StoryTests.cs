@@ -1,7 +1,6 @@
 // The village's story (issue 12): jobs W4, W5, W6 through the host's commands, then the quest and reaction rules.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Host;
 using TMPro;
@@ -10,31 +9,11 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class StoryTests : IDisposable
+public class StoryTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
-
     public StoryTests()
     {
-        runner.Boot(data);
         runner.Run(new[] { "wait 13" });
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
     }
 
     void ToVillage()

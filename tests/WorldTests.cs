@@ -1,5 +1,4 @@
 // The world map, the village and its HUD, pause, save and load (issue 23): jobs W2, M13, M5, M4, from the start.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,32 +10,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 [Collection("Engine")]
-public class WorldTests : IDisposable
+public class WorldTests : HostTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "tactics-rpg-test-" + Guid.NewGuid().ToString("N"));
-    readonly CommandRunner runner = new CommandRunner(new StringWriter());
-
-    public WorldTests()
-    {
-        runner.Boot(data);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
-    string Screen(params string[] commands)
-    {
-        runner.Run(commands);
-        runner.Execute("screen");
-        return runner.LastScreen;
-    }
-
     // A save file with its whitespace folded.
     string Saved(string file)
     {
