@@ -60,17 +60,7 @@ namespace Host
         static void DreamBuilder()
         {
             Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
-            GameObject grid = Go("Grid");
-            for (int x = 0; x < 5; x++)
-            {
-                for (int y = 0; y < 3; y++)
-                {
-                    GameObject tile = Go("Tile " + x + "," + y, grid.transform);
-                    tile.transform.localPosition = new Vector3(x, 0f, y);
-                    Add<Tile>(tile, "coordinates", new Vector2(x, y));
-                }
-            }
-            Add<Grid>(grid, "size", new Vector2(5, 3));
+            BattleGrid(5, 3);
             GameObject go = Go("AuroraDream", null, false);
             Add<AuroraDream>(go, "continueEvent", Add<SceneEvent>(go, "eventCollection", Load<EventCollection>("Ending/DreamContinue")),
                 "eventDispatcherReference", Load<EventDispatcherReference>("Ending/DreamDefeated"),

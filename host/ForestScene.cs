@@ -17,25 +17,31 @@ namespace Host
     {
         public const string ForestScene = "SCN_Forest";
 
-        // The forest: a 9 x 6 grid of tiles one world unit apart (coordinates x, y at local x, 0, y).
+        // The forest: a 9 x 6 grid.
         static void ForestBuilder()
         {
             GameObject view = Go("CameraSettings");
             view.transform.SetPositionAndRotation(new Vector3(4f, 0f, 2.5f), Quaternion.Euler(30f, 45f, 0f));
             Add<CameraSettings>(view, "cameraType", CameraSettings.CameraType.Isometric, "boundsRect", new Rect { x = -20f, y = -12f, width = 40f, height = 24f });
+            BattleGrid(9, 6);
+            BattleEndBoard();
+            Music(null, "Audio/Music_Battle");
+        }
+
+        // A battle board: a width x height grid of tiles one world unit apart (coordinates x, y at local x, 0, y).
+        static void BattleGrid(int width, int height)
+        {
             GameObject grid = Go("Grid");
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < width; x++)
             {
-                for (int y = 0; y < 6; y++)
+                for (int y = 0; y < height; y++)
                 {
                     GameObject tile = Go("Tile " + x + "," + y, grid.transform);
                     tile.transform.localPosition = new Vector3(x, 0f, y);
                     Add<Tile>(tile, "coordinates", new Vector2(x, y));
                 }
             }
-            Add<Grid>(grid, "size", new Vector2(9, 6));
-            BattleEndBoard();
-            Music(null, "Audio/Music_Battle");
+            Add<Grid>(grid, "size", new Vector2(width, height));
         }
 
         static void BattleParts(Transform root, Transform canvas, Transform prefabs)

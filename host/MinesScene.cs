@@ -52,17 +52,7 @@ namespace Host
             GameObject view = Go("CameraSettings");
             view.transform.SetPositionAndRotation(new Vector3(2f, 0f, 1.5f), Quaternion.Euler(30f, 45f, 0f));
             Add<CameraSettings>(view, "cameraType", CameraSettings.CameraType.Isometric, "boundsRect", new Rect { x = -20f, y = -12f, width = 40f, height = 24f });
-            GameObject grid = Go("Grid");
-            for (int x = 0; x < 5; x++)
-            {
-                for (int y = 0; y < 4; y++)
-                {
-                    GameObject tile = Go("Tile " + x + "," + y, grid.transform);
-                    tile.transform.localPosition = new Vector3(x, 0f, y);
-                    Add<Tile>(tile, "coordinates", new Vector2(x, y));
-                }
-            }
-            Add<Grid>(grid, "size", new Vector2(5, 4));
+            BattleGrid(5, 4);
             LeaveSceneSettings leave = Add<LeaveSceneSettings>(Go("LeaveSceneSettings"), "nextLocation", Load<Location>("Locations/Mines"));
             Interactive(leave, "Mines/Leave");
             GameObject button = Ui("LeaveButton", NewCanvas("Canvas"));

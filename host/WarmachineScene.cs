@@ -13,17 +13,7 @@ namespace Host
         static void WarmachineBuilder()
         {
             Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
-            GameObject grid = Go("Grid");
-            for (int x = 0; x < 10; x++)
-            {
-                for (int y = 0; y < 4; y++)
-                {
-                    GameObject tile = Go("Tile " + x + "," + y, grid.transform);
-                    tile.transform.localPosition = new Vector3(x, 0f, y);
-                    Add<Tile>(tile, "coordinates", new Vector2(x, y));
-                }
-            }
-            Add<Grid>(grid, "size", new Vector2(10, 4));
+            BattleGrid(10, 4);
         }
     }
 }
