@@ -1,5 +1,5 @@
-// The options' and the main menu's labels with their fonts per language, and the music of the play scenes, as the
-// editor's scene files hold them (host; no Unity counterpart). Labels are localized texts with a
+// The options' and the main menu's labels with their fonts per language, and the music and ambience of the play
+// scenes, as the editor's scene files hold them (host; no Unity counterpart). Labels are localized texts with a
 // FontSwapper (Fonts/*: a LanguageFontDataAsset per script); music clips are blank assets with a length (Audio/*).
 using TMPro;
 using UnityEngine;
@@ -56,10 +56,17 @@ namespace Host
             Add<MusicSetter>(Go("MusicSetter", scene), "musicClip", Load<AudioClip>(clip), "playFromStart", playFromStart);
         }
 
-        // The village: its theme from the start.
+        // The village: its theme from the start, and its ambience looping and fading up to the effects volume, with a
+        // bird's call now and then.
         static void SoundInVillage(Transform village)
         {
             Music(village, "Audio/Music_Village", true);
+            GameObject go = Go("Ambience", village, false);
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.clip = Load<AudioClip>("Audio/Ambience_Village");
+            Add<SFXBehaviour>(go, "audioSource", source);
+            Add<AmbienceSetter>(go, "audioSource", source, "randomClips", new[] { Load<AudioClip>("Audio/Ambience_Bird") });
+            go.SetActive(true);
         }
     }
 }

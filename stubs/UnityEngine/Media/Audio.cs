@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.AudioBehaviour, AudioSource, AudioClip and AudioListener (Unity engine; not rebuilt).
 // No sound is made: a source "plays" its clip for the clip's length on the frame clock (unscaled time, as audio
-// ignores Time.timeScale).
+// ignores Time.timeScale). A source that holds a clip when it is enabled plays it, as Unity's default playOnAwake does.
 
 namespace UnityEngine
 {
@@ -113,6 +113,11 @@ namespace UnityEngine
                     Stop();
                 }
             }
+        }
+
+        void OnEnable()
+        {
+            Play();
         }
 
         void OnDisable()
