@@ -1,8 +1,10 @@
 // The battle's action pieces on the managers root, as the editor's scene files hold them (host; no Unity counterpart):
 // the tooltip's tag rows that an item's tooltip fills (BattleEnd.cs places its preview rows), the facing arrows around
 // the playing unit, the team skill, the team attack overlay and the battle items window. In the village: an armory that
-// gives a Bomb, a training ground whose events bring two heroes into the party and start the training battle
-// (Battles/Training), and a gate to the Warmachine's tunnel (Battles/Warmachine) until the mines reach it.
+// gives a Bomb and lockpicks, then closes (its last event switches off the scene object set here), a training ground
+// whose events bring two heroes into the party, give Hellaron his third skill by the party's alignment and start the
+// training battle (Battles/Training), and a gate to the Warmachine's tunnel (Battles/Warmachine) until the mines reach it.
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,6 +17,7 @@ namespace Host
         static void ActionsInVillage(Transform village)
         {
             WorldInteractable("Armory", village, new Vector3(-2f, -4.5f, 0f), "Items/Armory");
+            Set(Load<EventCollection>("Items/Armory").events[2], "obj", village.GetComponentsInChildren<Interactable>().First(i => i.name == "Armory").gameObject);
             WorldInteractable("TrainingGround", village, new Vector3(0f, -4.5f, 0f), "Battles/TrainingGround");
             WorldInteractable("WarmachineGate", village, new Vector3(2f, -4.5f, 0f), "Battles/WarmachineGate");
         }

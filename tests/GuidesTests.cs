@@ -14,7 +14,7 @@ public class GuidesTests : HostTest
     [Fact]
     public void W8_TheCrafterStartsTheCraftingTutorialOnItsFirstUseOnly()
     {
-        string first = Screen("click Crafter");
+        string first = Screen("click Crafter", "click ContinueButton");
         Assert.Contains("states [Screen, Screen]", first);
         Assert.Contains("text   Message: \"Pick a recipe to craft an item.\"", first);
         Assert.Contains("text   Message: \"A recipe needs the items it lists.\"", Screen("click ContinueButton"));

@@ -51,7 +51,7 @@ public class ItemsTests : HostTest
     {
         ChestOpened();
         int potions = Potion.amountOwned;
-        Assert.Contains("craftAmountLabel: \"2\"", Screen("click Crafter", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click RecipeButton(Clone)", "click addButton"));
+        Assert.Contains("craftAmountLabel: \"2\"", Screen("click Crafter", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click RecipeButton(Clone)", "click addButton"));
         Assert.Contains("Items crafted.", Screen("click confirmButton"));
         Assert.Equal(1, Herb.amountOwned);
         Assert.Equal(potions + 2, Potion.amountOwned);
@@ -102,7 +102,7 @@ public class ItemsTests : HostTest
     {
         ChestOpened();
         int potions = Potion.amountOwned, ethers = Ether.amountOwned;
-        string popup = Screen("click Crafter", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click RecipeButton(Clone) 2");
+        string popup = Screen("click Crafter", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click RecipeButton(Clone) 2");
         Assert.Contains("maxAmountLabel: \"1\"", popup);
         Assert.Contains("button addButton (not interactable)", popup);
         runner.Run(new[] { "click confirmButton" });
