@@ -78,10 +78,10 @@ public class BattleEndTests : HostTest
         "press UpArrow", "press Return", "tile 4 3", "tile 3 4", "tile 3 4", "wait 3" };
 
     static readonly string[] ToTheVictory = { "tile 3 3", "tile 3 3", "wait 3", "tile 1 1", "tile 2 3", "tile 2 3", "wait 3", "press SelectEndTurn",
-        "wait 16", "tile 5 2", "press SelectSkill0", "tile 4 2", "wait 4", "tile 3 3", "press SelectAttack", "tile 3 2", "wait 4", "tile 3 4",
-        "tile 4 2", "tile 4 2", "wait 3", "tile 2 3", "tile 4 3", "tile 4 3", "wait 3", "press SelectEndTurn", "wait 15", "tile 5 2",
-        "press SelectAttack", "tile 6 2", "wait 4", "press SelectSkill0", "tile 6 2", "wait 4", "press UpArrow", "press Return", "tile 4 3",
-        "tile 7 3", "tile 7 3", "wait 3", "tile 4 2", "tile 6 2", "tile 6 2", "wait 3", "tile 7 3", "press SelectAttack", "tile 7 2", "wait 9" };
+        "wait 16", "tile 3 4", "press SelectAttack", "tile 3 5", "wait 4", "tile 2 3", "tile 2 5", "tile 2 5", "wait 3", "press SelectAttack",
+        "tile 3 5", "wait 4", "press UpArrow", "press Return", "press UpArrow", "press Return", "tile 5 2", "tile 6 1", "tile 6 1", "wait 3",
+        "press SelectSkill0", "tile 6 0", "wait 4", "press DownArrow", "press Return", "tile 3 3", "tile 5 1", "tile 5 1", "wait 3",
+        "press RightArrow", "press Return", "wait 15", "tile 6 1", "press SelectSkill0", "tile 7 1", "wait 9" };
 
     // From the rewards: the skill Aurora learns (its tutorial's pages) and the customization (its tutorial's), closed.
     static readonly string[] PastTheLearnedSkill = { "click ContinueButton", "wait 3", "click ContinueButton", "click ContinueButton",

@@ -1,6 +1,7 @@
 // Options, languages, music and achievements (issue 21): jobs M6, M7, M10, M8 through the host's commands from the
 // program's start, then the music rules the scenes rest on.
 using System.IO;
+using System.Linq;
 using Host;
 using TMPro;
 using UnityEngine;
@@ -80,18 +81,28 @@ public class SettingsTests : HostTest
         Assert.InRange(village.volume, 0f, 0.3f);
         Assert.True(Engine.RunUntil(() => village.volume == 0.5f, 2));
         Assert.False(map);
+        // The ambience loops, fading up to the effects volume.
+        AudioSource ambience = Engine.Find("Ambience").GetComponent<AudioSource>();
+        Assert.True(ambience.isPlaying && ambience.loop);
+        Assert.True(Engine.RunUntil(() => ambience.volume == AudioManager.Instance.UIVolume, 4));
 
         runner.Execute("press Escape");
         float at = village.time;
         runner.Execute("wait 2");
-        Assert.False(village.isPlaying);
+        Assert.False(village.isPlaying || ambience.isPlaying);
         Assert.Equal(at, village.time);
         runner.Execute("press Escape");
-        Assert.True(village.isPlaying);
+        Assert.True(village.isPlaying && ambience.isPlaying);
+        // A bird's call within its interval (10 to 30 seconds).
+        Assert.True(Engine.RunUntil(() => Engine.LiveComponents().OfType<AudioSource>().Any(a => a.isPlaying && a.clip.name == "Ambience_Bird"), 30));
         runner.Run(new[] { "press Escape", "click optionsButton", "click increaseMusicVolumeButton" });
         Assert.Equal(0.6f, village.volume);
 
+        // Leaving, the ambience fades out from the moment the scene is left.
+        float left = 1f;
+        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillChangeScene, () => left = ambience.volume);
         runner.Run(new[] { "click closeButton", "press Escape", "click ExitToMap", "wait 3" });
+        Assert.True(left < AudioManager.Instance.UIVolume);
         map = Music;
         runner.Execute("click ForestNode");
         Assert.True(Engine.RunUntil(() => Music != map, 5));
