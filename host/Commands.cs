@@ -452,7 +452,7 @@ namespace Host
         }
 
         // The battle board as the camera shows it: the units on their tiles, the tiles the game coloured (deploy and
-        // move tiles blue, sprint tiles yellow, skill ranges red, areas green) and the tiles taken out.
+        // move tiles blue, sprint tiles yellow, skill ranges red, areas green), the tiles taken out and the tiles' effects.
         static void DescribeBoard(StringBuilder sb)
         {
             // A hidden grid (a cinematic's) still has the units standing on its tiles.
@@ -478,6 +478,12 @@ namespace Host
             if (gone.Count > 0)
             {
                 sb.Append("  board  gone tiles ").Append(string.Join(" ", gone.Select(at))).Append('\n');
+            }
+            // The effects drawn on tiles (a fire, thorns).
+            var effects = grid.tileList.Where(t => t.effect).ToList();
+            if (effects.Count > 0)
+            {
+                sb.Append("  board  effects ").Append(string.Join(", ", effects.Select(t => t.effect.LocalizedName + " " + at(t)))).Append('\n');
             }
             // The grid as the options style it: the outlines and shadows, and whether uncoloured tiles are filled.
             FieldInfo plain = typeof(global::Tile).GetField("isDefaultColor", AnyInstance);

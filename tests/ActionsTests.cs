@@ -60,7 +60,7 @@ public class ActionsTests : HostTest
     }
 
     [Fact]
-    public void B5_TheItemsListThePotionAndBombAndAPotionOnAnAllyAtFiveHealsToFifteen()
+    public void B5_TheItemsListThePotionAndBombAPotionOnAnAllyAtFiveHealsToFifteenAndAnEtherGivesBackSpentMana()
     {
         Enter("TrainingGround");
         Unit aurora = Named("Aurora"), brigandine = Named("Brigandine");
@@ -79,6 +79,15 @@ public class ActionsTests : HostTest
         Assert.Equal(15, aurora.Health);
         Assert.Equal(1, potion.amountOwned);
         Assert.Equal(1, brigandine.ActionPoints);
+
+        // Brigandine's Volley spends 5 mana; Aurora's Ether gives them back, and her turn goes on with 1 AP.
+        runner.Run(new[] { "press SelectSkill0", "tile 2 2", "wait 4", "press LeftArrow", "press Return", "wait 1" });
+        Assert.Equal(5, brigandine.Mana);
+        Item ether = Inventory.Instance.items.Find(i => i.identifier == "Ether");
+        runner.Run(new[] { "tile 3 2", "press SelectItems", "click ItemButton(Clone) 2", "tile 4 1" });
+        Assert.True(Engine.RunUntil(() => PlayerControls, 10));
+        Assert.Equal((10, 1, 1), (brigandine.Mana, ether.amountOwned, aurora.ActionPoints));
+        Assert.Equal(0, Engine.ErrorCount);
     }
 
     [Fact]
@@ -140,9 +149,9 @@ public class ActionsTests : HostTest
     }
 
     // Quake waits on its tile until the player phase comes back, then hits; the Bomb hurts its target and its neighbours,
-    // pushes them a tile away and sets fire on the empty tiles around.
+    // pushes them a tile away and sets fire on the empty tiles around, which goes out after its duration.
     [Fact]
-    public void ADelayedSkillHitsOnTheNextPlayerPhaseAndTheBombPushesAndSetsFire()
+    public void ADelayedSkillHitsOnTheNextPlayerPhaseAndTheBombPushesAndSetsFireThatGoesOut()
     {
         Enter("TrainingGround");
         Unit brute = At(2, 1), hellaron = Named("Hellaron"), brigandine = Named("Brigandine");
@@ -161,5 +170,13 @@ public class ActionsTests : HostTest
         Assert.True(Engine.RunUntil(() => Battle.IsEnemyPhase, 5));
         Assert.True(Engine.RunUntil(() => PlayerPhaseBack, 25));
         Assert.False(global::Grid.GetTile(new Vector2(2, 1)).HasDelayedSkills);
+
+        // The fire lasts its duration, two of the party's phases: it still burns now, and is gone at the next.
+        Assert.IsType<HazardTile>(global::Grid.GetTile(new Vector2(3, 1)).effect);
+        runner.Execute("press SelectEndTurn");
+        Assert.True(Engine.RunUntil(() => Battle.IsEnemyPhase, 5));
+        Assert.True(Engine.RunUntil(() => PlayerPhaseBack, 25));
+        Assert.Empty(Battle.tileEffects.OfType<HazardTile>());
+        Assert.Null(global::Grid.GetTile(new Vector2(3, 1)).effect);
     }
 }

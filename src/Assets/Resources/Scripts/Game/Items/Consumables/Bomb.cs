@@ -134,8 +134,7 @@ public class Bomb : Consumable
 
         if (mainTileEffectSpawn.IsValid() && targetTile.IsEmpty && targetTile.effect == null)
         {
-            TileEffect newEffect = Instantiate(mainTileEffectSpawn.tileEffect);
-            targetTile.SetEffect(newEffect);
+            DamageManager.SpawnTileEffect(targetTile, mainTileEffectSpawn, caster.team);
         }
 
         if (sideTileEffectSpawn.IsValid())
@@ -145,8 +144,7 @@ public class Bomb : Consumable
                 Tile sideTile = affectedTiles[i];
                 if (sideTile && sideTile.IsEmpty && sideTile.effect == null)
                 {
-                    TileEffect newEffect = Instantiate(sideTileEffectSpawn.tileEffect);
-                    sideTile.SetEffect(newEffect);
+                    DamageManager.SpawnTileEffect(sideTile, sideTileEffectSpawn, caster.team);
                 }
             }
         }
