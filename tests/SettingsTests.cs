@@ -23,7 +23,7 @@ public class SettingsTests : HostTest
     public void M6_OptionsTakeEffectCloseSavesThemANewRunShowsThemAndTheBattleGridFollows()
     {
         runner.Run(new[] { "wait 13", "click OptionsButton", "click increaseMusicVolumeButton", "click rightVSyncButton", "click rightGridStyleButton",
-            "click rightTileFillButtonButton", "click increaseResolutionButton" });
+            "click rightTileFillButtonButton", "click increaseResolutionButton", "click leftFullScreenModeButton" });
         Assert.Equal(0.6f, AudioManager.Instance.MusicVolume);
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Equal(global::Grid.GridStyle.Disabled, global::Grid.Style);
@@ -31,6 +31,7 @@ public class SettingsTests : HostTest
         Assert.Contains("button applyResolution", Screen());
         runner.Execute("click applyResolution");
         Assert.Equal((1280, 720), (UnityEngine.Screen.width, UnityEngine.Screen.height));
+        Assert.Equal((FullScreenMode.Windowed, false), (UnityEngine.Screen.fullScreenMode, UnityEngine.Screen.fullScreen));
         Assert.DoesNotContain("\"MusicVolume\": 0.6", Saved("PlayerPrefs.json"));
 
         runner.Execute("click closeButton");
@@ -39,6 +40,7 @@ public class SettingsTests : HostTest
         string options = Screen("click OptionsButton");
         Assert.Contains("text   musicVolumeText: \"60\"", options);
         Assert.Contains("text   resolutionText: \"1280x720\"", options);
+        Assert.Contains("text   fullScreenModeLocalizer: \"Windowed\"", options);
         Assert.Contains("text   vSyncLocalizer: \"No\"", options);
         Assert.Contains("text   gridStyleLocalizer: \"Disabled\"\n  text   tileFillLocalizer: \"Disabled\"", options);
         Assert.Equal(0, QualitySettings.vSyncCount);

@@ -146,14 +146,25 @@ namespace UnityEngine
 
     public sealed class Screen
     {
-        // The player starts in the resolution it last set, which Unity keeps in PlayerPrefs; else 1920 x 1080.
-        const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height";
+        // The player starts in the resolution and window mode it last set, which Unity keeps in PlayerPrefs; else
+        // 1920 x 1080, full screen. As in Unity, fullScreen follows fullScreenMode (any mode but Windowed).
+        const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", ModeKey = "Screenmanager Fullscreen mode";
         static int screenWidth, screenHeight;
 
         public static int width { get { return screenWidth > 0 ? screenWidth : PlayerPrefs.GetInt(WidthKey, 1920); } }
         public static int height { get { return screenHeight > 0 ? screenHeight : PlayerPrefs.GetInt(HeightKey, 1080); } }
-        public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+
+        public static bool fullScreen
+        {
+            get { return fullScreenMode != FullScreenMode.Windowed; }
+            set { fullScreenMode = !value ? FullScreenMode.Windowed : fullScreen ? fullScreenMode : FullScreenMode.FullScreenWindow; }
+        }
+
+        public static FullScreenMode fullScreenMode
+        {
+            get { return (FullScreenMode)PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.FullScreenWindow); }
+            set { PlayerPrefs.SetInt(ModeKey, (int)value); }
+        }
 
         public static Resolution[] resolutions
         {
@@ -175,14 +186,11 @@ namespace UnityEngine
             PlayerPrefs.SetInt(WidthKey, width);
             PlayerPrefs.SetInt(HeightKey, height);
             fullScreen = fullscreen;
-            fullScreenMode = fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         }
 
         static void ResetStandIn()
         {
             screenWidth = screenHeight = 0;
-            fullScreen = true;
-            fullScreenMode = FullScreenMode.FullScreenWindow;
         }
     }
 
