@@ -168,6 +168,15 @@ namespace Host
             EndingParts(root.transform);
             OptionsMenu options = Add<OptionsMenu>(Ui("OptionsMenu", canvas));
             Parts(options, typeof(TextLocalizer), typeof(UISelectEventListener), typeof(TipElement));
+            // The rows the pad walks through, top to bottom as their labels: each row's object is a selectable with its listener.
+            var rows = new List<Selectable>();
+            foreach (string row in new[] { "soundSelectEventListener", "musicSelectEventListener", "sfxSelectEventListener", "resolutionSelectEventListener",
+                "fullScreenModeSelectEventListener", "mirrorGridUpToggleEventListener", "constrainCursorEventListener", "vSyncEventListener",
+                "gameModeEventListener", "gridStyleEventListener", "tileFillEventListener", "languageSelectEventListener" })
+            {
+                rows.Add(Get<UISelectEventListener>(options, row).gameObject.AddComponent<Selectable>());
+            }
+            Set(options, "selectables", rows);
             foreach (string slider in new[] { "soundVolumeSlider", "musicVolumeSlider", "sfxVolumeSlider" })
             {
                 Get<Slider>(options, slider).maxValue = 100f;

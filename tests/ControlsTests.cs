@@ -14,7 +14,7 @@ public class ControlsTests : HostTest
     }
 
     [Fact]
-    public void M9_APadButtonSwitchesToGamepadModeAndTheMouseSwitchesBack()
+    public void M9_APadButtonSwitchesToGamepadModeMovesThroughTheMenuAndOptionsAndTheMouseSwitchesBack()
     {
         runner.Execute("wait 13");
         string pad = Screen("press Action1 0.3");
@@ -24,6 +24,11 @@ public class ControlsTests : HostTest
 
         Assert.Contains("button LoadGameButton (selected)", Screen("press DPadDown"));
         Assert.Contains("text   Title: \"Load Game\"", Screen("press Action1"));
+
+        // The options: the d-pad walks their rows and left/right change the selected row's value.
+        Assert.Contains("button soundSelectEventListener (selected)", Screen("press Action2", "press DPadDown", "press DPadDown", "press Action1"));
+        Assert.Contains("button musicSelectEventListener (selected)", Screen("press DPadDown", "press DPadRight"));
+        Assert.Equal(0.6f, AudioManager.Instance.MusicVolume);
 
         runner.Run(new[] { "press Action2", "mouse 980 560" });
         Assert.True(InputManager.IsGamepad);

@@ -178,4 +178,18 @@ public class SettingsTests : HostTest
             "click SaveSlot3", "wait 8" });
         Assert.Equal(0, Achievements.Instance.locksOpened);
     }
+
+    // The scribe's store is the one whose every tome completes ACH_ARTIFICER: the last one bought sends it (the tester's
+    // Z+S gives the cogni and opens it).
+    [Fact]
+    public void M8_BuyingTheScribesLastTomeSendsArtificerToThePlatformLayer()
+    {
+        var completed = new System.Collections.Generic.List<AchievementsEnum>();
+        AbstractMessenger<AchievementMessages>.AddHandler<AchievementsEnum>(AchievementMessages.CompleteAchievement, completed.Add);
+        NewGame();
+        runner.Run(new[] { "click VillageNode", "wait 3", "press Z+S", "click StoreButton(Clone)", "click ConfirmButton", "click ConfirmButton" });
+        Assert.Empty(completed);
+        runner.Run(new[] { "click StoreButton(Clone) 2", "click ConfirmButton" });
+        Assert.Equal(new[] { AchievementsEnum.ACH_ARTIFICER }, completed);
+    }
 }
