@@ -395,7 +395,8 @@ namespace Host
             string states = gameManager ? "[" + string.Join(", ", GameManager.States) + "]" : "(no GameManager)";
             sb.AppendFormat(CultureInfo.InvariantCulture, "--- screen: scene {0}, t={1:0.0}s, states {2}{3}\n",
                 SceneManager.GetActiveScene().name, Time.time, states, Cursor.visible ? "" : ", mouse cursor hidden");
-            if (CameraController.Instance is CameraController view && view.Camera && view.Camera.enabled)
+            // The camera where a scene has one (CameraController.Instance would create one without its settings).
+            if (UnityEngine.Object.FindObjectOfType<CameraController>() is CameraController view && view.Camera && view.Camera.enabled)
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "  (camera at {0:0.0}, {1:0.0}, size {2:0.0})\n", view.transform.position.x, view.transform.position.y, view.CameraSize);
             }

@@ -1,6 +1,6 @@
 // The in-game HUD and the screens it opens, on the managers root as the editor's persistent canvas holds them
-// (host; no Unity counterpart): PlayerScreen with its quest log, the customization, glossary and dialogue screens,
-// and the interactable tooltip.
+// (host; no Unity counterpart): PlayerScreen with its quest log, the customization, glossary and dialogue screens
+// (each covering the scene: a backdrop takes the clicks on its place), and the interactable tooltip.
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -120,6 +120,7 @@ namespace Host
                 "changeUnitLeft", new[] { MakeButton("PreviousUnitButton", go.transform) }, "changeUnitRight", new[] { MakeButton("NextUnitButton", go.transform) },
                 "tipLabel", MakeText("Tip", go.transform), "cogniText", MakeText("Cogni", go.transform));
             Parts(screen, typeof(TextLocalizer));
+            Backdrop(go);
         }
 
         // A scroll view with the game's slider link on it.
@@ -180,6 +181,7 @@ namespace Host
                 "paragrapthEntryPrefab", Widget<GlossaryEntryParagrapth>("Paragraph", prefabs), "horizontalTitleGroup", title, "horizontalTitleText", MakeText("Title", title.transform),
                 "verticalTitleGroup", vertical, "verticalTitleText", MakeText("Title", vertical.transform),
                 "tabsContainer", tabs, "scrollRectToSlider", ScrollView("Scroll", go.transform));
+            Backdrop(go);
         }
 
         // DialogueScreen and DialogueManager on one object (DialogueManager.Awake reads the screen beside it).
@@ -206,6 +208,7 @@ namespace Host
                 "rightNameLocalizer", rightName, "reactionObjects", new List<GameObject>(), "chaosIcon", Add<ChaosIcon>(Ui("ChaosIcon", go.transform)));
             Parts(screen, typeof(TextLocalizer), typeof(ScaleTransitioner));
             Add<DialogueManager>(go);
+            Backdrop(go);
         }
     }
 }

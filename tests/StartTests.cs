@@ -24,6 +24,7 @@ public class StartTests : HostTest
         Assert.Contains("  button StartGameButton\n", menu);
         Assert.Contains("  button QuitGameButton\n", menu);
         Assert.DoesNotContain("NormalModeButton", menu);
+        Assert.Equal(0, Engine.ErrorCount);
     }
 
     [Fact]

@@ -57,7 +57,9 @@ public class StoryTests : HostTest
         Assert.True(Engine.RunUntil(() => { typed.Add(text.text); return text.text == "Ah, a traveller."; }, 2));
         Assert.Contains(typed, t => t.Length > 0 && t.Length < "Ah, a traveller.".Length);
 
-        string answers = Screen("wait 1", "click ContinueButton", "wait 2");
+        // The dialogue covers the scene: it takes a click on the village's exit.
+        Assert.Contains("covered by 'DialogueScreen'", Said("click ExitToMap"));
+        string answers = Screen("click ContinueButton", "wait 2");
         Assert.Contains("Text: \"I will clear it.\"", answers);
         Assert.Contains("Text: \"Clear it yourself.\"", answers);
         Assert.DoesNotContain("The well is clear already.", answers);
