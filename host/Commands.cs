@@ -395,7 +395,8 @@ namespace Host
             string states = gameManager ? "[" + string.Join(", ", GameManager.States) + "]" : "(no GameManager)";
             sb.AppendFormat(CultureInfo.InvariantCulture, "--- screen: scene {0}, t={1:0.0}s, states {2}{3}\n",
                 SceneManager.GetActiveScene().name, Time.time, states, Cursor.visible ? "" : ", mouse cursor hidden");
-            if (CameraController.Instance is CameraController view && view.Camera && view.Camera.enabled)
+            // The camera where a scene has one (CameraController.Instance would create one without its settings).
+            if (UnityEngine.Object.FindObjectOfType<CameraController>() is CameraController view && view.Camera && view.Camera.enabled)
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "  (camera at {0:0.0}, {1:0.0}, size {2:0.0})\n", view.transform.position.x, view.transform.position.y, view.CameraSize);
             }
@@ -452,7 +453,7 @@ namespace Host
         }
 
         // The battle board as the camera shows it: the units on their tiles, the tiles the game coloured (deploy and
-        // move tiles blue, sprint tiles yellow, skill ranges red, areas green) and the tiles taken out.
+        // move tiles blue, sprint tiles yellow, skill ranges red, areas green), the tiles taken out and the tiles' effects.
         static void DescribeBoard(StringBuilder sb)
         {
             // A hidden grid (a cinematic's) still has the units standing on its tiles.
@@ -478,6 +479,12 @@ namespace Host
             if (gone.Count > 0)
             {
                 sb.Append("  board  gone tiles ").Append(string.Join(" ", gone.Select(at))).Append('\n');
+            }
+            // The effects drawn on tiles (a fire, thorns).
+            var effects = grid.tileList.Where(t => t.effect).ToList();
+            if (effects.Count > 0)
+            {
+                sb.Append("  board  effects ").Append(string.Join(", ", effects.Select(t => t.effect.LocalizedName + " " + at(t)))).Append('\n');
             }
             // The grid as the options style it: the outlines and shadows, and whether uncoloured tiles are filled.
             FieldInfo plain = typeof(global::Tile).GetField("isDefaultColor", AnyInstance);
