@@ -1,6 +1,6 @@
 // The scripted events (issue 30): job W4's events that no data fired before, run by the village's events lists from the
-// program's start: the bell's music and sound, the armory's lockpicks and closing, the rest's save and message, the
-// crafter's notes over the running crafting tutorial.
+// program's start: the bell's music and sound, the armory's lockpicks and closing, the rest's save, the old well's
+// message, the crafter's notes over the running crafting tutorial.
 using System.IO;
 using Xunit;
 
@@ -10,7 +10,7 @@ public class EventsTests : HostTest
     string Save => File.ReadAllText(Path.Combine(data, "SaveData_0.data"));
 
     [Fact]
-    public void W4_TheVillagesListsStopAndPlayMusicRingCloseTheArmorySaveAtTheRestAndContinueTheTutorial()
+    public void W4_TheVillagesListsPlayMusicAndSoundCloseTheArmorySaveAtTheRestShowTheWellsLineAndContinueTheTutorial()
     {
         runner.Run(new[] { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot1", "wait 6", "click VillageNode", "wait 3" });
 
@@ -25,10 +25,13 @@ public class EventsTests : HostTest
         Assert.Contains("no active button or selectable named 'Armory'", Said("click Armory"));
 
         Assert.Contains("\"hasLockpick\": false", Save);
-        string rest = Screen("click Innkeeper", "wait 2", "click Answer1", "wait 1");
-        Assert.Contains("Message: \"A night's rest: the party is healed and the game is saved.\"", rest);
+        runner.Run(new[] { "click Innkeeper", "wait 2", "click Answer1", "wait 2" });
         Assert.Contains("\"hasLockpick\": true", Save);
-        runner.Run(new[] { "click ConfirmButton", "wait 2" });
+
+        string well = Screen("click OldWell", "wait 1");
+        Assert.Contains("states [Screen, Dialogue, Popup, Screen]", well);
+        Assert.Contains("Message: \"An old well. Far down, its bucket hangs stuck.\"", well);
+        runner.Run(new[] { "click ConfirmButton", "wait 1" });
         Assert.Empty(GameManager.States);
 
         string notes = Screen("click Crafter");
