@@ -1,8 +1,10 @@
 // The village's story as the editor's scene and persistent canvas hold it (issue 12; host, no Unity counterpart):
 // the Elder, an NPC whose dialogue (Story/Dialogues/Elder) starts the well quest, with its marker and its reaction
 // once asked; the old well that completes the quest's tasks, then the quest; the Elder's scene event
-// (Story/Events/ElderCalls). On the managers root: the item rewards popup and the victory screen that shows a
-// completed quest's rewards.
+// (Story/Events/ElderCalls). The village's load (LoaderSceneReaction: a flag set the first time, then a dispatch of
+// Story/Events/VillageReturns), the Elder's thanks that answer it once the well is clear (SceneReaction), and the herbs
+// by the cleared well (SetActiveOnCondition), a context pickup (ContextObject). On the managers root: the item rewards
+// popup, the context screen and the victory screen that shows a completed quest's rewards.
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -29,6 +31,15 @@ namespace Host
             GameObject calls = Go("ElderCalls", village);
             Add<SceneEvent>(calls, "eventCollection", Load<EventCollection>("Story/Events/ElderReminder"),
                 "sceneEventReference", Load<EventDispatcherReference>("Story/Events/ElderCalls"));
+            Add<LoaderSceneReaction>(Go("LoaderSceneReaction", village), "defaultReaction", Load<EventCollection>("Story/Events/VillageFirstLoad"),
+                "reactionCollection", Load<ReactionCollection>("Story/Events/VillageLoadReactions"));
+            Add<SceneReaction>(Go("WellThanks", village), "reactionCollection", Load<ReactionCollection>("Story/Events/WellThanks"),
+                "sceneEventReference", Load<EventDispatcherReference>("Story/Events/VillageReturns"));
+            GameObject herbs = Go("WellHerbs", village);
+            herbs.transform.position = new Vector3(5.5f, 2f, 0f);
+            Add<SetActiveOnCondition>(herbs, "conditionCollection", Load<ConditionCollection>("Story/Events/WellCleared"));
+            Add<ContextObject>(herbs, "textKey", "CONTEXT/WELLHERBS", "boolean", Load<global::Boolean>("Story/Booleans/HerbsPicked"),
+                "pointerCollider", herbs.AddComponent<BoxCollider2D>(), "itemRewards", new[] { new ItemReward { item = Load<Item>("Items/Item_Herb"), amount = 2 } });
         }
 
         static void StoryScreens(Transform canvas)
@@ -37,6 +48,11 @@ namespace Host
             GameObject rewards = Ui("ItemRewardsPopup", canvas);
             Backdrop(rewards);
             Add<ItemRewardsPopup>(rewards);
+            GameObject context = Ui("ContextScreen", canvas);
+            context.AddComponent<CanvasGroup>();
+            Animator animator = context.AddComponent<Animator>();
+            animator.runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/ContextScreen");
+            Parts(Add<ContextScreen>(context, "anim", animator), typeof(TextLocalizer));
             VictoryScreenBuilder(canvas);
         }
 

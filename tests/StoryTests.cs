@@ -45,6 +45,30 @@ public class StoryTests : HostTest
         Assert.Equal(new[] { "Waiting" }, shown.ConvertAll(p => p.name));
     }
 
+    // The village's hooks (issue 28): its load sets its flag the first time, then dispatches a scene event whose
+    // SceneReaction thanks only once the bucket is raised; only then are the herbs there, a context pickup that pays once.
+    [Fact]
+    public void W4_TheVillagesLoadAndItsHooksWaitForTheClearWellAndTheHerbsPayOnce()
+    {
+        string[] back = { "click ExitToMap", "wait 3", "click VillageNode", "wait 3" };
+        ToVillage();
+        Assert.True(Asset<global::Boolean>("Story/Booleans/VillageVisited").isTrue);
+        runner.Run(back);
+        Assert.Empty(GameManager.States);
+        Assert.Contains("no active button or selectable named 'WellHerbs'", Run("click WellHerbs"));
+
+        Asset<global::Boolean>("Story/Booleans/BucketRaised").isTrue = true;
+        Assert.Contains("DialogueText: \"The water runs clear again. Thank you, traveller.\"", Screen(back));
+        Item herb = Asset<Item>("Items/Item_Herb");
+        int herbs = herb.amountOwned;
+        Assert.Contains("textLocalizer: \"Herbs grow by the clear water.\"", Screen("click ContinueButton", "wait 2", "click WellHerbs"));
+        Assert.Equal(herbs + 2, herb.amountOwned);
+        Assert.True(Asset<global::Boolean>("Story/Booleans/HerbsPicked").isTrue);
+        Assert.DoesNotContain("Herbs grow", Screen("click closeButton"));
+        Assert.Contains("did not respond", Run("click WellHerbs"));
+        Assert.Equal(herbs + 2, herb.amountOwned);
+    }
+
     [Fact]
     public void W5_TheDialogueTypesShowsPassingAnswersMovesChaosRunsItsEventsAndEnds()
     {
