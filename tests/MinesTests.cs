@@ -48,8 +48,10 @@ public class MinesTests : HostTest
         Assert.Equal(new Vector3(3f, -1f, 0f), Marker);
         Assert.Equal(ethers + 1, ether.amountOwned);
         Assert.True(Resources.Load<Location>("Mines/Treasure").cleared);
+        Assert.DoesNotContain("\"Ether\"", Screen("click closeButton", "click MinesTreasureNode", "wait 2"));
+        Assert.Equal(ethers + 1, ether.amountOwned);
 
-        Assert.Contains("text   Label: \"Mines\"", Screen("click closeButton", "click MinesBattleNode", "wait 4"));
+        Assert.Contains("text   Label: \"Mines\"", Screen("click MinesBattleNode", "wait 4"));
         Assert.Equal(GameScenes.MinesBattleScene, SceneManager.GetActiveScene().name);
         Assert.Contains(GameState.Battle, GameManager.States);
         Assert.DoesNotContain("StartBattleButton", Screen("click LeaveButton", "wait 3"));
