@@ -40,15 +40,16 @@ namespace Host
             WorldInteractable("ShrinePath", village, new Vector3(3f, -2f, 0f), "Puzzles/ToShrine");
         }
 
-        static void WorldInteractable(string name, Transform parent, Vector3 position, string events)
+        static void WorldInteractable(string name, Transform parent, Vector3 position, string events, ReactionCollection reactions = null)
         {
             GameObject go = Go(name, parent);
             go.transform.position = position;
             go.AddComponent<BoxCollider2D>();
-            Interactive(go.AddComponent<Interactable>(), events);
+            Interactive(go.AddComponent<Interactable>(), events, reactions);
         }
 
-        // The letter board (2 x 2, "ROSE" in place), started by the sign through its dispatcher asset.
+        // The letter board (2 x 2, "ROSE" in place), started by the sign through its dispatcher asset; once solved, the
+        // sign's reaction says so instead.
         static void GardenBuilder()
         {
             Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.SideView);
@@ -63,7 +64,7 @@ namespace Host
             Add<SceneEvent>(go, "eventCollection", Load<EventCollection>("Puzzles/GardenSolved"));
             Add<GardenPuzzle>(go, "size", new Vector2Int(2, 2), "startPuzzleEvent", Load<EventDispatcherReference>("Puzzles/StartGardenPuzzle"));
             go.SetActive(true);
-            WorldInteractable("GardenSign", null, new Vector3(0f, -3f, 0f), "Puzzles/GardenSign");
+            WorldInteractable("GardenSign", null, new Vector3(0f, -3f, 0f), "Puzzles/GardenSign", Load<ReactionCollection>("Puzzles/GardenSignReactions"));
             WorldInteractable("ExitToVillage", null, new Vector3(3f, -3f, 0f), "Puzzles/ToVillage");
         }
 

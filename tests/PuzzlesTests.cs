@@ -90,6 +90,12 @@ public class PuzzlesTests : HostTest
         Assert.DoesNotContain(GameState.Puzzle, GameManager.States);
         Assert.Contains("did not respond", Run("click ContinueButton", "wait 1", "click LetterR"));
         Assert.Single(phasesShown);
+
+        // Solved, the sign's reaction says so instead of starting the board again.
+        runner.Run(new[] { "click GardenSign", "wait 1" });
+        Assert.Equal(new[] { 20003, 20003 }, phasesShown);
+        runner.Run(new[] { "click ContinueButton", "wait 1" });
+        Assert.Empty(GameManager.States);
     }
 
     [Fact]
