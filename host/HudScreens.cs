@@ -82,7 +82,7 @@ namespace Host
         static void CustomizationScreenBuilder(Transform canvas, Transform prefabs)
         {
             GameObject go = Ui("CustomizationScreen", canvas);
-            go.AddComponent<Animator>();
+            go.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Animators/CustomizationScreen");
             Button close = MakeButton("CloseButton", go.transform);
             GameObject character = Ui("CharacterPanel", go.transform), items = Ui("ItemsPanel", go.transform);
             List<UseItemUnitSlot> unitSlots = Widgets<UseItemUnitSlot>("UnitSlot", items.transform, 4);
@@ -107,7 +107,7 @@ namespace Host
                 Set(slot, "effectLocalizers", Many<TextLocalizer>("Effect", slot.transform, 4));
                 Set(slot, "effectValues", Many<TextMeshProUGUI>("EffectValue", slot.transform, 4));
             }
-            CustomizationSkills skillWindow = Add<CustomizationSkills>(skills, "customizationEquipment", tomes,
+            CustomizationSkills skillWindow = Add<CustomizationSkills>(skills, "disableOnStart", false, "customizationEquipment", tomes,
                 "skillSlots", skillSlots);
             Set(tomes, "customizationSkills", skillWindow);
             GameObject attributes = Ui("CustomizationAttributes", character.transform);

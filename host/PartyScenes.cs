@@ -30,7 +30,9 @@ namespace Host
             LearnSkillScreen screen = Add<LearnSkillScreen>(go, "skillCards", cards);
             Parts(screen, typeof(TextLocalizer));
             Set(Object.FindObjectOfType<VictoryScreen>(), "learnSkillScreen", screen);
-            Set(Object.FindObjectOfType<ResourcesLibrary>(), "skillButtonTemplate", Widget<SkillButton>("SkillButton", prefabs));
+            SkillButton skillButton = Widget<SkillButton>("SkillButton", prefabs);
+            skillButton.bobber = Add<SelectableScaler>(skillButton.gameObject, "selectable", skillButton);
+            Set(Object.FindObjectOfType<ResourcesLibrary>(), "skillButtonTemplate", skillButton);
 
             // The first skill learned and the customization that follows teach themselves, beside the other tutorials.
             Transform tutorials = Object.FindObjectOfType<TutorialManager>().transform.parent;

@@ -112,6 +112,42 @@ public class PartyTests : HostTest
         Innkeeper(5, "wait 1");
         Assert.Equal(2, ChaosManager.Instance.chaosValue);
         Assert.Contains("chaosLabelLocalizer: \"Unruly\"", Screen("press U"));
+
+        // Two more brawls: chaos 6, the second chaos level.
+        runner.Execute("click CloseButton");
+        Innkeeper(5, "wait 1");
+        Innkeeper(5, "wait 1");
+        Assert.Contains("chaosLabelLocalizer: \"Reckless\"", Screen("press U"));
+    }
+
+    [Fact]
+    public void I4_NextAndPreviousChangeTheUnitAndASkillSlotEquipsALearnedSkill()
+    {
+        ToVillage();
+        Innkeeper(4);
+        runner.Execute("press U");
+        var walked = new List<string>();
+        foreach (string button in new[] { "NextUnitButton", "NextUnitButton", "PreviousUnitButton", "NextUnitButton" })
+        {
+            runner.Execute("click " + button);
+            walked.Add(CustomizationScreen.Instance.SelectedUnit.identifier);
+        }
+        Assert.Equal(new[] { "Fren", "Brigandine", "Fren", "Brigandine" }, walked);
+        Unit brigandine = Party[2];
+        Assert.Equal(new[] { "Volley", "Quake", null }, brigandine.skills.Select(s => s ? s.name : null));
+
+        // The third slot lists her learned skills: Volley moves there, then the slot is changed to Quake.
+        string list = Screen("click SkillSlot3");
+        Assert.Contains("nameLocalizer: \"Volley\"", list);
+        Assert.Contains("nameLocalizer: \"Quake\"", list);
+        runner.Execute("click SkillButton(Clone)");
+        Assert.Equal(new[] { null, "Quake", "Volley" }, brigandine.skills.Select(s => s ? s.name : null));
+        runner.Run(new[] { "click SkillSlot3", "click SkillButton(Clone) 2" });
+        Assert.Equal(new[] { null, null, "Quake" }, brigandine.skills.Select(s => s ? s.name : null));
+
+        // Closed, the screen leaves no state behind: the HUD is back.
+        Assert.Contains("button CustomizeButton", Screen("click CloseButton"));
+        Assert.Empty(GameManager.States);
     }
 
     [Fact]
