@@ -94,7 +94,13 @@ public class ControlsTests : HostTest
         Assert.Same(tester.store, SceneKit.Get<Store>(ScribeScreen.Instance, "store"));
         Assert.Contains("button RecipeButton(Clone)", Screen("click closeButton", "press Z+G"));
 
-        runner.Run(new[] { "click closeButton", "press Z+B+F1", "wait 3" });
+        // LeftAlt+L: the heroes at level 4, each with a skill to learn; the learn-skill screen shows the first.
+        string learn = Screen("click closeButton", "press LeftAlt+L");
+        Assert.Contains("unitNameLocalizer: \"Aurora\"", learn);
+        Assert.Contains("button SkillCard1", learn);
+        Assert.All(PartyManager.Instance.activeUnits.Skip(1), u => Assert.True(u.newSkillUnlocked));
+
+        runner.Run(new[] { "press Z+B+F1", "wait 3" });
         Assert.Equal("SCN_Forest", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Same(tester.battles[0], BattleManager.Instance.ActiveBattle);
     }

@@ -80,6 +80,7 @@ public class Tester : MonoBehaviour
             foreach(Unit u in PartyManager.Instance.activeUnits)
             {
                 u.level = 4;
+                u.newSkillUnlocked = true;
             }
             LearnSkillScreen.Instance.Show(null);
         }
