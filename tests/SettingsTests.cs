@@ -23,7 +23,7 @@ public class SettingsTests : HostTest
     public void M6_OptionsTakeEffectCloseSavesThemANewRunShowsThemAndTheBattleGridFollows()
     {
         runner.Run(new[] { "wait 13", "click OptionsButton", "click increaseMusicVolumeButton", "click rightVSyncButton", "click rightGridStyleButton",
-            "click rightTileFillButtonButton", "click increaseResolutionButton" });
+            "click rightTileFillButtonButton", "click increaseResolutionButton", "click leftFullScreenModeButton" });
         Assert.Equal(0.6f, AudioManager.Instance.MusicVolume);
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Equal(global::Grid.GridStyle.Disabled, global::Grid.Style);
@@ -31,6 +31,7 @@ public class SettingsTests : HostTest
         Assert.Contains("button applyResolution", Screen());
         runner.Execute("click applyResolution");
         Assert.Equal((1280, 720), (UnityEngine.Screen.width, UnityEngine.Screen.height));
+        Assert.Equal((FullScreenMode.Windowed, false), (UnityEngine.Screen.fullScreenMode, UnityEngine.Screen.fullScreen));
         Assert.DoesNotContain("\"MusicVolume\": 0.6", Saved("PlayerPrefs.json"));
 
         runner.Execute("click closeButton");
@@ -39,6 +40,7 @@ public class SettingsTests : HostTest
         string options = Screen("click OptionsButton");
         Assert.Contains("text   musicVolumeText: \"60\"", options);
         Assert.Contains("text   resolutionText: \"1280x720\"", options);
+        Assert.Contains("text   fullScreenModeLocalizer: \"Windowed\"", options);
         Assert.Contains("text   vSyncLocalizer: \"No\"", options);
         Assert.Contains("text   gridStyleLocalizer: \"Disabled\"\n  text   tileFillLocalizer: \"Disabled\"", options);
         Assert.Equal(0, QualitySettings.vSyncCount);
@@ -175,5 +177,19 @@ public class SettingsTests : HostTest
         runner.Run(new[] { "press Escape", "click quitButton", "click ConfirmButton", "wait 3", "click StartGameButton", "click NormalModeButton",
             "click SaveSlot3", "wait 8" });
         Assert.Equal(0, Achievements.Instance.locksOpened);
+    }
+
+    // The scribe's store is the one whose every tome completes ACH_ARTIFICER: the last one bought sends it (the tester's
+    // Z+S gives the cogni and opens it).
+    [Fact]
+    public void M8_BuyingTheScribesLastTomeSendsArtificerToThePlatformLayer()
+    {
+        var completed = new System.Collections.Generic.List<AchievementsEnum>();
+        AbstractMessenger<AchievementMessages>.AddHandler<AchievementsEnum>(AchievementMessages.CompleteAchievement, completed.Add);
+        NewGame();
+        runner.Run(new[] { "click VillageNode", "wait 3", "press Z+S", "click StoreButton(Clone)", "click ConfirmButton", "click ConfirmButton" });
+        Assert.Empty(completed);
+        runner.Run(new[] { "click StoreButton(Clone) 2", "click ConfirmButton" });
+        Assert.Equal(new[] { AchievementsEnum.ACH_ARTIFICER }, completed);
     }
 }
