@@ -41,9 +41,18 @@ namespace Host
             Add<BattleTutorial>(Ui("BattleTutorial", parent), "battleCamera", gameCamera, "startBattleButton", Get<Button>(Object.FindObjectOfType<BattleIntro>(), "startBattleButton"),
                 "attackButton", Get<SkillActionButton>(actions, "attackButton"), "skillButton0", skills[0], "skillButton1", skills[1], "skillButton2", skills[2],
                 "consumablesButton", Get<Button>(actions, "itemsButton"), "guardButton", Get<Button>(actions, "guardButton"), "moveButton", Get<Button>(actions, "moveButton"),
-                "endTurnButton", Get<Button>(actions, "endTurnButton"), "potionItem", Load<Item>("Items/Item_Potion"), "etherItem", Load<Item>("Items/Item_Ether"),
-                "inventory", Object.FindObjectOfType<Inventory>());
+                "endTurnButton", Get<Button>(actions, "endTurnButton"), "closeConsumablesButton", Get<Button>(Object.FindObjectOfType<BattleItemsWindow>(), "closeButton"), "potionItem", Load<Item>("Items/Item_Potion"), "etherItem", Load<Item>("Items/Item_Ether"),
+                "fireBombItem", Load<Item>("Items/Item_Bomb"), "inventory", Object.FindObjectOfType<Inventory>(), "auroraSkills", new[] { Load<Skill>("Skills/Volley") });
             Add<ExtraObjectiveTutorial>(Ui("ObjectivesTutorial", parent), "battleScreenCamera", gameCamera);
+
+            // The chaos tutorial's alignment status (its icon and the label it sets) beside its highlights; built inactive so
+            // that its Awake hides the status set here. The scribe tutorial opens the scribe's store.
+            GameObject chaos = Ui("ChaosTutorial", parent, false);
+            GameObject status = Ui("ChaosTutorialStatus", chaos.transform);
+            status.AddComponent<ChaosIcon>();
+            Add<ChaosTutorial>(chaos, "chaosTutorialStatus", status, "chaosTextLocalizer", MakeLocalized("ChaosStatus", status.transform));
+            chaos.SetActive(true);
+            Add<ScribeTutorial>(Ui("ScribeTutorial", parent), "scribe", Load<Store>("Stores/Store_Scribe"), "scribeScreen", Object.FindObjectOfType<ScribeScreen>());
         }
 
         static void GuidesInVillage(Transform village)
@@ -53,6 +62,7 @@ namespace Host
             board.AddComponent<BoxCollider2D>();
             Interactive(board.AddComponent<Interactable>(), "Guides/NoticeBoard");
             Set(village.GetComponentsInChildren<Interactable>().First(i => i.name == "Crafter"), "reactionCollection", Load<ReactionCollection>("Guides/Crafter"));
+            Set(village.GetComponentsInChildren<Interactable>().First(i => i.name == "Scribe"), "reactionCollection", Load<ReactionCollection>("Guides/Scribe"));
         }
     }
 }

@@ -14,6 +14,9 @@ public class ItemsTests : HostTest
     static Equipment Might => Resources.Load<Equipment>("Items/Item_TomeOfMight");
     static Equipment Finesse => Resources.Load<Equipment>("Items/Item_TomeOfFinesse");
 
+    // The scribe's first visit: the scribe tutorial's four pages over its store.
+    static readonly string[] ScribeTutorial = { "click Scribe", "click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton" };
+
     // A new game in the first slot, in the village, the chest opened and its popup closed.
     void ChestOpened(string mode = "NormalModeButton")
     {
@@ -66,7 +69,15 @@ public class ItemsTests : HostTest
     public void I3_SellingTheFoundTomeBuysTheCheaperOneButNotTheDearer()
     {
         ChestOpened();
-        Assert.Contains("Disenchant Tome of Finesse for 150 cogni?", Screen("click Scribe", "click sellButton", "click StoreButton(Clone)"));
+        // W8: the first visit starts the scribe tutorial over the store, whose end leaves the store the top screen.
+        string tutorial = Screen("click Scribe");
+        Assert.Contains("states [Screen, Screen]", tutorial);
+        Assert.Contains("Title: \"Scribes\"\n  text   Message: \"Scribes sell tomes and buy the ones you find.\"", tutorial);
+        Assert.Contains("Message: \"Equip tomes on your units in the customization screen.\"", Screen("click ContinueButton", "click ContinueButton", "click ContinueButton"));
+        Assert.DoesNotContain("ContinueButton", Screen("click ContinueButton"));
+        Assert.Equal(new[] { GameState.Screen }, GameManager.States);
+        Assert.True(Resources.Load<global::Boolean>("Guides/ScribeTutorialDone").isTrue);
+        Assert.Contains("Disenchant Tome of Finesse for 150 cogni?", Screen("click sellButton", "click StoreButton(Clone)"));
         runner.Run(new[] { "click ConfirmButton", "click ConfirmButton", "click buyButton" });
         Assert.Equal(150, Inventory.Instance.Cogni);
         Assert.True(GameManager.CogniEnabled);
@@ -92,7 +103,7 @@ public class ItemsTests : HostTest
         var reward = new Rewards { cogni = 50 };
         reward.ApplyInventoryRewards();
         Assert.Equal(0, Inventory.Instance.Cogni);
-        runner.Run(new[] { "click Scribe", "click closeButton" });
+        runner.Run(ScribeTutorial.Append("click closeButton").ToArray());
         reward.ApplyInventoryRewards();
         Assert.Equal(50, Inventory.Instance.Cogni);
     }
@@ -128,7 +139,8 @@ public class ItemsTests : HostTest
     public void Load_RestoresABoughtTomeAsPurchased()
     {
         ChestOpened();
-        runner.Run(new[] { "click Scribe", "click sellButton", "click StoreButton(Clone)", "click ConfirmButton", "click ConfirmButton", "click buyButton",
+        runner.Run(ScribeTutorial);
+        runner.Run(new[] { "click sellButton", "click StoreButton(Clone)", "click ConfirmButton", "click ConfirmButton", "click buyButton",
             "click StoreButton(Clone)", "click ConfirmButton", "click ConfirmButton", "click closeButton",
             "press Escape", "click saveButton", "click SaveSlot1", "click ConfirmButton", "click ConfirmButton", "press Escape" });
         runner.Run(new[] { "press Escape", "click loadButton", "click SaveSlot1", "click ConfirmButton", "wait 3" });

@@ -25,6 +25,9 @@ public class StoryTests : HostTest
     static readonly string[] Accept = { "click ContinueButton", "wait 2", "click Answer1", "wait 1", "click closeButton", "wait 3", "click ContinueButton", "wait 2" };
     static readonly string[] Refuse = { "click ContinueButton", "wait 2", "click Answer2", "wait 3", "click ContinueButton", "wait 2" };
 
+    // The first talk: after his first line the chaos tutorial's seven pages (its Continue is the second ContinueButton).
+    static string[] FirstTalk(string[] answer) => new[] { "click ContinueButton", "wait 2" }.Concat(Enumerable.Repeat("click ContinueButton 2", 7)).Concat(answer.Skip(1)).ToArray();
+
     static T Asset<T>(string path) where T : UnityEngine.Object
     {
         return Resources.Load<T>(path);
@@ -35,7 +38,7 @@ public class StoryTests : HostTest
     {
         ToVillage();
         Assert.Contains("DialogueText: \"Ah, a traveller.\"", Screen("click Elder", "wait 1"));
-        runner.Run(Accept);
+        runner.Run(FirstTalk(Accept));
         Assert.True(Asset<global::Boolean>("Story/Booleans/ElderAsked").isTrue);
 
         runner.Run(new[] { "click ExitToMap", "wait 3", "click VillageNode", "wait 3" });
@@ -57,7 +60,18 @@ public class StoryTests : HostTest
         Assert.True(Engine.RunUntil(() => { typed.Add(text.text); return text.text == "Ah, a traveller."; }, 2));
         Assert.Contains(typed, t => t.Length > 0 && t.Length < "Ah, a traveller.".Length);
 
-        string answers = Screen("wait 1", "click ContinueButton", "wait 2");
+        // W8: before the first chaos answer, the chaos tutorial over the waiting dialogue; its end continues the dialogue.
+        string lesson = Screen("wait 1", "click ContinueButton", "wait 2");
+        Assert.Contains("states [Screen, Dialogue, Screen]", lesson);
+        Assert.Contains("Title: \"Chaos and order\"\n  text   Message: \"Some answers lean to chaos or to order.\"", lesson);
+        Assert.DoesNotContain("Answer1", lesson);
+        runner.Run(new[] { "click ContinueButton 2", "click ContinueButton 2", "click ContinueButton 2", "click ContinueButton 2" });
+        string status = Screen("click ContinueButton 2");
+        Assert.Contains("Message: \"It shows here: for now she is neutral.\"\n  text   ChaosStatus: \"Neutral\"", status);
+        Assert.Contains("Message: \"Some skills need enough chaos or order.\"", Screen("click ContinueButton 2"));
+        string answers = Screen("click ContinueButton 2", "wait 2");
+        Assert.Null(TutorialManager.Instance.ActiveTutorial);
+        Assert.DoesNotContain("ChaosStatus", answers);
         Assert.Contains("Text: \"I will clear it.\"", answers);
         Assert.Contains("Text: \"Clear it yourself.\"", answers);
         Assert.DoesNotContain("The well is clear already.", answers);
@@ -82,7 +96,7 @@ public class StoryTests : HostTest
     {
         ToVillage();
         Assert.DoesNotContain("ElderMarker", Screen());
-        Assert.Contains("ElderMarker: \"!\"", Screen(new[] { "click Elder", "wait 1" }.Concat(Refuse).ToArray()));
+        Assert.Contains("ElderMarker: \"!\"", Screen(new[] { "click Elder", "wait 1" }.Concat(FirstTalk(Refuse)).ToArray()));
         string accepted = Screen(new[] { "click Elder", "wait 1" }.Concat(Accept).ToArray());
         Assert.Contains("Title: \"Clear the well\"\n  text   Title: \"Lower the bucket\"", accepted);
         Assert.DoesNotContain("ElderMarker", accepted);
