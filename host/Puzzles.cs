@@ -29,7 +29,7 @@ namespace Host
                 bottoms[i] = Widget<LockpickButton>("BottomButton" + (i + 1), go.transform);
             }
             Add<LockpickScreen>(go, "animLength", 0.5f, "pinTransforms", pins, "topButtons", tops, "bottomButtons", bottoms,
-                "closeButton", MakeButton("LockpickCloseButton", go.transform));
+                "closeButton", MakeButton("LockpickCloseButton", go.transform), "tutorialAsset", Load<LastPrincess.Tutorial.TutorialAsset>("Guides/LockpickTutorial"));
             go.SetActive(true);
         }
 

@@ -87,7 +87,7 @@ public class ControlsTests : HostTest
         Tester tester = Engine.LiveComponents().OfType<Tester>().Single();
         Assert.DoesNotContain("LockpickCloseButton", Screen("press L"));
 
-        Assert.Contains("button LockpickCloseButton", Screen("press Z+L"));
+        Assert.Contains("button LockpickCloseButton", Screen("press Z+L", "click ContinueButton", "click ContinueButton"));
         Assert.Same(tester.puzzle, SceneKit.Get<LockpickPuzzle>(LockpickScreen.Instance, "activePuzzle"));
         Assert.Contains("button Tab1", Screen("click LockpickCloseButton", "press Z+O"));
         Assert.Contains("button StoreButton(Clone)", Screen("click CloseButton", "press Z+S"));

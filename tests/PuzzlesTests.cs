@@ -37,7 +37,14 @@ public class PuzzlesTests : HostTest
     public void P1_AllPinsAtZeroOpenTheLockOnceAndAMovePastThreeIsRefused()
     {
         ToVillage();
-        Assert.Contains("button TopButton1", Screen("click LockedDoor"));
+        // W8: the first lockpick shows its tutorial's two pages over the screen, then the pins answer.
+        string tutorial = Screen("click LockedDoor");
+        Assert.Contains("states [Screen, Popup]", tutorial);
+        Assert.Contains("Title: \"Lockpicking\"\n  text   Message: \"The buttons move a pin up or down; some move others too.\"", tutorial);
+        Assert.Contains("Message: \"Bring every pin level to open the lock.\"", Screen("click ContinueButton"));
+        Assert.Contains("button TopButton1", Screen("click ContinueButton"));
+        Assert.Equal(new[] { GameState.Screen }, GameManager.States);
+        Assert.True(GameManager.LockpickTutorialDone);
         Assert.Equal(new[] { 2, -1 }, Pins);
         runner.Run(new[] { "click TopButton2", "click TopButton1" });
         Assert.Equal(new[] { 3, 0 }, Pins);
@@ -59,7 +66,7 @@ public class PuzzlesTests : HostTest
     public void P1_ClosingUnsolvedRunsTheFailEventsAndNoWin()
     {
         ToVillage();
-        runner.Run(new[] { "click LockedDoor", "click TopButton2" });
+        runner.Run(new[] { "click LockedDoor", "click ContinueButton", "click ContinueButton", "click TopButton2" });
         Assert.Contains("The lock holds.", Screen("click LockpickCloseButton", "wait 1"));
         Assert.Equal(new[] { 20002 }, phasesShown);
         Assert.Equal(0, LocksOpened);

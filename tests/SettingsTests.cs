@@ -151,7 +151,7 @@ public class SettingsTests : HostTest
     public void M8_LocksAreCountedSavedAndLoadedAndANewGameResetsThem()
     {
         NewGame();
-        runner.Run(new[] { "click VillageNode", "wait 3", "click LockedDoor", "click TopButton2", "click BottomButton1", "click BottomButton1",
+        runner.Run(new[] { "click VillageNode", "wait 3", "click LockedDoor", "click ContinueButton", "click ContinueButton", "click TopButton2", "click BottomButton1", "click BottomButton1",
             "click BottomButton1", "wait 1" });
         Assert.Equal(1, Achievements.Instance.locksOpened);
         runner.Run(new[] { "click ConfirmButton", "wait 1", "click ContinueButton", "wait 1", "press Escape", "click saveButton", "click SaveSlot1" });
