@@ -1,12 +1,14 @@
 // The story's set pieces and the way out of the game, as the editor's scenes hold them (issue 18; host, no Unity
 // counterpart). On the managers root the CinematicManager. In SCN_Village: a forest trail that opens the two-act
-// cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the forest battle's setup), the
-// bell tower whose events play the SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way
+// cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the extra objectives tutorial
+// that starts the forest battle; once seen, Guides/ForestTrail leads straight to the battle's setup), the bell tower whose events play the SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way
 // into Aurora's dream: the ending path starts at the mines' exit, not built yet, so the village's "DreamGate" leads
 // there for now (Brigandine and Fren join on the way, as the story between has them join). The scenes:
-// SCN_MemoryPlayer; SCN_AuroraDream (a 5 x 3 grid, AuroraDream with its warrior and archer shades; the battle,
-// Ending/DreamBattle, has a fire tile that shades die in and no win, its defeat dispatches the dream's scripted end);
+// SCN_MemoryPlayer; SCN_AuroraDream (a 14 x 10 grid that holds the battle tutorial's tiles, its camera bounds,
+// AuroraDream with its warrior and archer shades; the battle, Ending/DreamBattle, loaded with the battle tutorial, has a
+// fire tile that shades die in and no win, its defeat dispatches the dream's scripted end);
 // SCN_Outro and SCN_ToBeContinued. The credits and ReloadScene stand in GameScenes.cs.
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,6 +40,7 @@ namespace Host
         static void EndingInVillage(Transform village)
         {
             WorldInteractable("ForestTrail", village, new Vector3(-3f, 5f, 0f), "Ending/ToForestEdge");
+            Set(village.GetComponentsInChildren<Interactable>().First(i => i.name == "ForestTrail"), "reactionCollection", Load<ReactionCollection>("Guides/ForestTrail"));
             WorldInteractable("BellTower", village, new Vector3(-1f, 5f, 0f), "Ending/RingBell");
             GameObject bell = Go("BellAnimation", village, false);
             Add<SceneAnimation>(bell, "anim", bell.AddComponent<Animator>(), "clip", Load<AnimationClip>("Ending/BellClip"),
@@ -56,11 +59,13 @@ namespace Host
         }
 
         // AuroraDream is built inactive and switched on last, so that its Awake finds its dispatcher. Its Start readies
-        // the party through the battle tutorial on the managers root (Tutorials.cs).
+        // the party through the battle tutorial on the managers root (Tutorials.cs), which the battle's load starts.
         static void DreamBuilder()
         {
-            Add<CameraSettings>(Go("CameraSettings"), "cameraType", CameraSettings.CameraType.Isometric);
-            BattleGrid(5, 3);
+            GameObject view = Go("CameraSettings");
+            view.transform.SetPositionAndRotation(new Vector3(6.5f, 0f, 4.5f), Quaternion.Euler(30f, 45f, 0f));
+            Add<CameraSettings>(view, "cameraType", CameraSettings.CameraType.Isometric, "boundsRect", new Rect { x = -20f, y = -12f, width = 40f, height = 24f });
+            BattleGrid(14, 10);
             GameObject go = Go("AuroraDream", null, false);
             Add<AuroraDream>(go, "continueEvent", Add<SceneEvent>(go, "eventCollection", Load<EventCollection>("Ending/DreamContinue")),
                 "eventDispatcherReference", Load<EventDispatcherReference>("Ending/DreamDefeated"),

@@ -1,9 +1,9 @@
 // The tutorials on the managers root and the village's glossary unlocks, as the editor's scene files hold them (host;
 // no Unity counterpart): under the tutorials' parent the TutorialManager with its input blocker, overlay and popup
-// (its ContinueButton), set before the tutorials' Awake, the tutorials the story starts, and the forest BattleManager's
-// bomb tutorial (Guides/BombTutorial); in SCN_Village a notice board whose events unlock glossary and journal entries
-// and set ShowBombTutorial (Guides/NoticeBoard), and the crafter's first use, which starts the crafting tutorial once
-// (Guides/Crafter).
+// (its ContinueButton), set before the tutorials' Awake, the tutorials the story starts (crafting, battle, extra
+// objectives, chaos, scribe), and the forest BattleManager's bomb tutorial (Guides/BombTutorial); in SCN_Village a
+// notice board whose events unlock glossary and journal entries and set ShowBombTutorial (Guides/NoticeBoard), and the
+// crafter's and the scribe's first use, which start their tutorials once (Guides/Crafter, Guides/Scribe).
 using System.Linq;
 using UnityEngine;
 using LastPrincess.Tutorial;
@@ -41,8 +41,9 @@ namespace Host
             Add<BattleTutorial>(Ui("BattleTutorial", parent), "battleCamera", gameCamera, "startBattleButton", Get<Button>(Object.FindObjectOfType<BattleIntro>(), "startBattleButton"),
                 "attackButton", Get<SkillActionButton>(actions, "attackButton"), "skillButton0", skills[0], "skillButton1", skills[1], "skillButton2", skills[2],
                 "consumablesButton", Get<Button>(actions, "itemsButton"), "guardButton", Get<Button>(actions, "guardButton"), "moveButton", Get<Button>(actions, "moveButton"),
-                "endTurnButton", Get<Button>(actions, "endTurnButton"), "closeConsumablesButton", Get<Button>(Object.FindObjectOfType<BattleItemsWindow>(), "closeButton"), "potionItem", Load<Item>("Items/Item_Potion"), "etherItem", Load<Item>("Items/Item_Ether"),
-                "fireBombItem", Load<Item>("Items/Item_Bomb"), "inventory", Object.FindObjectOfType<Inventory>(), "auroraSkills", new[] { Load<Skill>("Skills/Volley") });
+                "endTurnButton", Get<Button>(actions, "endTurnButton"), "potionItem", Load<Item>("Items/Item_Potion"), "etherItem", Load<Item>("Items/Item_Ether"),
+                "fireBombItem", Load<Item>("Items/Item_Bomb"), "inventory", Object.FindObjectOfType<Inventory>(), "auroraSkills", new[] { Load<Skill>("Skills/Volley") },
+                "closeConsumablesButton", Get<Button>(Object.FindObjectOfType<BattleItemsWindow>(), "closeButton"));
             Add<ExtraObjectiveTutorial>(Ui("ObjectivesTutorial", parent), "battleScreenCamera", gameCamera);
 
             // The chaos tutorial's alignment status (its icon and the label it sets) beside its highlights; built inactive so

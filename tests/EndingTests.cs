@@ -22,7 +22,7 @@ public class EndingTests : HostTest
     }
 
     [Fact]
-    public void W7_TheForestCinematicPlaysBothActsInOrderThenPopsItsStateIntoTheBattleSetup()
+    public void W7_W8_TheForestCinematicPlaysBothActsInOrderThenPopsItsStateIntoTheObjectivesTutorialAndTheBattle()
     {
         ToVillage();
         int ended = 0;
@@ -35,15 +35,23 @@ public class EndingTests : HostTest
         Assert.Contains(GameState.Cinematic, GameManager.States);
         Assert.Empty(Battle.enemyUnits);
         Assert.True(Engine.RunUntil(() => Battle.enemyUnits.Count == 3, 5));
-        // Act 2: its start event sets her back; its track puts her on the deploy line; its end event starts the setup.
+        // Act 2: its start event sets her back; its track puts her on the deploy line; its end event starts the objectives
+        // tutorial (once: the trail's next use leads to the battle's setup).
         Assert.Equal(new Vector2(1, 2), Place(aurora));
         Assert.Contains(GameState.Cinematic, GameManager.States);
         Assert.True(Engine.RunUntil(() => !GameManager.States.Contains(GameState.Cinematic), 5));
         Assert.Equal(new Vector2(1, 3), Place(aurora));
         Assert.Equal(1, ended);
         Assert.False(CinematicManager.Instance.IsInCinematic);
-        Assert.True(Engine.RunUntil(() => Battle.IsSetupPhase && PlayerController.Instance.CanControl, 10));
-        Assert.Contains("board  blue tiles 1,1 1,2 1,3 1,4", Screen());
+        Assert.True(Resources.Load<global::Boolean>("Guides/ObjectivesTutorialDone").isTrue);
+        Assert.Contains("Title: \"Extra objectives\"\n  text   Message: \"Some battles have extra objectives.\"", Screen("wait 1"));
+        Assert.Contains("Message: \"Complete them for more experience and cogni.\"", Screen("click ContinueButton", "click ContinueButton"));
+
+        // Its last page's Continue ends it and starts the battle.
+        runner.Execute("click ContinueButton");
+        Assert.Null(TutorialManager.Instance.ActiveTutorial);
+        Assert.True(Engine.RunUntil(() => Battle.IsPlayerPhase && PlayerController.Instance.CanControl, 10));
+        Assert.Contains("text   text: \"Collect the treasure chest\"", Screen());
     }
 
     [Fact]
@@ -70,13 +78,27 @@ public class EndingTests : HostTest
     public void W7_M12_InTheDreamAKilledShadeIsReplacedInColumnTwoAndTheDefeatLeadsThroughTheOutroToTheCredits()
     {
         ToVillage();
-        runner.Execute("click DreamGate");
-        Assert.True(Engine.RunUntil(() => Scene == GameScenes.DreamScene && Battle.IsSetupPhase && PlayerController.Instance.CanControl, 10));
+        // W8: the dream's battle starts the battle tutorial: its pages, then the setup tile, the start, the move tile, the
+        // skill on its tile and the facing, each as it asks, then its last pages.
+        string first = Screen("click DreamGate", "wait 2");
+        Assert.Equal(GameScenes.DreamScene, Scene);
+        Assert.Contains("Title: \"Battles\"\n  text   Message: \"In battle your party fights on a grid of tiles.\"", first);
         Assert.Equal(new[] { "Aurora", "Fren", "Brigandine" }, PartyManager.Instance.activeUnits.ConvertAll(u => u.identifier));
         var shades = new List<Unit>(Battle.enemyUnits);
         Unit archer = shades.Find(u => u.identifier == "DreamArcher");
-        runner.Execute("click StartBattleButton");
-        Assert.True(Engine.RunUntil(() => Battle.IsPlayerPhase && PlayerController.Instance.CanControl, 10));
+        Assert.Contains("board  blue tiles 13,7\n", Screen("click ContinueButton", "click ContinueButton", "click ContinueButton", "click ContinueButton", "wait 3"));
+        Assert.Contains("Message: \"When your units are ready, start the battle.\"", Screen("tile 13 7"));
+        Assert.Contains("Message: \"A battle goes in phases: yours, then the enemy's.\"", Screen("click StartBattleButton", "wait 3"));
+        runner.Run(Enumerable.Repeat("click ContinueButton", 7).ToArray());
+        Assert.Contains("board  blue tiles 12,8\n", Screen());
+        Assert.Contains("Message: \"Select Aurora's skill.\"", Screen("tile 12 8", "tile 12 8", "wait 2", "click ContinueButton", "click ContinueButton"));
+        Assert.Contains("board  red tiles 8,9\n", Screen("click Skill1Button"));
+        Assert.Contains("Title: \"Facing\"", Screen("tile 8 9", "wait 3"));
+        Assert.Contains("Message: \"Now try to win the battle on your own.\"", Screen("press LeftArrow", "press Return", "wait 1"));
+        runner.Run(new[] { "click ContinueButton", "click ContinueButton", "click ContinueButton" });
+        Assert.Null(TutorialManager.Instance.ActiveTutorial);
+        Assert.Equal(new Vector2(12, 8), Place(PartyManager.Instance.GetUnit(0)));
+        Assert.True(Battle.IsPlayerPhase && PlayerController.Instance.CanControl);
 
         // The archer walks into the dream's fire; a new shade walks into column 2.
         runner.Execute("press SelectEndTurn");
