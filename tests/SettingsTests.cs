@@ -1,6 +1,7 @@
 // Options, languages, music and achievements (issue 21): jobs M6, M7, M10, M8 through the host's commands from the
 // program's start, then the music rules the scenes rest on.
 using System.IO;
+using System.Linq;
 using Host;
 using TMPro;
 using UnityEngine;
@@ -22,7 +23,7 @@ public class SettingsTests : HostTest
     public void M6_OptionsTakeEffectCloseSavesThemANewRunShowsThemAndTheBattleGridFollows()
     {
         runner.Run(new[] { "wait 13", "click OptionsButton", "click increaseMusicVolumeButton", "click rightVSyncButton", "click rightGridStyleButton",
-            "click rightTileFillButtonButton", "click increaseResolutionButton" });
+            "click rightTileFillButtonButton", "click increaseResolutionButton", "click leftFullScreenModeButton" });
         Assert.Equal(0.6f, AudioManager.Instance.MusicVolume);
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Equal(global::Grid.GridStyle.Disabled, global::Grid.Style);
@@ -30,6 +31,7 @@ public class SettingsTests : HostTest
         Assert.Contains("button applyResolution", Screen());
         runner.Execute("click applyResolution");
         Assert.Equal((1280, 720), (UnityEngine.Screen.width, UnityEngine.Screen.height));
+        Assert.Equal((FullScreenMode.Windowed, false), (UnityEngine.Screen.fullScreenMode, UnityEngine.Screen.fullScreen));
         Assert.DoesNotContain("\"MusicVolume\": 0.6", Saved("PlayerPrefs.json"));
 
         runner.Execute("click closeButton");
@@ -38,6 +40,7 @@ public class SettingsTests : HostTest
         string options = Screen("click OptionsButton");
         Assert.Contains("text   musicVolumeText: \"60\"", options);
         Assert.Contains("text   resolutionText: \"1280x720\"", options);
+        Assert.Contains("text   fullScreenModeLocalizer: \"Windowed\"", options);
         Assert.Contains("text   vSyncLocalizer: \"No\"", options);
         Assert.Contains("text   gridStyleLocalizer: \"Disabled\"\n  text   tileFillLocalizer: \"Disabled\"", options);
         Assert.Equal(0, QualitySettings.vSyncCount);
@@ -80,18 +83,28 @@ public class SettingsTests : HostTest
         Assert.InRange(village.volume, 0f, 0.3f);
         Assert.True(Engine.RunUntil(() => village.volume == 0.5f, 2));
         Assert.False(map);
+        // The ambience loops, fading up to the effects volume.
+        AudioSource ambience = Engine.Find("Ambience").GetComponent<AudioSource>();
+        Assert.True(ambience.isPlaying && ambience.loop);
+        Assert.True(Engine.RunUntil(() => ambience.volume == AudioManager.Instance.UIVolume, 4));
 
         runner.Execute("press Escape");
         float at = village.time;
         runner.Execute("wait 2");
-        Assert.False(village.isPlaying);
+        Assert.False(village.isPlaying || ambience.isPlaying);
         Assert.Equal(at, village.time);
         runner.Execute("press Escape");
-        Assert.True(village.isPlaying);
+        Assert.True(village.isPlaying && ambience.isPlaying);
+        // A bird's call within its interval (10 to 30 seconds).
+        Assert.True(Engine.RunUntil(() => Engine.LiveComponents().OfType<AudioSource>().Any(a => a.isPlaying && a.clip.name == "Ambience_Bird"), 30));
         runner.Run(new[] { "press Escape", "click optionsButton", "click increaseMusicVolumeButton" });
         Assert.Equal(0.6f, village.volume);
 
+        // Leaving, the ambience fades out from the moment the scene is left.
+        float left = 1f;
+        AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.WillChangeScene, () => left = ambience.volume);
         runner.Run(new[] { "click closeButton", "press Escape", "click ExitToMap", "wait 3" });
+        Assert.True(left < AudioManager.Instance.UIVolume);
         map = Music;
         runner.Execute("click ForestNode");
         Assert.True(Engine.RunUntil(() => Music != map, 5));
@@ -164,5 +177,19 @@ public class SettingsTests : HostTest
         runner.Run(new[] { "press Escape", "click quitButton", "click ConfirmButton", "wait 3", "click StartGameButton", "click NormalModeButton",
             "click SaveSlot3", "wait 8" });
         Assert.Equal(0, Achievements.Instance.locksOpened);
+    }
+
+    // The scribe's store is the one whose every tome completes ACH_ARTIFICER: the last one bought sends it (the tester's
+    // Z+S gives the cogni and opens it).
+    [Fact]
+    public void M8_BuyingTheScribesLastTomeSendsArtificerToThePlatformLayer()
+    {
+        var completed = new System.Collections.Generic.List<AchievementsEnum>();
+        AbstractMessenger<AchievementMessages>.AddHandler<AchievementsEnum>(AchievementMessages.CompleteAchievement, completed.Add);
+        NewGame();
+        runner.Run(new[] { "click VillageNode", "wait 3", "press Z+S", "click StoreButton(Clone)", "click ConfirmButton", "click ConfirmButton" });
+        Assert.Empty(completed);
+        runner.Run(new[] { "click StoreButton(Clone) 2", "click ConfirmButton" });
+        Assert.Equal(new[] { AchievementsEnum.ACH_ARTIFICER }, completed);
     }
 }
