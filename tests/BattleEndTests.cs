@@ -69,7 +69,8 @@ public class BattleEndTests : HostTest
     // The forest won by the party, as host/battle-end.txt plays it after its restart (its comments say each move): in the
     // village the scribe's first visit turns cogni on and the Innkeeper's friends join; then four turns.
     static readonly string[] ToTheForest = { "wait 13", "click StartGameButton", "click NormalModeButton", "click SaveSlot2", "click ConfirmButton",
-        "wait 8", "click VillageNode", "wait 3", "click Scribe", "click closeButton", "click Innkeeper", "wait 2", "click Answer4", "wait 1",
+        "wait 8", "click VillageNode", "wait 3", "click Scribe", "click ContinueButton", "click ContinueButton",
+        "click ContinueButton", "click ContinueButton", "click closeButton", "click Innkeeper", "wait 2", "click Answer4", "wait 1",
         "click ConfirmButton", "wait 2", "click ExitToMap", "wait 3", "click ForestNode", "wait 3", "click StartBattleButton", "wait 3",
         "tile 1 3", "tile 4 3", "tile 4 3", "wait 3", "tile 1 4", "tile 1 3", "tile 1 3", "wait 2", "tile 1 3", "tile 2 2", "tile 2 2", "wait 2",
         "press UpArrow", "press Return", "press SelectEndTurn", "wait 15" };
