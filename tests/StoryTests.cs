@@ -60,8 +60,10 @@ public class StoryTests : HostTest
         Assert.True(Engine.RunUntil(() => { typed.Add(text.text); return text.text == "Ah, a traveller."; }, 2));
         Assert.Contains(typed, t => t.Length > 0 && t.Length < "Ah, a traveller.".Length);
 
+        // The dialogue covers the scene: it takes a click on the village's exit.
+        Assert.Contains("covered by 'DialogueScreen'", Said("click ExitToMap"));
         // W8: before the first chaos answer, the chaos tutorial over the waiting dialogue; its end continues the dialogue.
-        string lesson = Screen("wait 1", "click ContinueButton", "wait 2");
+        string lesson = Screen("click ContinueButton", "wait 2");
         Assert.Contains("states [Screen, Dialogue, Screen]", lesson);
         Assert.Contains("Title: \"Chaos and order\"\n  text   Message: \"Some answers lean to chaos or to order.\"", lesson);
         Assert.DoesNotContain("Answer1", lesson);
