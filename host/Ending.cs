@@ -1,8 +1,9 @@
 // The story's set pieces and the way out of the game, as the editor's scenes hold them (issue 18; host, no Unity
 // counterpart). On the managers root the CinematicManager. In SCN_Village: a forest trail that opens the two-act
 // cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the extra objectives tutorial
-// that starts the forest battle; once seen, Guides/ForestTrail leads straight to the battle's setup), the bell tower whose events play the SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way
-// into Aurora's dream: the ending path starts at the mines' exit, not built yet, so the village's "DreamGate" leads
+// that starts the forest battle; once seen, Guides/ForestTrail leads straight to the battle's setup), the bell tower
+// whose events play the SceneAnimation keyed by Ending/BellRings, a memory stone (PlayMemory) and the way into
+// Aurora's dream: the ending path starts at the mines' exit, not built yet, so the village's "DreamGate" leads
 // there for now (Brigandine and Fren join on the way, as the story between has them join). The scenes:
 // SCN_MemoryPlayer; SCN_AuroraDream (a 14 x 10 grid that holds the battle tutorial's tiles, its camera bounds,
 // AuroraDream with its warrior and archer shades; the battle, Ending/DreamBattle, loaded with the battle tutorial, has a
