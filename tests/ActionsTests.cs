@@ -41,6 +41,7 @@ public class ActionsTests : HostTest
         Assert.True(brute.HasStatusEffect(StatusEffectType.Bleed));
         Assert.Equal(new Vector2(3, 1), Place(brute));
         Assert.Equal(1, hellaron.ActionPoints);
+        Assert.Contains("descriptiveDescriptionLocalizer: \"Rends a foe for <color=#FF0000>10</color> damage", Screen());
 
         // The arrows turn a quarter with the default mirrored grid: Right faces Down.
         runner.Run(new[] { "press SelectGuard", "press RightArrow", "press Return" });
@@ -60,7 +61,7 @@ public class ActionsTests : HostTest
     }
 
     [Fact]
-    public void B5_TheItemsListThePotionAndBombAPotionOnAnAllyAtFiveHealsToFifteenAndAnEtherGivesBackSpentMana()
+    public void B5_TheItemsListThePotionAndBombAPotionOnAnAllyAtFiveHealsToFifteenAnEtherGivesBackSpentManaAndTheScrollHidesItsTargetAlone()
     {
         Enter("TrainingGround");
         Unit aurora = Named("Aurora"), brigandine = Named("Brigandine");
@@ -87,6 +88,12 @@ public class ActionsTests : HostTest
         runner.Run(new[] { "tile 3 2", "press SelectItems", "click ItemButton(Clone) 2", "tile 4 1" });
         Assert.True(Engine.RunUntil(() => PlayerControls, 10));
         Assert.Equal((10, 1, 1), (brigandine.Mana, ether.amountOwned, aurora.ActionPoints));
+
+        // The Scroll on Aurora hides her alone: the Ogre and the Brute beside her get no Evasion.
+        runner.Run(new[] { "press SelectItems", "click ItemButton(Clone) 3", "tile 3 2" });
+        Assert.True(Engine.RunUntil(() => PlayerControls, 10));
+        Assert.True(aurora.HasStatusEffect(StatusEffectType.Evasion));
+        Assert.False(At(2, 2).HasStatusEffect(StatusEffectType.Evasion) || At(3, 3).HasStatusEffect(StatusEffectType.Evasion));
         Assert.Equal(0, Engine.ErrorCount);
     }
 

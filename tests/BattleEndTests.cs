@@ -118,7 +118,7 @@ public class BattleEndTests : HostTest
         Assert.True(VictoryScreen.Instance.gameObject.activeSelf);
         Assert.Contains("text   rankTextLocalizer: \"All objectives completed\"", Screen());
         string rewards = Screen("click RankContinueButton", "click ConfirmButton", "wait 6");
-        Assert.Contains("text   Cogni: \"140\"", rewards);
+        Assert.Contains("text   Cogni: \"60\"", rewards);
         Assert.Contains("text   Experience: \"270\"", rewards);
         Assert.Equal(cogni + 50 + 10, Inventory.Instance.Cogni);
         Assert.Equal(potions + 2, Potions);

@@ -27,6 +27,8 @@ public class EndingTests : HostTest
         ToVillage();
         int ended = 0;
         AbstractMessenger<SystemMessages>.AddHandler(SystemMessages.CinematicEnded, () => ended++);
+        // The Innkeeper's friends join: the trail's spawns bring the party that is there.
+        runner.Run(new[] { "click Innkeeper", "wait 2", "click Answer4", "wait 1", "click ConfirmButton", "wait 2" });
         Unit aurora = PartyManager.Instance.GetUnit(0);
         runner.Execute("click ForestTrail");
 
@@ -52,6 +54,7 @@ public class EndingTests : HostTest
         Assert.Null(TutorialManager.Instance.ActiveTutorial);
         Assert.True(Engine.RunUntil(() => Battle.IsPlayerPhase && PlayerController.Instance.CanControl, 10));
         Assert.Contains("text   text: \"Collect the treasure chest\"", Screen());
+        Assert.Equal(PartyManager.Instance.activeUnits, Battle.playerUnits.OrderBy(u => PartyManager.Instance.activeUnits.IndexOf(u)));
     }
 
     [Fact]

@@ -159,6 +159,11 @@ public class PuzzlesTests : HostTest
         Assert.True(Resources.Load<global::Boolean>("Puzzles/GemsSolvedBoolean").isTrue);
         Assert.Equal(new[] { 20004, 20005, 20006 }, phasesShown);
         Assert.DoesNotContain(GameState.Puzzle, GameManager.States);
+        // W6: the events after its line complete the inscription's task and its quest, which leave the log.
+        runner.Execute("click ContinueButton");
+        Assert.True(Resources.Load<global::Task>("Puzzles/ShrineTask").completed);
+        Assert.Equal(QuestState.Completed, Resources.Load<Quest>("Puzzles/ShrineQuest").state);
+        Assert.Empty(QuestLog.Instance.EntriesDictionary);
     }
 
     [Fact]

@@ -163,7 +163,7 @@ public class VictoryScreen : ScreenBase
         questReport = isQuest ? report : null;
         experienceEarned = report.experience;
         experienceToGive = report.experience;
-        cogniEarned = report.experience / 2;
+        cogniEarned = report.cogni;
         cogniEarnedText.text = "0";
         experienceEarnedText.text = "0";
         if (isQuest)
