@@ -45,7 +45,9 @@ namespace Host
             ResourcesLibrary library = root.GetComponentInChildren<ResourcesLibrary>(true);
             Set(library, "checkboxSuccess", Load<Sprite>("Sprites/CheckboxSuccess"));
             Set(library, "checkboxFail", Load<Sprite>("Sprites/CheckboxFail"));
-            Add<GameOverScreen>(Ui("GameOverScreen", canvas), "sceneName", ReloadScene);
+            GameObject gameOver = Ui("GameOverScreen", canvas);
+            Backdrop(gameOver);
+            Add<GameOverScreen>(gameOver, "sceneName", ReloadScene);
         }
 
         // What the victory screen shows in a battle: its animator's states and the counting clip it polls.

@@ -26,6 +26,7 @@ namespace Host
             BattleGrid(9, 6);
             BattleEndBoard();
             Music(null, "Audio/Music_Battle");
+            Add<LocationSetter>(Go("LocationSetter"), "location", Load<Location>("Locations/Forest"));
         }
 
         // A battle board: a width x height grid of tiles one world unit apart (coordinates x, y at local x, 0, y).
@@ -57,8 +58,8 @@ namespace Host
             ResourcesLibrary library = root.GetComponentInChildren<ResourcesLibrary>(true);
             Set(library, "actionPointSprite", Load<Sprite>("Sprites/ActionPoint"));
             Set(library, "blankActionPointSprite", Load<Sprite>("Sprites/ActionPointSpent"));
-            Set(library, "statusEffectIcons", new[] { Load<Sprite>("Sprites/StatusIcon_Unaware"), Load<Sprite>("Sprites/StatusIcon_Bleed"),
-                Load<Sprite>("Sprites/StatusIcon_Focus") });
+            Set(library, "statusEffectIcons", System.Array.ConvertAll(new[] { "Unaware", "Bleed", "Focus", "GreaterFocus", "Guard", "GreaterGuard", "Burn", "Evasion",
+                "Restrain" }, status => Load<Sprite>("Sprites/StatusIcon_" + status)));
             UnitSnapshot snapshot = Get<UnitSnapshot>(root.GetComponentInChildren<BattleSnapshots>(true), "snapshotPrefab");
             Set(snapshot, "actionPointGlows", Many<Image>("APGlow", snapshot.transform, 2));
             BattleScreen screen = root.GetComponentInChildren<BattleScreen>(true);

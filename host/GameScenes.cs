@@ -104,8 +104,15 @@ namespace Host
             {
                 Ui("Logo" + i, logos.transform).AddComponent<Image>();
             }
+            // The saving warning after the logos (its text localized: the scene's own LocalizationManager), and the loading
+            // bar's canvas while the menu loads.
+            Add<LocalizationManager>(Go("LocalizationManager"));
+            Transform warning = NewCanvas("SavingWarningCanvas");
+            Label("SavingWarning", warning, "UI/SAVINGWARNING");
+            Transform loading = NewCanvas("LoadingCanvas");
             Add<LogosScene>(Go("LogosScene"), "canvas", canvas.gameObject.AddComponent<CanvasGroup>(),
-                "logosTransform", logos.transform, "nextSceneName", MainMenuScene);
+                "logosTransform", logos.transform, "nextSceneName", MainMenuScene, "savingWarningCanvas", warning.gameObject.AddComponent<CanvasGroup>(),
+                "loadingCanvas", loading.gameObject.AddComponent<CanvasGroup>(), "loadingImage", Ui("LoadingImage", loading).AddComponent<Image>());
         }
 
         static void MainMenuBuilder()
@@ -166,7 +173,9 @@ namespace Host
             PlayParts(root.transform, canvas, prefabs);
             BattleParts(root.transform, canvas, prefabs);
             EndingParts(root.transform);
-            OptionsMenu options = Add<OptionsMenu>(Ui("OptionsMenu", canvas));
+            GameObject optionsScreen = Ui("OptionsMenu", canvas);
+            Backdrop(optionsScreen);
+            OptionsMenu options = Add<OptionsMenu>(optionsScreen);
             Parts(options, typeof(TextLocalizer), typeof(UISelectEventListener), typeof(TipElement));
             // The rows the pad walks through, top to bottom as their labels: each row's object is a selectable with its listener.
             var rows = new List<Selectable>();
@@ -177,6 +186,9 @@ namespace Host
                 rows.Add(Get<UISelectEventListener>(options, row).gameObject.AddComponent<Selectable>());
             }
             Set(options, "selectables", rows);
+            // The resolution row's arrows are its - and + buttons.
+            Set(options, "leftResolutionButton", Get<Button>(options, "decreaseResolutionButton"));
+            Set(options, "rightResolutionButton", Get<Button>(options, "increaseResolutionButton"));
             foreach (string slider in new[] { "soundVolumeSlider", "musicVolumeSlider", "sfxVolumeSlider" })
             {
                 Get<Slider>(options, slider).maxValue = 100f;
@@ -187,7 +199,11 @@ namespace Host
             ItemScreens(canvas, prefabs);
             Tutorials(canvas);
             PartyScreens(canvas, prefabs);
-            Add<PauseMenu>(Ui("PauseMenu", canvas), "sceneName", ReloadScene);
+            GameObject pause = Ui("PauseMenu", canvas);
+            Backdrop(pause);
+            Add<PauseMenu>(pause, "sceneName", ReloadScene);
+            // The options open over the pause menu.
+            optionsScreen.transform.SetAsLastSibling();
             SaveManager saveManager = SaveScreen(canvas);
             GameObject popup = Ui("MessagePopup", canvas);
             Backdrop(popup);
@@ -235,6 +251,7 @@ namespace Host
         static SaveManager SaveScreen(Transform canvas)
         {
             GameObject go = Ui("SaveManager", canvas);
+            Backdrop(go);
             TextLocalizer title = MakeLocalized("Title", go.transform);
             var slots = new List<SaveSlot>();
             for (int i = 1; i <= 3; i++)

@@ -32,6 +32,7 @@ namespace Host
             Add<MapController>(map, "mapInfo", Load<MapInfo>("Mines/MapInfo"), "nodes", new List<MapNode> { exit, battle, treasure, boss }, "mapDots", dots,
                 "player", player, "mapAudioComponent", Add<MapAudioComponent>(Go("MapAudio", map.transform)));
             RunePuzzle(map.transform);
+            Add<LocationSetter>(Go("LocationSetter", map.transform), "location", Load<Location>("Locations/Mines"));
         }
 
         static DungeonNode MinesNode(string name, Transform parent, string data, DungeonNode.DungeonNodeType type, Vector3 position)

@@ -24,6 +24,10 @@ namespace Host
         static void PartyScreens(Transform canvas, Transform prefabs)
         {
             GameObject go = Ui("LearnSkillScreen", canvas);
+            Backdrop(go);
+            // Below the tutorials, whose pages teach it.
+            Transform tutorials = Object.FindObjectOfType<TutorialManager>().transform.parent;
+            go.transform.SetSiblingIndex(tutorials.GetSiblingIndex());
             go.AddComponent<Animator>();
             List<SkillCard> cards = Widgets<SkillCard>("SkillCard", go.transform, 2);
             cards.ForEach(card => Set(card, "actionPoints", Many<Image>("ActionPoint", card.transform, 2)));
@@ -35,7 +39,6 @@ namespace Host
             Set(Object.FindObjectOfType<ResourcesLibrary>(), "skillButtonTemplate", skillButton);
 
             // The first skill learned and the customization that follows teach themselves, beside the other tutorials.
-            Transform tutorials = Object.FindObjectOfType<TutorialManager>().transform.parent;
             CustomizationTutorial customization = Add<CustomizationTutorial>(Ui("CustomizationTutorial", tutorials),
                 "customizationScreen", Object.FindObjectOfType<CustomizationScreen>());
             Set(screen, "customizationTutorial", customization);

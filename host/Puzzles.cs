@@ -16,6 +16,7 @@ namespace Host
         static void PuzzleScreens(Transform canvas)
         {
             GameObject go = Ui("LockpickScreen", canvas, false);
+            Backdrop(go);
             go.AddComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>("Puzzles/LockpickScreenAnimator");
             var pins = new Transform[2];
             var tops = new LockpickButton[2];

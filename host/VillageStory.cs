@@ -59,6 +59,7 @@ namespace Host
         static void VictoryScreenBuilder(Transform canvas)
         {
             GameObject go = Ui("VictoryScreen", canvas);
+            Backdrop(go);
             go.AddComponent<Animator>();
             var slots = new List<VictoryUnitSlot>();
             for (int i = 1; i <= 4; i++)
@@ -68,10 +69,11 @@ namespace Host
                 slots.Add(Add<VictoryUnitSlot>(slot));
             }
             Button continueButton = MakeButton("ContinueButton", go.transform);
+            GameObject cogni = Ui("CogniEarnedGroup", go.transform);
             VictoryScreen screen = Add<VictoryScreen>(go, "continueButton", continueButton, "retryButton", MakeButton("RetryButton", go.transform),
                 "rankContinueButton", MakeButton("RankContinueButton", go.transform), "lootContainer", Ui("Loot", go.transform).transform,
                 "continueButtonLocalizer", MakeLocalized("ContinueLabel", continueButton.transform), "unitSlots", slots,
-                "cogniEarnedText", MakeText("Cogni", go.transform), "experienceEarnedText", MakeText("Experience", go.transform),
+                "cogniEarnedGroup", cogni, "cogniEarnedText", MakeText("Cogni", cogni.transform), "experienceEarnedText", MakeText("Experience", go.transform),
                 "rankingGems", Array.ConvertAll(Many<RectTransform>("Gem", go.transform, 3), gem => gem.gameObject),
                 "particleSystems", Many<ParticleSystem>("GemParticles", go.transform, 3), "titleTexts", Many<TextMeshProUGUI>("Title", go.transform, 1));
             Parts(screen, typeof(TextLocalizer));

@@ -34,6 +34,8 @@ public class MinesTests : HostTest
     {
         ToMines(runner);
         Assert.Empty(GameManager.States);
+        // M4: its load autosaved the slot with the save's place.
+        Assert.Contains("\"savedLocationNameKey\": \"LOCATION/MINES\"", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "SaveData_1.data")));
         Assert.Equal(Vector3.zero, Marker);
         Assert.Equal("exitSprite", Icon("MinesExitNode"));
         Assert.Equal("mysterySprite", Icon("MinesBattleNode"));

@@ -17,7 +17,9 @@ public class StartTests : HostTest
     [Fact]
     public void M1_LogosAndSavingWarningLeadToTheMainMenu()
     {
-        Assert.Contains("scene SCN_Logos", Screen("wait 8"));
+        string warning = Screen("wait 8");
+        Assert.Contains("scene SCN_Logos", warning);
+        Assert.Contains("text   SavingWarning: \"This game saves by itself as you play.\"", warning);
         string menu = Screen("wait 5");
         Assert.Contains("scene SCN_MainMenu", menu);
         Assert.Equal(new List<GameState> { GameState.MainMenu, GameState.Screen }, GameManager.States);

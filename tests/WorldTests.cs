@@ -115,6 +115,9 @@ public class WorldTests : HostTest
         Assert.Contains(GameState.Pause, GameManager.States);
         Assert.Contains("button resumeButton", paused);
         Assert.DoesNotContain("button CustomizeButton", paused);
+        // The pause menu covers the scene: a click on the Elder under it is refused.
+        Assert.Contains("covered by 'PauseMenu'", Run("click Elder"));
+        Assert.DoesNotContain(GameState.Dialogue, GameManager.States);
 
         runner.Execute("press Escape");
         Assert.Equal(1f, Time.timeScale);
