@@ -130,7 +130,7 @@ public class AldaranndillPuzzle : MonoBehaviour
     }
     public void PuzzleFinished()
     {
-        skipButton.SetActive(false);
+        if(skipButton) { skipButton.SetActive(false); }
         solvedBoolean.isTrue = true;
         gems.ForEach((gem) => {
 
