@@ -67,6 +67,7 @@ public class Inventory : MonoBehaviour {
 
 	private void OnWillLoadGame() {
 		Cogni = 0;
+		items.ForEach(item => item.amountOwned = 0);
 		items.Clear();
 	}
 
