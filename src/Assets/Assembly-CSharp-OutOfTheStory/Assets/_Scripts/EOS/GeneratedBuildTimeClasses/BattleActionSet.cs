@@ -539,7 +539,7 @@ public class BattleActionsListener : MonoBehaviour
 	{
 		actionSet.uiActionBarSelect.Enabled = false;
 		actionSet.uiActionBarTeamAttackToggle.Enabled = false; 
-		actionSet.uiActionBarCancel.Enabled = true;
+		actionSet.uiActionBarCancel.Enabled = false;
 	}
 
 	internal void EnableDirectionActions()
