@@ -285,7 +285,7 @@ public class CameraController : MonoBehaviour
                 case CameraSettings.CameraType.SideView:
                     canZoom = false;
                     sizeIndex = 0;
-                    if (camera.aspect > 2f && boundsRect.width == 0f)
+                    if (camera.aspect > 2f && cameraSettings.boundsRect.width == 0f)
                         cameraSize = targetCameraSize = cameraSettings.wideSize;
                     else
                         cameraSize = targetCameraSize = DCVariables.sideViewCameraSize;
