@@ -145,6 +145,10 @@ public class WorldTests : HostTest
         NewGame();
         Assert.False(GameManager.HasLockpick);
         runner.Run(new[] { "press Escape", "click quitButton", "click ConfirmButton", "wait 3" });
+        // the save also holds a quest that the game's data no longer has, read by a new run: the load skips it
+        string path = Path.Combine(data, "SaveData_0.data");
+        File.WriteAllText(path, File.ReadAllText(path).Replace("\"savedQuests\": [", "\"savedQuests\": [{\"hash\": 3999, \"savedTasks\": []},"));
+        runner.Run(new[] { "restart", "wait 13" });
         Assert.Contains("This slot is empty.", Screen("click LoadGameButton", "click SaveSlot3"));
         Assert.Contains("scene SCN_Village", Screen("click ConfirmButton", "click SaveSlot1", "wait 4"));
         Assert.True(GameManager.HasLockpick);

@@ -59,6 +59,10 @@ public class QuestCollection : ResettableScriptableObject
         {
             SavedQuestCollection.SavedQuest savedQuest = savedQuestCollection.savedQuests[i];
             Quest quest = GetQuest(savedQuest.hash);
+            if (quest == null)
+            {
+                continue;
+            }
             quest.state = savedQuest.state;
             quest.available = savedQuest.available;
             quest.successful = savedQuest.successful;
