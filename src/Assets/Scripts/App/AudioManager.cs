@@ -91,7 +91,7 @@ public class AudioManager : Singleton<AudioManager>
             audioSources.Add(Instantiate(audioSourcePrefab, transform));
         }
 
-        AudioListener.volume = masterVolume;
+        AudioListener.volume = soundEnabled ? masterVolume : 0f;
 
         AbstractMessenger<AudioMessages>.AddHandler<AudioClip, bool>(AudioMessages.PlayMusic, PlayMusic);
         AbstractMessenger<AudioMessages>.AddHandler<AudioClip, bool>(AudioMessages.SwitchMusic, SwitchMusic);
@@ -324,7 +324,7 @@ public class AudioManager : Singleton<AudioManager>
         {
             t += Time.deltaTime / fadeTime;
 
-            source.volume = Mathf.Lerp(0f, MusicVolume, t);
+            source.volume = Mathf.Lerp(0f, musicEnabled ? MusicVolume : 0f, t);
 
             yield return null;
         }
