@@ -332,7 +332,7 @@ public class AIBrainBase : MonoBehaviour
                         (float) path.Length / (CanSprintThisAction ? controlledUnit.DeltaMovement * 2 : controlledUnit.DeltaMovement);
 
                     var dist = controlledUnit.CurrentTile.DistanceTo(unit.CurrentTile);
-                    if (controlledUnit.attackSkill.maxRange > 1 &&
+                    if (controlledUnit.attackSkill != null && controlledUnit.attackSkill.maxRange > 1 &&
                         dist <= (controlledUnit.DeltaMovement + controlledUnit.attackSkill.maxRange))
                     {
                         int keepSteps = dist - controlledUnit.attackSkill.maxRange;
@@ -609,6 +609,8 @@ public class AIBrainBase : MonoBehaviour
                 }
 
                 moveTile.unit = null;
+                controlledUnit.CurrentTile = memoryTile;
+                memoryTile.unit = controlledUnit;
             }
         }
 
