@@ -157,7 +157,7 @@ public static class AnimatorExtensionMethods
     /// <param name="startTime"> the normalized time to start from </param>
     public static void ReplayCurrentStateInstant(this Animator anim, int layer = 0, float startTime = 0f)
     {
-        PlayInstant(anim, anim.GetCurrentAnimatorStateInfo(0).fullPathHash, layer, startTime);
+        PlayInstant(anim, anim.GetCurrentAnimatorStateInfo(layer).fullPathHash, layer, startTime);
     }
 
     /// <summary> Moves to the specified state immediately </summary>
