@@ -11,10 +11,10 @@ public static class AudioExtensionMethods
     /// </summary>
     public static IEnumerator FadeVolume(this AudioSource source, float newVolume, float duration)
     {
-        var speed = (Mathf.Abs(newVolume - source.volume) * Time.deltaTime) / duration;
+        var speed = Mathf.Abs(newVolume - source.volume) / duration;
         while (source.volume != newVolume)
         {
-            source.volume = Mathf.MoveTowards(source.volume, newVolume, speed);
+            source.volume = Mathf.MoveTowards(source.volume, newVolume, speed * Time.deltaTime);
             yield return null;
         }
     }
