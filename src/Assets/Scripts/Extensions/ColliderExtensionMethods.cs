@@ -28,7 +28,7 @@ public static class ColliderExtensionMethods
     /// </summary>
     public static Vector2 BottomPoint(this BoxCollider2D collider, float t)
     {
-        return collider.bounds.min + new Vector3(collider.bounds.extents.x * t, 0f);
+        return collider.bounds.min + new Vector3(collider.bounds.size.x * t, 0f);
     }
 
 
@@ -73,7 +73,7 @@ public static class ColliderExtensionMethods
     /// </summary>
     public static Vector2 BottomPoint(this Bounds bounds, float t)
     {
-        return bounds.min + new Vector3(bounds.extents.x * t, 0f);
+        return bounds.min + new Vector3(bounds.size.x * t, 0f);
     }
 
     /// <summary>Top left</summary>
