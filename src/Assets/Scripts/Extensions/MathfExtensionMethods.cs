@@ -28,7 +28,7 @@ public static class MathfExtensionMethods
     /// </summary>
     public static float Remap(this float value, float fromLow, float fromHigh, float toLow, float toHigh)
     {
-        return Mathf.Clamp((fromLow + (value - toLow) * (fromHigh - fromLow) / (toHigh - toLow)), toLow, toHigh);
+        return Mathf.Clamp((toLow + (value - fromLow) * (toHigh - toLow) / (fromHigh - fromLow)), toLow, toHigh);
     }
 
     /// <summary>
