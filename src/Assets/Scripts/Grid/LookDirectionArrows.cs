@@ -128,6 +128,7 @@ public class LookDirectionArrows : MonoBehaviour {
   }
 
   private void ConfirmDirection() {
+    originalLookDirection = selectedArrow.lookDirection;
     AudioManager.PlayClip(clickClip);
     AbstractMessenger<BattleMessages>.Broadcast(BattleMessages.ConfirmLookDirection, selectedArrow.lookDirection);
   }
