@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class Pathfinder {
   private static Thread PathfindThread;
-  public static bool ProcessingPath => PathfindThread.ThreadState == ThreadState.Running;
+  public static bool ProcessingPath => PathfindThread != null && PathfindThread.ThreadState == ThreadState.Running;
 
   public static GridPath GetPath(Unit movingUnit, Tile targetTile) {
     return CalculatePath(movingUnit, targetTile);
@@ -164,7 +164,7 @@ public static class Pathfinder {
         int newCostToNeighbour = currentTile.gCost + currentTile.DistanceTo(neighbour);
         if (neighbour.effect != null) {
           if(neighbour.StopsMovement) {
-            newCostToNeighbour += neighbour.unit == null ? 100 : 1;
+            newCostToNeighbour += neighbour.unit == null ? movingUnit.DeltaMovement - 1 : 100;
           } else {
             newCostToNeighbour--;
           }
