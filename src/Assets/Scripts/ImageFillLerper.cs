@@ -23,6 +23,10 @@ public class ImageFillLerper : MonoBehaviour
         {
             enabled = false;
         }
+        else
+        {
+            targetValue = m_ImageComponent.fillAmount;
+        }
     }
 
     public void SetLerpTime(float time)
