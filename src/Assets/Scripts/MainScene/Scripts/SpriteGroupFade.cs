@@ -35,6 +35,7 @@ public class SpriteGroupFade : MonoBehaviour, IPointerClickHandler
     public void FadeAlpha(float target, float time = 0.1f)
     {
         gameObject.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(FadeRoutine(target, time));
     }
 
