@@ -29,7 +29,8 @@ public class SteppedAnimatorPlayer : MonoBehaviour
 
     private void UpdateFrameProperties()
     {
-        var currentStateInfo = anim.GetCurrentAnimatorStateInfo(0);
+        var currentStateInfo = anim.GetNextAnimatorStateInfo(0);
+        if (currentStateInfo.fullPathHash == 0) currentStateInfo = anim.GetCurrentAnimatorStateInfo(0);
         
         stateHash = currentStateInfo.fullPathHash;
         frameStep = 1.0f / currentStateInfo.length / fps;
@@ -42,7 +43,7 @@ public class SteppedAnimatorPlayer : MonoBehaviour
         {
             time += frameStep;
             anim.speed = 1;
-            anim.Update(frameStep);
+            anim.Update(1.0f / fps);
             anim.speed = 0;
             if (time > 1.0f) time -= 1.0f;
             yield return new WaitForSeconds(1.0f / fps);
