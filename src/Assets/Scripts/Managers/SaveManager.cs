@@ -35,7 +35,7 @@ namespace pan
         {
             get
             {
-                return m_Instance;
+                return instance;
             }
         }
 
