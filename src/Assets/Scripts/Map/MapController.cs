@@ -316,6 +316,14 @@ public class MapController : Singleton<MapController>
         // get a path to the node along nodes that are visible
         var nodePath = FindPathToNode(endNode);
 
+        // no path to the node, so end the coroutine
+        if (nodePath == null)
+        {
+            AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.Animation);
+            movingPlayer = false;
+            yield break;
+        }
+
         // traverse the path
         for (var i = 1; i < nodePath.Count; i++)
         {
