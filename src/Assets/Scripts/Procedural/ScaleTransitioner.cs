@@ -28,12 +28,19 @@ public class ScaleTransitioner : MonoBehaviour
 
     public void SnapTo(Vector3 newScale)
     {
-        transform.localScale = newScale;
+        if (routine != null)
+        {
+            StopCoroutine(routine);
+            routine = null;
+        }
+
+        targetScale = newScale;
+        targetTransform.localScale = newScale;
     }
 
     public void ScaleTo(Vector3 newScale)
     {
-        if(transform.localScale == newScale)
+        if(targetTransform.localScale == newScale)
         {
             return;
         }
