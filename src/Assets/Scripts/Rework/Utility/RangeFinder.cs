@@ -56,7 +56,8 @@ public static class RangeFinder
 		List<Tile> tilesInRange = new List<Tile>();
 
 		int currentRange = unit.DeltaMovement * 2;
-		while (currentRange-- > unit.DeltaMovement)
+		int moveCount = 0;
+		while (currentRange-- > 0)
 		{
 			List<Tile> neighbourTiles = new List<Tile>();
 
@@ -85,8 +86,11 @@ public static class RangeFinder
 			}
 
 			sourceTiles = neighbourTiles;
+			if (currentRange == unit.DeltaMovement)
+				moveCount = tilesInRange.Count;
 		}
 
+		tilesInRange.RemoveRange(0, moveCount);
 		return tilesInRange;
 	}
 
