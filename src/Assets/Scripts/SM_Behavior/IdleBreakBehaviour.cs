@@ -24,7 +24,7 @@ public class IdleBreakBehaviour : StateMachineBehaviour
 			if (GameManager.States.Contains(GameState.Cinematic) ||
 				GameManager.States.Contains(GameState.Dialogue))
 			{
-				nextBreak = float.MaxValue;
+				nextBreak = Time.unscaledTime + Random.Range(minTime, maxTime);
 				return;
 			}
 
