@@ -124,6 +124,8 @@ public class BattleTooltip : MonoBehaviour
         AbstractMessenger<BattleMessages>.RemoveHandler<Consumable>(BattleMessages.PlayerSelectedItem, ShowItemTooltip);
         AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerTurnEnded, Hide);
         AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerStartedAction, Hide);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerControlEnabled, EnableStatusEffectsInput);
+        AbstractMessenger<BattleMessages>.RemoveHandler(BattleMessages.PlayerControlDisabled, DisableStatusEffectsInput);
     }
 
     public void Hide()
