@@ -29,6 +29,7 @@ public class QuickUnitSelection : MonoBehaviour
 
         if (newUnit == null)
         {
+            unit = null;
             return;
         }
 
@@ -48,6 +49,7 @@ public class QuickUnitSelection : MonoBehaviour
             unit.OnUnitStatusChanged -= UpdateShortcut;
         }
         
+        unit = null;
         OnClick = null;
         gameObject.SetActive(false);
     }
@@ -64,7 +66,7 @@ public class QuickUnitSelection : MonoBehaviour
     {
         AudioManager.PlayClip(clickAudioClip, true, 1f);
 
-        if (unit.IsAlive && OnClick != null)
+        if (unit != null && unit.IsAlive && OnClick != null)
             OnClick(unit);
     }
 
