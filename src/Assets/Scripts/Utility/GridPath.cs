@@ -99,13 +99,13 @@ public class GridPath
 
         for (int i = 0; i < Mathf.Min(farthestMovable, Length); i++)
         {
-            if (tiles[i].unit.team != unit.team || tiles[i].effect != null)
+            if ((tiles[i].unit != null && tiles[i].unit.team != unit.team) || tiles[i].effect != null)
             {
                 return i - 1;
             }
         }
 
-        return -1;
+        return Mathf.Min(farthestMovable, Length) - 1;
     }
 
     public Tile GetNextTile(Tile tile)
@@ -133,6 +133,7 @@ public class GridPath
         for (int i = Length - 1; i >= 0; i--)
         {
             if (tiles[i].unit != null) tiles.RemoveAt(i);
+            else break;
         }
     }
 
