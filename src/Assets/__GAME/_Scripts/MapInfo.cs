@@ -10,7 +10,7 @@ public class MapInfo : ScriptableObject
 
     public MapConnection GetConnection(int hash)
     {
-        return mapConnections.Find(mc => mc.hash == hash);
+        return mapConnections.Find(mc => mc != null && mc.hash == hash);
     }
 
     /// <summary>
@@ -18,12 +18,12 @@ public class MapInfo : ScriptableObject
     /// </summary>
     public MapConnection GetConnection(MapDots mapConnectionDots)
     {
-        return mapConnections.Find(mc => (mc.locA == mapConnectionDots.nodeA.location && mc.locB == mapConnectionDots.nodeB.location) || (mc.locA == mapConnectionDots.nodeB.location && mc.locB == mapConnectionDots.nodeA.location));
+        return mapConnections.Find(mc => mc != null && ((mc.locA == mapConnectionDots.nodeA.location && mc.locB == mapConnectionDots.nodeB.location) || (mc.locA == mapConnectionDots.nodeB.location && mc.locB == mapConnectionDots.nodeA.location)));
     }
 
     public MapConnection GetConnection(MapNode nodeA, MapNode nodeB)
     {
-        return mapConnections.Find(mc => (mc.locA == nodeA.location && mc.locB == nodeB.location) || (mc.locA == nodeB.location && mc.locB == nodeA.location));
+        return mapConnections.Find(mc => mc != null && ((mc.locA == nodeA.location && mc.locB == nodeB.location) || (mc.locA == nodeB.location && mc.locB == nodeA.location)));
     }
 
     public void Rehash()
