@@ -38,7 +38,15 @@ public class CustomizationSkills : SelectablesScreen<SkillButton>
 
         skillsWindow.transform.localPosition = Vector3.zero;
         skillsWindow.gameObject.SetActive(false);
-        closeButton.onClick.AddListener(() => { Close(); });
+        closeButton.onClick.AddListener(() =>
+        {
+            Close();
+            unit.gameObject.SetActive(wasUnitActive);
+            if (wasUnitActive)
+            {
+                unit.Anim.SetTriggerInstant("SkipToVictoryLoop");
+            }
+        });
 
         for (int i = 0; i < skillSlots.Count; i++)
         {
