@@ -19,7 +19,7 @@ public class CinematicPlayAnimation : CinematicAction
         {
             if (unit.Actions)
             {
-                unit.Actions.PlayAnimWithSync(triggerHash, ActionSyncEvents.Execute);
+                unit.Actions.PlayAnimWithSync(triggerHash, () => ActionSyncEvents?.Execute());
             }
             else
             {
