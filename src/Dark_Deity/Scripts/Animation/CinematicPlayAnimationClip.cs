@@ -37,7 +37,10 @@ public class CinematicPlayAnimationClip : CinematicAction
             }
 
             uacHero["Unique"] = null;
-            unit.Actions.OnAnimSync = null;
+            if (unit.Actions != null)
+            {
+                unit.Actions.OnAnimSync = null;
+            }
 
             if (resetImmediately)
             {
