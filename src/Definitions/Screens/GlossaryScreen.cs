@@ -128,7 +128,7 @@ public class GlossaryScreen : SelectablesScreen<GlossaryEntryButton>
     {
         int index = tabs.IndexOf(currentTab);
         index += Mathf.RoundToInt(value);
-        index = index.Repeat(0, tabs.Count - 1);
+        index = index.Repeat(0, Mathf.Min(tabs.Count, glossary.categories.Count) - 1);
         OnTabClicked(tabs[index]);
     }
 
