@@ -70,12 +70,9 @@ public class PlayerUnit : Unit
         int index = skills.IndexOf(newSkill);
         if (index >= 0)
         {
-            skills[index] = null;
+            UnequipSkill(index);
         }
-        else
-        {
-            TryToLoadSkill(newSkill, slot);
-        }
+        TryToLoadSkill(newSkill, slot);
 
         skills[slot] = newSkill;
 
