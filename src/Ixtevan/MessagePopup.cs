@@ -59,6 +59,7 @@ public class MessagePopup : ScreenBase
 	private void Confirm()
 	{
 		HasPopUpActive = false;
+		OnCancel = null;
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.Popup);
 		globalActions.OnGamepadEastButtonPressed -= CancelPerformed;
 
