@@ -46,6 +46,6 @@ public class BaseChar : MonoBehaviour
         directionDesired = new Vector3();
         directionDesired = transform.forward * yInput + transform.right * xInput;
 
-        rigid.transform.Translate(directionDesired * Time.deltaTime * 100);
+        rigid.transform.Translate(directionDesired * Time.deltaTime * 100, Space.World);
     }
 }

@@ -126,7 +126,7 @@ namespace UnityEngine
             Translate(new Vector3(x, y, z), relativeTo);
         }
 
-        void Translate(Vector3 translation, Space relativeTo)
+        public void Translate(Vector3 translation, Space relativeTo)
         {
             position = position + (relativeTo == Space.World ? translation : rotation * translation);
         }
