@@ -99,7 +99,7 @@ public class StoreButton : Selectable, IPointerEnterHandler, IEventSystemHandler
 			}
 			else
 			{
-				interactable = true;
+				interactable = Inventory.Instance.Cogni >= item.buyPrice;
 			}
 		}
 		else
