@@ -91,6 +91,16 @@ public class BattleTests : HostTest
         Assert.Equal(6, aurora.Focus);
         Assert.Equal(2, aurora.ActionPoints);
         Assert.Equal(13, bandit.Health);
+
+        // a gain past full focus gives Greater Focus; a loss from full to half or more gives plain Focus back
+        aurora.AddFocus(90);
+        aurora.AddFocus(10);
+        Assert.Equal(100, aurora.Focus);
+        Assert.True(aurora.HasStatusEffect(StatusEffectType.GreaterFocus));
+        Assert.False(aurora.HasStatusEffect(StatusEffectType.Focus));
+        aurora.RemoveFocus(30);
+        Assert.True(aurora.HasStatusEffect(StatusEffectType.Focus));
+        Assert.False(aurora.HasStatusEffect(StatusEffectType.GreaterFocus));
     }
 
     [Fact]

@@ -803,7 +803,7 @@ public class Unit : MonoBehaviour
 
 	public void SetFocusValue(int newFocusValue)
 	{
-		if (newFocusValue == 100 && focus < 100)
+		if (newFocusValue >= 100 && focus < 100)
 		{
 			if (Grid.Instance && focusVisualEffect)
 			{
@@ -813,7 +813,7 @@ public class Unit : MonoBehaviour
 			DamageManager.RemoveEffect(this, StatusEffectType.Focus);
 			DamageManager.AddEffect(this, new StatusEffect(StatusEffectType.GreaterFocus));
 		}
-		else if (newFocusValue >= 50 && focus < 50)
+		else if (newFocusValue >= 50 && (focus < 50 || (focus == 100 && newFocusValue < 100)))
 		{
 			if (Grid.Instance && focusVisualEffect)
 			{
