@@ -166,6 +166,8 @@ public class CinematicManager : MonoBehaviour
 
     public void InterruptCinematic()
     {
+        StopAllCoroutines();
+
         isInCinematic = false;
         actors.Clear();
 
