@@ -17,7 +17,7 @@ public static class TagsBuilder
 		int counter = 0;
 		int textGroupLength = Mathf.Min(skill.tags.Length, textGroups.Length);
 		
-		for(int i = 0; i < textGroupLength; i++, counter++)
+		for(int i = 0; i < textGroups.Length && counter < textGroupLength; i++, counter++)
 		{
             textGroups[i].SetActive(true);
             var tag = skill.tags[counter];
@@ -83,6 +83,7 @@ public static class TagsBuilder
 							effectValues[i].text = string.Empty;
 						}
 					}
+					i--;
 					continue;
 				
 				case TooltipTag.TargetFilter:
@@ -149,6 +150,7 @@ public static class TagsBuilder
 								break;
 						}
 					}
+					i--;
 					continue;
 				
 				default:
@@ -266,6 +268,8 @@ public static class TagsBuilder
                     resistanceLocalizers[position].TextComponent.color = Color.white;
                     position++;
 				}
+				else
+					position++;
 				break;
 
 			case MovementType.Swap:
@@ -285,6 +289,8 @@ public static class TagsBuilder
                     resistanceLocalizers[position].TextComponent.color = Color.white;
                     position++;
 				}
+				else
+					position++;
 				break;
 
 			case MovementType.Teleport:
@@ -304,6 +310,8 @@ public static class TagsBuilder
                     resistanceLocalizers[position].TextComponent.color = Color.white;
                     position++;
 				}
+				else
+					position++;
 				break;
 			
 			case MovementType.Vortex :
@@ -325,6 +333,8 @@ public static class TagsBuilder
                     resistanceLocalizers[position].TextComponent.color = Color.white;
                     position++;
 				}
+				else
+					position++;
 				break;
 		}
 		
