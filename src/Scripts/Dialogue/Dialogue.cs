@@ -36,7 +36,7 @@ public class Dialogue : ScriptableObject
         Debug.Log("Destroying Dialogue!");
         for (int i = 0; i < phases.Count; i++)
         {
-            DestroyImmediate(phases[i], true);
+            DestroyImmediate(phases[i]);
         }
         Debug.Log("Dialogue has been destroyed");
     }
