@@ -87,6 +87,7 @@ public class GameManager : Singleton<GameManager>
         if (Singleton<GameManager>.Instance != this)
         {
             Object.DestroyImmediate(base.gameObject);
+            return;
         }
         GameManager.EventSystem = base.GetComponentInChildren<EventSystem>();
         Time.timeScale = 1f;
@@ -172,6 +173,11 @@ public class GameManager : Singleton<GameManager>
                 if ((bool)GameManager.EventSystem)
                 {
                     GameManager.EventSystem.enabled = true;
+                    BaseInputModule inputModule = GameManager.EventSystem.GetComponent<BaseInputModule>();
+                    if ((bool)inputModule)
+                    {
+                        inputModule.enabled = true;
+                    }
                     return;
                 }
                 break;
