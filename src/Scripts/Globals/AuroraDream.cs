@@ -113,7 +113,10 @@ public class AuroraDream : MonoBehaviour
 			Grid.GetTile(currentTile, out tile);
 
 			if (tile == null || !tile.walkable || !tile.IsEmpty)
+			{
 				tile = null;
+				yield return null;
+			}
 		}
 
 		var walkCoordinates = new List<Vector2>
