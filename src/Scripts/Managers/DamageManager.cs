@@ -216,7 +216,7 @@ public static class DamageManager
 
     public static int GetAttackDamageFromTile(Unit instigator, Unit defender, Tile tileOfAttack)
     {
-        return Mathf.Max(1, instigator.DeltaMight + defender.DeltaArmor);
+        return Mathf.Max(1, instigator.DeltaMight - defender.DeltaArmor);
     }
 
     /// <summary>
