@@ -423,6 +423,7 @@ public class SaveManager : SelectablesScreen<SaveSlot>
         catch (Exception e)
         {
             Debug.LogError(e);
+            throw;
         }
     }
     #endregion
