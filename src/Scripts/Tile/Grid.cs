@@ -224,23 +224,23 @@ public class Grid : MonoBehaviour
                     Tile neighbour;
                     if (current_key.x + 1 < Instance.size.x)
                     {
-                        neighbour = Instance.tiles[new Vector2(current_key.x + 1, current_key.y)];
-                        tile.neighbours.Add(neighbour);
+                        if (Instance.tiles.TryGetValue(new Vector2(current_key.x + 1, current_key.y), out neighbour))
+                            tile.neighbours.Add(neighbour);
                     }
                     if (current_key.x - 1 >= 0)
                     {
-                        neighbour = Instance.tiles[new Vector2(current_key.x - 1, current_key.y)];
-                        tile.neighbours.Add(neighbour);
+                        if (Instance.tiles.TryGetValue(new Vector2(current_key.x - 1, current_key.y), out neighbour))
+                            tile.neighbours.Add(neighbour);
                     }
                     if (current_key.y + 1 < Instance.size.y)
                     {
-                        neighbour = Instance.tiles[new Vector2(current_key.x, current_key.y + 1)];
-                        tile.neighbours.Add(neighbour);
+                        if (Instance.tiles.TryGetValue(new Vector2(current_key.x, current_key.y + 1), out neighbour))
+                            tile.neighbours.Add(neighbour);
                     }
                     if (current_key.y - 1 >= 0)
                     {
-                        neighbour = Instance.tiles[new Vector2(current_key.x, current_key.y - 1)];
-                        tile.neighbours.Add(neighbour);
+                        if (Instance.tiles.TryGetValue(new Vector2(current_key.x, current_key.y - 1), out neighbour))
+                            tile.neighbours.Add(neighbour);
                     }
 
                 }
