@@ -28,13 +28,15 @@ public class MysticFog : Skill
 		DamageManager.ExecuteSkill(caster, targetTile, affectedTiles, this);
 
 		caster.StartCoroutine(caster.FadeToColor(Color.white, 0.25f));
-		caster.StartCoroutine(targetUnit.FadeToColor(targetUnit.CanMoveOrAttack ? Color.white : Color.gray, 0.25f));
+		if (targetUnit)
+			caster.StartCoroutine(targetUnit.FadeToColor(targetUnit.CanMoveOrAttack ? Color.white : Color.gray, 0.25f));
 
 		yield return caster.Anim.WaitForCurrentAnimToFinish();
 
 		yield return YieldReturns.quarterSecond;
 
 		caster.SetAlpha(1);
-		targetUnit.SetAlpha(1);
+		if (targetUnit)
+			targetUnit.SetAlpha(1);
 	}
 }
