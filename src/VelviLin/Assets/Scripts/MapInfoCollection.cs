@@ -42,6 +42,10 @@ public class MapInfoCollection : ResettableScriptableObject
         foreach (SavedMapInfoCollection.SavedMapInfo savedMapInfo in savedGame.savedMapInfoCollection.savedMapInfos)
         {
             MapInfo mapInfo = GetInfo(savedMapInfo.hash);
+            if (mapInfo == null)
+            {
+                continue;
+            }
             foreach (SavedMapInfoCollection.SavedMapInfo.SavedMapConnection savedMapConnection in savedMapInfo.savedMapConnections)
             {
                 MapConnection mapConnection = mapInfo.GetConnection(savedMapConnection.hash);
