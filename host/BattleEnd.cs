@@ -1,4 +1,4 @@
-// The end of a battle and its HUD as the editor's scene and persistent canvas hold them (issue 15; host, no Unity
+// The end of a battle and its HUD as the editor's scene and persistent canvas hold them (host, no Unity
 // counterpart): in SCN_Forest the catapult on the phase hooks; on the managers root the battle HUD's preview rows,
 // item pop-up, speed toggle sprites, quick select and objectives panel, the game over screen, and the victory
 // screen's animator data.

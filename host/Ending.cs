@@ -1,4 +1,4 @@
-// The story's set pieces and the way out of the game, as the editor's scenes hold them (issue 18; host, no Unity
+// The story's set pieces and the way out of the game, as the editor's scenes hold them (host, no Unity
 // counterpart). On the managers root the CinematicManager. In SCN_Village: a forest trail that opens the two-act
 // cinematic at the forest's edge (Ending/ForestEdge, played in SCN_Forest, it ends in the extra objectives tutorial
 // that starts the forest battle; once seen, Guides/ForestTrail leads straight to the battle's setup), the bell tower

@@ -1,5 +1,5 @@
 // The party in SCN_Village and its screen on the managers root, as the editor's scene and persistent canvas hold
-// them (issue 16; host, no Unity counterpart): the Innkeeper, whose dialogue (Party/Innkeeper) heals the party
+// them (host, no Unity counterpart): the Innkeeper, whose dialogue (Party/Innkeeper) heals the party
 // (FullyHealParty), poisons it with the stew (PoisonParty, hard mode), gives a Tome of Might and a Potion of Undo,
 // calls the friends in (ModifyParty) and starts a brawl (GiveChaos); the LearnSkillScreen that the victory screen
 // opens when a unit may learn a skill with the skill and customization tutorials it starts (under the tutorials'

@@ -1,4 +1,4 @@
-// The village's story as the editor's scene and persistent canvas hold it (issue 12; host, no Unity counterpart):
+// The village's story as the editor's scene and persistent canvas hold it (host, no Unity counterpart):
 // the Elder, an NPC whose dialogue (Story/Dialogues/Elder) starts the well quest, with its marker and its reaction
 // once asked; the old well that completes the quest's tasks, then the quest; the Elder's scene event
 // (Story/Events/ElderCalls). The village's load (LoaderSceneReaction: a flag set the first time, then a dispatch of
@@ -44,7 +44,7 @@ namespace Host
 
         static void StoryScreens(Transform canvas)
         {
-            // As the items issue (13) places it: the lead keeps one of the two.
+            // The chest of the village's items opens it too: the lead keeps one of the two.
             GameObject rewards = Ui("ItemRewardsPopup", canvas);
             Backdrop(rewards);
             Add<ItemRewardsPopup>(rewards);

@@ -1,4 +1,4 @@
-// Battle actions (issue 14): jobs B4, B5, B6 through the host's commands from the program's start, in the training battle
+// Battle actions: jobs B4, B5, B6 through the host's commands from the program's start, in the training battle
 // (Battles/Training) and the Warmachine's tunnel (Battles/Warmachine), then the damage and AI rules they rest on.
 using System.Linq;
 using System.Reflection;

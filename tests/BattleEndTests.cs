@@ -1,4 +1,4 @@
-// Board reactions, the end of a battle and the battle HUD (issue 15): jobs B7, B8, B9 and M12 game over with M5 retry
+// Board reactions, the end of a battle and the battle HUD: jobs B7, B8, B9 and M12 game over with M5 retry
 // through the host's commands from the program's start, then the rules they rest on.
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// The forest battle (issue 11): jobs B1, B2, B3 through the host's commands from the program's start, then the
+// The forest battle: jobs B1, B2, B3 through the host's commands from the program's start, then the
 // phase loop's tile effects and the path costs those jobs rest on.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Controls and devices, the camera (issue 22): jobs M9, M11, from the start.
+// Controls and devices, the camera: jobs M9, M11, from the start.
 using System.Linq;
 using Host;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The story's set pieces and the way out (issue 18): jobs W7 (cinematic, scene animation, memory, Aurora's dream)
+// The story's set pieces and the way out: jobs W7 (cinematic, scene animation, memory, Aurora's dream)
 // and M12 (outro, to be continued, credits, reload) from the program's start, then the cinematic's act hand-on.
 using System.Collections.Generic;
 using System.Linq;

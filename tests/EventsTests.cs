@@ -1,4 +1,4 @@
-// The scripted events (issue 30): job W4's events that no data fired before, run by the village's events lists from the
+// The scripted events: job W4's events that no data fired before, run by the village's events lists from the
 // program's start: the bell's music and sound, the armory's lockpicks and closing, the rest's save, the old well's
 // message, the crafter's notes over the running crafting tutorial.
 using System.IO;

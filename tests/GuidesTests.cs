@@ -1,4 +1,4 @@
-// Tutorials, the glossary and the journal (issue 19): jobs W8 and W9 from the start, in the village.
+// Tutorials, the glossary and the journal: jobs W8 and W9 from the start, in the village.
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;

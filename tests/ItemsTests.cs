@@ -1,4 +1,4 @@
-// Items (issue 13): jobs I1, I2, I3 in the village, from the start: the chest, the beggar, the crafter, the scribe.
+// Items: jobs I1, I2, I3 in the village, from the start: the chest, the beggar, the crafter, the scribe.
 using System.Linq;
 using Host;
 using UnityEngine;

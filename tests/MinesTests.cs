@@ -1,4 +1,4 @@
-// The mines (issue 17): job W3, from the start. host/mines.txt reaches the mines through the forest won by input; to stay
+// The mines: job W3, from the start. host/mines.txt reaches the mines through the forest won by input; to stay
 // short the tests take the forest's node on the map, come back by the village's way to the map and run the victory's
 // reveal (Map/RevealMines) there.
 using Host;

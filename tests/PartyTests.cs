@@ -1,4 +1,4 @@
-// The party (issue 16): jobs I4, I5, I6 through the host's commands, then the rules they rest on.
+// The party: jobs I4, I5, I6 through the host's commands, then the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

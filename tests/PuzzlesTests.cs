@@ -1,4 +1,4 @@
-// The puzzles (issue 20): jobs P1 lockpick, P2 garden letters, P3 Aldaranndill gems, from the start.
+// The puzzles: jobs P1 lockpick, P2 garden letters, P3 Aldaranndill gems, from the start.
 using System.Collections.Generic;
 using System.Linq;
 using Host;

@@ -1,4 +1,4 @@
-// Options, languages, music and achievements (issue 21): jobs M6, M7, M10, M8 through the host's commands from the
+// Options, languages, music and achievements: jobs M6, M7, M10, M8 through the host's commands from the
 // program's start, then the music rules the scenes rest on.
 using System.IO;
 using System.Linq;
@@ -137,8 +137,8 @@ public class SettingsTests : HostTest
         Assert.True(Music.isPlaying);
     }
 
-    // The forest's enemies fall in the player phase, struck down here as the heroes' attacks would (B4, issue 14), and
-    // the battle's judge ends it (issue 15); the victory screen's rewards report the kills.
+    // The forest's enemies fall in the player phase, struck down here as the heroes' attacks would (B4), and
+    // the battle's judge ends it; the victory screen's rewards report the kills.
     [Fact]
     public void M8_EnemiesDefeatedInTheForestAreCountedWithTheVictoryScreensRewards()
     {

@@ -1,4 +1,4 @@
-// The program's start (issue 8): jobs M1, M2, M3 + W1, driven through the host's own commands.
+// The program's start: jobs M1, M2, M3 + W1, driven through the host's own commands.
 using System.Collections.Generic;
 using System.IO;
 using Host;

@@ -1,4 +1,4 @@
-// The village's story (issue 12): jobs W4, W5, W6 through the host's commands, then the quest and reaction rules.
+// The village's story: jobs W4, W5, W6 through the host's commands, then the quest and reaction rules.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +48,7 @@ public class StoryTests : HostTest
         Assert.Equal(new[] { "Waiting" }, shown.ConvertAll(p => p.name));
     }
 
-    // The village's hooks (issue 28): its load sets its flag the first time, then dispatches a scene event whose
+    // The village's hooks: its load sets its flag the first time, then dispatches a scene event whose
     // SceneReaction thanks only once the bucket is raised; only then are the herbs there, a context pickup that pays once.
     [Fact]
     public void W4_TheVillagesLoadAndItsHooksWaitForTheClearWellAndTheHerbsPayOnce()

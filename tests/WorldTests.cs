@@ -1,4 +1,4 @@
-// The world map, the village and its HUD, pause, save and load (issue 23): jobs W2, M13, M5, M4, from the start.
+// The world map, the village and its HUD, pause, save and load: jobs W2, M13, M5, M4, from the start.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
