@@ -134,7 +134,7 @@ public class SmokeBombSkill : Skill
 	{
 		Unit unit = targetTile.unit;
 		rotation = impactPrefab.transform.rotation;
-		if ((bool)unit)
+		if (unit)
 		{
 			position = (effectPositionFlags.HasFlag(EffectPositionFlags.UnitCenter) ? unit.UnitCenter : unit.CurrentTile.transform.position);
 		}

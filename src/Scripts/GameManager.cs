@@ -170,11 +170,11 @@ public class GameManager : Singleton<GameManager>
             case GameState.Puzzle:
             case GameState.Shop:
             case GameState.Pause:
-                if ((bool)GameManager.EventSystem)
+                if (GameManager.EventSystem)
                 {
                     GameManager.EventSystem.enabled = true;
                     BaseInputModule inputModule = GameManager.EventSystem.GetComponent<BaseInputModule>();
-                    if ((bool)inputModule)
+                    if (inputModule)
                     {
                         inputModule.enabled = true;
                     }
@@ -184,11 +184,11 @@ public class GameManager : Singleton<GameManager>
             case GameState.Cinematic:
             case GameState.Animation:
             case GameState.SceneTransition:
-                if ((bool)GameManager.EventSystem.currentInputModule)
+                if (GameManager.EventSystem.currentInputModule)
                 {
                     GameManager.EventSystem.currentInputModule.enabled = false;
                 }
-                if ((bool)GameManager.EventSystem)
+                if (GameManager.EventSystem)
                 {
                     GameManager.EventSystem.enabled = false;
                     GameManager.EventSystem.SetSelectedGameObject(null);

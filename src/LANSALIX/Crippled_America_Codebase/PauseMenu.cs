@@ -110,7 +110,7 @@ public class PauseMenu : SelectablesScreen<Selectable>
 		{
 			return;
 		}
-		if ((bool)ScreensManager.SelectedScreen)
+		if (ScreensManager.SelectedScreen)
 		{
 			if (ScreensManager.SelectedScreen.CanBeInputClosed)
 			{

@@ -16,14 +16,14 @@ public class ScrollRectToSliderValue : MonoBehaviour
 		{
 			sRect = GetComponent<ScrollRect>();
 		}
-		if ((bool)horizontalSlider)
+		if (horizontalSlider)
 		{
 			sRect.onValueChanged.AddListener(delegate(Vector2 value)
 			{
 				horizontalSlider.value = value.x;
 			});
 		}
-		if ((bool)verticalSlider)
+		if (verticalSlider)
 		{
 			sRect.onValueChanged.AddListener(delegate(Vector2 value)
 			{

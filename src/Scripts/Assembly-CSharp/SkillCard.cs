@@ -54,7 +54,7 @@ public class SkillCard : Selectable, IPointerClickHandler, IEventSystemHandler, 
 
 	private void OnLocalizationChanged()
 	{
-		if ((bool)skill && (bool)caster)
+		if (skill && caster)
 		{
 			descriptionText.text = skill.GetDescription(caster);
 		}

@@ -8,7 +8,7 @@ public class SliderForceFill : MonoBehaviour
 	private void Awake()
 	{
 		slider = GetComponent<Slider>();
-		if ((bool)slider)
+		if (slider)
 		{
 			slider.onValueChanged.AddListener(Enforce);
 			return;

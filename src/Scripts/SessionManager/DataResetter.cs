@@ -14,7 +14,7 @@ public class DataResetter : MonoBehaviour
 	{
 		for (int i = 0; i < resettableScriptableObjects.Length; i++)
 		{
-			if ((bool)resettableScriptableObjects[i])
+			if (resettableScriptableObjects[i])
 			{
 				resettableScriptableObjects[i].ResetObject();
 			}

@@ -73,7 +73,7 @@ public class InputManager : MonoBehaviour
 
     internal static bool IsGamepadConnected()
     {
-        if (((bool)Instance) && !Instance.gamepadDetected)
+        if (Instance && !Instance.gamepadDetected)
         {
             if (InControl.InputManager.ActiveDevice != null
                 && InControl.InputManager.ActiveDevice.IsActive)
@@ -185,7 +185,7 @@ public class InputManager : MonoBehaviour
         {
             foreach (InputDevice device in InControl.InputManager.Devices)
             {
-                if (device.IsActive && device.IsAttached && CheckIfDeviceTypeIsValid(device.DeviceStyle) && ((device.AnyButton.IsPressed || device.LeftStick.Value != Vector2.zero) || (bool)device.RightStick || device.DPadX.Value != 0f || device.DPadY.Value != 0f))
+                if (device.IsActive && device.IsAttached && CheckIfDeviceTypeIsValid(device.DeviceStyle) && ((device.AnyButton.IsPressed || device.LeftStick.Value != Vector2.zero) || device.RightStick || device.DPadX.Value != 0f || device.DPadY.Value != 0f))
                 {
                     EnableGamepadMode(device);
                     break;
@@ -304,13 +304,13 @@ public class InputManager : MonoBehaviour
         }
 
 		AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.DisableVirtualCursor);
-		if ((bool)incontrolInputModule)
+		if (incontrolInputModule)
 		{
             incontrolInputModule.enabled = true;
 			incontrolInputModule.ActivateModule();
             incontrolInputModule.SendMessage("UpdateInputState", SendMessageOptions.DontRequireReceiver);
         }
-		if ((bool)EventSystem.current)
+		if (EventSystem.current)
 		{
             EventSystem.current.SendMessage("ChangeEventModule", incontrolInputModule);
         }

@@ -24,11 +24,11 @@ public class FinalTask : MonoBehaviour
 
     private void Awake()
     {
-        if ((bool)checkEventDispatched)
+        if (checkEventDispatched)
         {
             checkEventDispatched.AddEvent(Check);
         }
-        if ((bool)setupEventDispatcher)
+        if (setupEventDispatcher)
         {
             setupEventDispatcher.AddEvent(Setup);
         }
@@ -36,11 +36,11 @@ public class FinalTask : MonoBehaviour
 
     private void OnDestroy()
     {
-        if ((bool)checkEventDispatched)
+        if (checkEventDispatched)
         {
             checkEventDispatched.RemoveEvent(Check);
         }
-        if ((bool)setupEventDispatcher)
+        if (setupEventDispatcher)
         {
             setupEventDispatcher.RemoveEvent(Setup);
         }

@@ -18,7 +18,7 @@ public class UIGraphicDeviceVisibility : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if ((bool)InputManager.Instance)
+		if (InputManager.Instance)
 		{
 			OnInputDeviceTypeChanged(InputManager.Instance.deviceType);
 		}
@@ -31,7 +31,7 @@ public class UIGraphicDeviceVisibility : MonoBehaviour
 
 	private void OnInputDeviceTypeChanged(InputDeviceType inputDeviceType)
 	{
-		if ((bool)graphic)
+		if (graphic)
 		{
 			graphic.enabled = visibleOnDevices.HasFlag(inputDeviceType);
 		}

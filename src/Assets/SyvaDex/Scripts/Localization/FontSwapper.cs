@@ -46,7 +46,7 @@ public class FontSwapper : MonoBehaviour
 	private void OnEnable()
 	{
 		Language language = Language.EN;
-		if ((bool)LocalizationManager.Instance)
+		if (LocalizationManager.Instance)
 		{
 			language = LocalizationManager.Instance.language;
 		}
