@@ -259,17 +259,14 @@ public static class TagsBuilder
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("UI/UNMOVABLE");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
 				else if (receiver.HasStatusEffect(StatusEffectType.Stability))
 				{
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("STATUS/NAME/STABILITY");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
-				else
-					position++;
+				position++;
 				break;
 
 			case MovementType.Swap:
@@ -280,17 +277,14 @@ public static class TagsBuilder
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("UI/UNMOVABLE");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
 				else if (receiver.HasStatusEffect(StatusEffectType.Stability))
 				{
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("STATUS/NAME/STABILITY");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
-				else
-					position++;
+				position++;
 				break;
 
 			case MovementType.Teleport:
@@ -301,17 +295,14 @@ public static class TagsBuilder
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("UI/UNMOVABLE");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
 				else if (receiver.HasStatusEffect(StatusEffectType.Stability))
 				{
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("STATUS/NAME/STABILITY");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
-				else
-					position++;
+				position++;
 				break;
 			
 			case MovementType.Vortex :
@@ -324,17 +315,14 @@ public static class TagsBuilder
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("UI/UNMOVABLE");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
 				else if (receiver.HasStatusEffect(StatusEffectType.Stability))
 				{
 					missValues[position].text = 100.ToString();
 					resistanceLocalizers[position].SetKey("STATUS/NAME/STABILITY");
                     resistanceLocalizers[position].TextComponent.color = Color.white;
-                    position++;
 				}
-				else
-					position++;
+				position++;
 				break;
 		}
 		
