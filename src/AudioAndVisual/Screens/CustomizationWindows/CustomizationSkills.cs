@@ -38,15 +38,7 @@ public class CustomizationSkills : SelectablesScreen<SkillButton>
 
         skillsWindow.transform.localPosition = Vector3.zero;
         skillsWindow.gameObject.SetActive(false);
-        closeButton.onClick.AddListener(() =>
-        {
-            Close();
-            unit.gameObject.SetActive(wasUnitActive);
-            if (wasUnitActive)
-            {
-                unit.Anim.SetTriggerInstant("SkipToVictoryLoop");
-            }
-        });
+        closeButton.onClick.AddListener(() => { Close(); RestoreUnit(); });
 
         for (int i = 0; i < skillSlots.Count; i++)
         {
@@ -140,6 +132,12 @@ public class CustomizationSkills : SelectablesScreen<SkillButton>
 
         AbstractMessenger<CustomizationMessages>.Broadcast(CustomizationMessages.CustomizeSkillChanged);
 
+        RestoreUnit();
+    }
+
+    // Shows the unit again as it was before Show hid it.
+    void RestoreUnit()
+    {
         unit.gameObject.SetActive(wasUnitActive);
 
         if (wasUnitActive)
