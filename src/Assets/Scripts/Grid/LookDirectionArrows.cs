@@ -119,7 +119,6 @@ public class LookDirectionArrows : MonoBehaviour {
   private void OnArrowClick(LookDirectionArrow arrow) {
     selectedArrow = arrow;
 
-    originalLookDirection =  arrow.lookDirection;
     ConfirmDirection();
   }
 
