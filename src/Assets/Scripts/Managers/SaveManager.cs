@@ -16,8 +16,6 @@ namespace pan
         public SaveList DoLoadSave;
 
         public SaveList DoUpdateSave;
-
-        private static SaveManager m_Instance;
         #endregion
 
 
