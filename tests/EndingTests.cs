@@ -82,7 +82,7 @@ public class EndingTests : HostTest
     {
         ToVillage();
         // W8: the dream's battle starts the battle tutorial: its pages, then the setup tile, the start, the move tile, the
-        // skill on its tile and the facing, each as it asks, then its last pages.
+        // skill on its tile (which then stops pulsing) and the facing, each as it asks, then its last pages.
         string first = Screen("click DreamGate", "wait 2");
         Assert.Equal(GameScenes.DreamScene, Scene);
         Assert.Contains("Title: \"Battles\"\n  text   Message: \"In battle your party fights on a grid of tiles.\"", first);
@@ -97,6 +97,7 @@ public class EndingTests : HostTest
         Assert.Contains("Message: \"Select Aurora's skill.\"", Screen("tile 12 8", "tile 12 8", "wait 2", "click ContinueButton", "click ContinueButton"));
         Assert.Contains("board  red tiles 8,9\n", Screen("click Skill1Button"));
         Assert.Contains("Title: \"Facing\"", Screen("tile 8 9", "wait 3"));
+        Assert.Equal(Vector3.one, global::Grid.GetTile(new Vector2(8, 9)).transform.localScale);
         Assert.Contains("Message: \"Now try to win the battle on your own.\"", Screen("press LeftArrow", "press Return", "wait 1"));
         runner.Run(new[] { "click ContinueButton", "click ContinueButton", "click ContinueButton" });
         Assert.Null(TutorialManager.Instance.ActiveTutorial);

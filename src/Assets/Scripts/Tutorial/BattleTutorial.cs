@@ -331,7 +331,6 @@ public class BattleTutorial : TutorialBase
                     manager.SetInputBlockerActive(false);
 
                     mainCamera.WorldLookAt(skillTile.LookPosition);
-                    playerController.OnTileClicked -= OnTileClickedCallback;
                 },
                 () =>
                 {
