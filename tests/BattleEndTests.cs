@@ -117,7 +117,10 @@ public class BattleEndTests : HostTest
         runner.Run(ToTheVictory);
         Assert.True(VictoryScreen.Instance.gameObject.activeSelf);
         Assert.Contains("text   rankTextLocalizer: \"All objectives completed\"", Screen());
-        string rewards = Screen("click RankContinueButton", "click ConfirmButton", "wait 6");
+        // Continue, pressed while the objective's reward is shown, skips the count without paying that reward twice.
+        runner.Run(new[] { "click RankContinueButton", "click ConfirmButton" });
+        Assert.True(Engine.RunUntil(() => Inventory.Instance.Cogni == cogni + 50 + 10, 6));
+        string rewards = Screen("click ContinueButton");
         Assert.Contains("text   Cogni: \"60\"", rewards);
         Assert.Contains("text   Experience: \"270\"", rewards);
         Assert.Equal(cogni + 50 + 10, Inventory.Instance.Cogni);

@@ -391,6 +391,7 @@ public class VictoryScreen : ScreenBase
         while (objectives.Count > 0)
         {
             Objective objective = objectives[0];
+            objectives.RemoveAt(0);
             if (objective.successful)
             {
                 cogniCountedParticleObj.SetActive(false);
@@ -417,7 +418,6 @@ public class VictoryScreen : ScreenBase
                 }
                 yield return YieldReturns.oneSecond;
             }
-            objectives.RemoveAt(0);
         }
         canPlayCogniClip = false;
         canPlayExperienceClip = false;
