@@ -34,6 +34,9 @@ public class ActionsTests : HostTest
         Unit hellaron = Named("Hellaron"), aurora = Named("Aurora"), brigandine = Named("Brigandine"), brute = At(2, 1);
         Assert.Equal(10, hellaron.DeltaMight);
         Assert.Equal(20, brute.Health);
+        // A receiver immune to a skill's first effect still takes the next one.
+        brute.immunities.Add(StatusEffectType.Burn);
+        Resources.Load<Skill>("Skills/Rend").statusModifiers.Insert(0, new StatusModifier { effectType = StatusEffectType.Burn });
 
         runner.Run(new[] { "tile 1 1", "press SelectSkill0", "tile 2 1" });
         Assert.True(Engine.RunUntil(() => PlayerControls, 5));

@@ -712,11 +712,6 @@ public static class DamageManager
 
         for (int i = 0; i < skillEffects.Count; i++)
         {
-            if (skillResult.immuneToEffect || skillResult.resistedEffect)
-            {
-                break;
-            }
-
             StatusModifier statusModifier = skill.statusModifiers[i];
 
             if (IsImmune(receiver, statusModifier.effectType))
