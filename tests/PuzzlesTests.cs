@@ -206,4 +206,14 @@ public class PuzzlesTests : HostTest
         Assert.DoesNotContain(GameState.Puzzle, GameManager.States);
         Assert.Contains("button RuneButton1 (not interactable)", runner.LastScreen);
     }
+
+    // Leaving the mines by a load while the puzzle is open leaves no handler of the destroyed puzzle behind.
+    [Fact]
+    public void P4_ALoadDuringThePuzzleLeavesNoHandlerOfTheDestroyedPuzzle()
+    {
+        MinesTests.ToMines(runner);
+        runner.Run(new[] { "click RuneAltar", "wait 1", "press Escape", "click loadButton", "click SaveSlot2", "click ConfirmButton", "wait 8" });
+        var handlers = AbstractMessenger<SystemMessages>.delegates[SystemMessages.InputDeviceTypeChanged].GetInvocationList();
+        Assert.DoesNotContain(handlers, h => h.Target is MinesPuzzleController puzzle && !puzzle);
+    }
 }

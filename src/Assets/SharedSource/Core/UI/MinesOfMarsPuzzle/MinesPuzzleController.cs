@@ -71,6 +71,11 @@ public class MinesPuzzleController : MonoBehaviour
         AbstractMessenger<SystemMessages>.Broadcast(SystemMessages.RemoveGameState, GameState.Puzzle);
     }
 
+    private void OnDestroy()
+    {
+        AbstractMessenger<SystemMessages>.RemoveHandler<InputDeviceType>(SystemMessages.InputDeviceTypeChanged, OnInputDeviceChanged);
+    }
+
     public void StartPuzzle()
     {
         var canvasGroups = GetComponentsInChildren<CanvasGroup>();
